@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalriVex.FlatArmy2
+{
+    public class ServerSelect : MonoBehaviour
+    {
+        void Start()
+        {
+            GetComponent<Slider>().onValueChanged.AddListener(OnChange);
+        }
+
+        public void OnChange(float value)
+        {
+            // Fires only when the slider is dragged past 0.8. Each crossing flips the server
+            // choice and restarts data loading.
+            if (value > 0.8f)
+            {
+                Options.IsServerTest = !Options.IsServerTest;
+
+                Main.Instance.StateMachine.ChangeState("LoadDataState");
+            }
+        }
+    }
+}
