@@ -1,7 +1,7 @@
 using DalriVex;
 using DalriVex.FlatArmy2;
 using DalriVex.FlatArmy2.Character;
-using DalriVex.FlatArmy2.Character.EndGameStat;
+using static DalriVex.FlatArmy2.Character.EndGameStat;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -38,7 +38,7 @@ namespace DalriVex.Center
 						SGAnalytics.LogEvent("SGAds:Video:" + zone, (int)result);
 
 					if (callback != null)
-						callback(result);
+						callback((ShowResultEnum)result);
 				}
 			});
 		}

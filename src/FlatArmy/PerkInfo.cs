@@ -2,7 +2,7 @@ namespace DalriVex.FlatArmy
 {
     using System;
     using System.Collections.Generic;
-    using UniLinq;
+    using System.Linq;
     using UnityEngine;
 
     [Serializable]

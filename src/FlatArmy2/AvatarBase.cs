@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Holoville.HOTween;
-using Photon;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
 using DalriVex.FlatArmy2.Stuff;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ExitGames.Client.Photon.LoadBalancing;
 using DalriVex.FSM;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy2

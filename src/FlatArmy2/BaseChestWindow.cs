@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.Stuff.Content;
 using DalriVex.FSM;
 using UnityEngine;
 

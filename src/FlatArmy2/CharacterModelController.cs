@@ -1,5 +1,5 @@
 using DalriVex.FSM;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using DalriVex.FlatArmy2.Character.Inventory;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
-using MiniJSON;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy2

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 
 using ExitGames.Client.Photon;
 using DalriVex.FlatArmy2.Character;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using FlatArmy2.Stuff;
 using GameAnalyticsSDK;
-using DalriVex.FlatArmy2.Player;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.Views.Equip;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DalriVex.FlatArmy2.Settings;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
 using UnityEngine;

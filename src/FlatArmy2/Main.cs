@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using R = DarkTonic.MasterAudio;
 using System.Linq;
 using System.Text;
 using DalriVex.Center;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
-using DalriVex.FlatArmy2.GameLogic;
 using DalriVex.FlatArmy2.Stuff;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Photon;
 using DalriVex.FSM;
 
 namespace DalriVex.FlatArmy2

@@ -2,7 +2,7 @@ using DalriVex.FSM;
 using UnityEngine;
 using System.Threading;
 using System;
-using UniLinq;
+using System.Linq;
 using DalriVex.FlatArmy2.Stuff;
 using Random = UnityEngine.Random;
 

@@ -1,6 +1,6 @@
 using DalriVex.FSM;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 using DalriVex.FlatArmy2.Stuff;
 using Random = UnityEngine.Random;
 

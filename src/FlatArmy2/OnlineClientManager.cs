@@ -4,15 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using ExitGames.Client.Photon.LoadBalancing;
-using Observed;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Interface;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.Stuff.Data;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
-using HashtableExtensions = DalriVex.LibExtentions.HashtableExtensions;
 
 
 namespace DalriVex.FlatArmy2

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DalriVex.FlatArmy2.Stuff;
 using UnityEngine;
-using UniLinq;
+using System.Linq;
 
 namespace DalriVex.FlatArmy2
 {

@@ -2,16 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DalriVex.FlatArmy2.Dal;
-using DalriVex.FlatArmy2.Models;
 using ExitGames.Client.Photon;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.Weapons;
-using Stuff;
 using UnityEngine;
-using HashtableExtensions = DalriVex.LibExtentions.HashtableExtensions;
-using MonoBehaviourExtensions = DalriVex.LibExtentions.MonoBehaviourExtensions;
 using DalriVex.FlatArmy2.Interface;
 
 

@@ -1,11 +1,8 @@
 using DalriVex.FlatArmy2.Stuff;
 using UnityEngine;
-using DalriVex.FSM.Util;
 using UnityEngine.UI;
 using DalriVex.FlatArmy2.Character;
-using UI.StarterAssets;
 using DalriVex.Center;
-using UI;
 using DalriVex.FlatArmy2.Interface;
 
 namespace DalriVex.FlatArmy2

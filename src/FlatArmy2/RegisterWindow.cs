@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using DalriVex.Center;
-using DalriVex.Center.P31;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.FlatArmy2.Character;
 using Facebook.Unity;

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Random = UnityEngine.Random;
-using DalriVex.FlatArmy2.GUI.Panels;
-using DalriVex.FlatArmy2.GUI.Panels.TabViews;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.Stuff.Player;
-using DalriVex.FlatArmy2.Stuff.Purchase;
-using DalriVex.FlatArmy2.Stuff.Webmoney;
 using DalriVex.FSM;
-using UniLinq;
+using System.Linq;
 using UnityEngine;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DalriVex.FlatArmy2.Interface;
-using DalriVex.FlatArmy2.Stuff.Player;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
 using System;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Common;
 using ExitGames.Client.Photon.LoadBalancing;
 using DalriVex.FlatArmy2.Character.Inventory;
 using UnityEngine;

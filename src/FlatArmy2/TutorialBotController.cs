@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UniLinq;
+using System.Linq;
 using ExitGames.Client.Photon;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;

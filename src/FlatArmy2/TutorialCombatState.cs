@@ -1,5 +1,4 @@
 using DalriVex.FlatArmy2.Character;
-using DalriVex.FlatArmy2.Serv;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
 using System;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DalriVex.FSM;
 using DalriVex.Center;
-using UniLinq;
+using System.Linq;
 using System;
 using System.IO;
 using DalriVex.FlatArmy2.Character;

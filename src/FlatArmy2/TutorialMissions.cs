@@ -1,6 +1,5 @@
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.XEntity;
 using System.Linq;
 
 namespace DalriVex.FlatArmy2

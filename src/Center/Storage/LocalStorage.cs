@@ -98,7 +98,8 @@ namespace DalriVex.Center.Storage
 		{
 			var key = new byte[AES_KEY_SIZE];
 			var randomSeed = BaseWebClient.GetDeviceId();
-			System.Random randomManaged = new System.Random(randomSeed.GetHashCode());
+			// Seeded from the id's bytes: string.GetHashCode differs from run to run on .NET.
+			System.Random randomManaged = new System.Random(BitConverter.ToInt32(SHA256.HashData(Encoding.UTF8.GetBytes(randomSeed)), 0));
 			randomManaged.NextBytes(key);
 			return key;
 		}

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.Center;
-using DalriVex.FlatArmy2.Matchmaking;
 using DalriVex.FlatArmy2.Stuff;
 
 namespace DalriVex.FlatArmy2.Character

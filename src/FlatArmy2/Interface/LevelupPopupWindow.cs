@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using DalriVex.FSM;
-using DalriVex.Utils;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
 

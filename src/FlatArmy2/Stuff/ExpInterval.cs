@@ -1,7 +1,6 @@
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FlatArmy2.Character;
 
-using DalriVex.Security;
 
 
 

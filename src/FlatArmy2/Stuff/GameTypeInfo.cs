@@ -1,6 +1,5 @@
 using DalriVex.FlatArmy2.Stuff;
 
-using DalriVex.Necromaser;
 
 using UnityEngine;
 

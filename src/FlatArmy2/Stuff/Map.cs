@@ -12,9 +12,7 @@ using UnityEngine;
 
 
 
-using DalriVex.Security;
 
-using DalriVex.Necromaser;
 
 using DalriVex.FlatArmy2.Stuff;
 

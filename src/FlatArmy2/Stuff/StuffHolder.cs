@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using L;
-using DalriVex.Center.GameSave;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FlatArmy2.Stuff.BaseStats;
 using UnityEngine;
 using DalriVex.Center;
-using DalriVex.FlatArmy2.Gui;
 using Object = UnityEngine.Object;
 using DalriVex.Center.Storage;
 using System.Reflection;
-using DalriVex.FlatArmy2.Shitty;
 
 namespace DalriVex.FlatArmy2.Stuff
 {

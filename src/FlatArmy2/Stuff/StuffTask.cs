@@ -3,11 +3,7 @@ using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
 using DalriVex.FlatArmy2.Interface;
 using DalriVex.FlatArmy2.Stuff;
-using DalriVex.FlatArmy2.Tasks;
 using UnityEngine;
-using DalriVex.Center.Task;
-using DalriVex.FlatArmy2.Cheat;
-using DalriVex.Center.GameSave;
 
 namespace DalriVex.FlatArmy2.Stuff
 {

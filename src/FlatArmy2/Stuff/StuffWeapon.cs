@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DalriVex.FlatArmy2.Character;
-using L;
 using DalriVex.FlatArmy2.Stuff.BaseStats;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DalriVex.Scripts;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy2.WaypointEngine

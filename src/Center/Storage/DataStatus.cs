@@ -1,0 +1,10 @@
+namespace DalriVex.Center.Storage
+{
+	public enum DataStatus
+	{
+		LoadingNotStarted,
+		Loading,
+		Loaded,
+		Failed
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the Facebook SDK's Facebook.Unity.IGraphResult.
+namespace Facebook.Unity
+{
+    public interface IGraphResult : IResult
+    {
+    }
+}

@@ -1,0 +1,6 @@
+// Stand-in for the OneSignal SDK's OSNotification.
+public class OSNotification
+{
+    public bool isAppInFocus;
+    public OSNotificationPayload payload;
+}

@@ -1,0 +1,5 @@
+// Stand-in for the OneSignal SDK's OSNotificationOpenedResult.
+public class OSNotificationOpenedResult
+{
+    public OSNotification notification;
+}

@@ -1,0 +1,7 @@
+namespace UnityEngine
+{
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+    }
+}

@@ -1,0 +1,34 @@
+// Stand-in for Unity's UnityEngine.AudioSource and AudioRolloffMode: settings and play state as plain
+// values; nothing is heard.
+namespace UnityEngine
+{
+    public enum AudioRolloffMode
+    {
+        Logarithmic,
+        Linear,
+        Custom
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public bool ignoreListenerVolume { get; set; }
+        public float spatialBlend { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public AudioRolloffMode rolloffMode { get; set; }
+        public bool isPlaying { get; private set; }
+
+        // The last clip handed to PlayOneShot, so a caller can see what would have been heard.
+        public AudioClip lastOneShot { get; private set; }
+
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void PlayOneShot(AudioClip clip) { lastOneShot = clip; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
+    }
+}
