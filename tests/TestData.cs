@@ -5,16 +5,22 @@ namespace DalriVex.Tests
 {
     static class TestData
     {
-        /// <summary>tests/data, found from the test assembly's folder.</summary>
-        public static string Folder
+        /// <summary>The repository root, found from the test assembly's folder.</summary>
+        public static string Root
         {
             get
             {
                 var dir = new DirectoryInfo(AppContext.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "tests", "data")))
+                while (!File.Exists(Path.Combine(dir.FullName, "Game.sln")))
                     dir = dir.Parent;
-                return Path.Combine(dir.FullName, "tests", "data");
+                return dir.FullName;
             }
+        }
+
+        /// <summary>tests/data.</summary>
+        public static string Folder
+        {
+            get { return Path.Combine(Root, "tests", "data"); }
         }
     }
 }

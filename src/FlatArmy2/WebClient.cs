@@ -22,7 +22,7 @@ namespace DalriVex.FlatArmy2
         /// <summary>
         /// Адрес релизного сервера
         /// </summary>
-        public const string serverUrl = "https://api.game-backend.example/";
+        public const string serverUrl = "https://api.game-backend.example";
 
         /// <summary>
         /// Адрес стейдж сервера.
@@ -35,7 +35,8 @@ namespace DalriVex.FlatArmy2
 
             // The server is picked on each request, so switching the test option takes effect
             // without re-running Init.
-            SGBackend.GetServer = () => Options.IsServerTest ? stageServerUrl : serverUrl;
+            // GAME_BACKEND_URL points the game at another server (the backend stand-in); the coded hosts stay the default.
+            SGBackend.GetServer = () => Environment.GetEnvironmentVariable("GAME_BACKEND_URL") ?? (Options.IsServerTest ? stageServerUrl : serverUrl);
         }
 
         public static void Register(string nickname, Action<int, CredentialsInfo> callback)
