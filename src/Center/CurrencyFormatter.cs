@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System;
-using System.Security.Cryptography;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using System.Globalization;
 
@@ -13,9 +13,8 @@ namespace DalriVex.Center
     public class CurrencyFormatter
     {
         /// <summary>
-        /// Each line is meant to give tab-separated fields: the currency code first, then a culture
-        /// name. Anything after the second field is ignored. Lines end in \r\n, and the \r left
-        /// after splitting on \n stays on the last field only.
+        /// Each line gives the currency code first, then a culture name, separated by a tab or by
+        /// spaces. Anything after the culture name is ignored.
         /// </summary>
         public string culturesText = "AED\tar-AE\tUnited Arab Emirates dirham\t United Arab Emirates\tАрабский (ОАЭ)\r\n" +
                                      "AFN prs-AF Afghan afghani Afghanistan    Дари(Афганистан)\r\n" +
@@ -146,12 +145,15 @@ namespace DalriVex.Center
 
             foreach (var cultureText in culturesText.Split(new char[] { '\n' }))
             {
-                // With RemoveEmptyEntries, repeated tabs do not create empty fields. Example:
-                // "AED\tar-AE\t..." gives the key "AED" and the culture "ar-AE".
-                var arrText = cultureText.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                // A line with fewer than two fields throws at arrText[1], and so does a name that
-                // CultureInfo does not accept. The empty catch skips that line, and its code then
-                // uses the plain fallback in FormatCurrency.
+                // Only the AED line is tab-separated and some names have spaces around their hyphens,
+                // so the code and the name are matched: "CLP es - CL   Chilean peso" gives the key
+                // "CLP" and the culture "es-CL".
+                var match = Regex.Match(cultureText, @"^([A-Z]{3})\s+([A-Za-z]+(?:\s*-\s*[A-Za-z0-9]+)*)");
+                if (!match.Success)
+                    continue;
+                var arrText = new[] { match.Groups[1].Value, Regex.Replace(match.Groups[2].Value, @"\s", string.Empty) };
+                // A name that CultureInfo does not accept throws. The empty catch skips that line,
+                // and its code then uses the plain fallback in FormatCurrency.
                 try
                 {
                     var culture = new CultureInfo(arrText[1]);

@@ -78,7 +78,7 @@ namespace DalriVex.Center
 
 			instance.sentErrors = new List<string>();
 
-			if (instance.appsFlyerKey.Length > 0)
+			if (!string.IsNullOrEmpty(instance.appsFlyerKey))
 			{
 				AppsFlyer.setIsDebug(Debug.isDebugBuild);
 				AppsFlyer.setAppID(Bundle.identifier);

@@ -96,7 +96,7 @@ namespace DalriVex.Center {
                         Debug.LogException(e);
                     }
                 }
-                callback.Invoke(1, null, null);
+                callback.Invoke(-1, null, null);
             });
 
             Send<JSONNode>(RequestUrls.Register, dataToSend, innerCallback );

@@ -83,8 +83,15 @@ namespace DalriVex.Center {
 		}
 
 
+		// GAME_PROMO_URL points the game at another promotion server (the stand-in); the coded host stays the default.
+		static string Domain {
+			get {
+				return Environment.GetEnvironmentVariable( "GAME_PROMO_URL" ) ?? DOMAIN_URL;
+			}
+		}
+
 		string BuildUrl( string url ) {
-			return DOMAIN_URL + "/api" + url;
+			return Domain + "/api" + url;
 		}
 
 		static IEnumerator WaitFor( WWW www, float waitTime ) {
@@ -147,7 +154,7 @@ namespace DalriVex.Center {
 
 				myRewardAmount = response.MyRewardAmount;
 				if ( !string.IsNullOrEmpty( response.MyRewardIconUrl ) ) {
-					RequestIcon( DOMAIN_URL + response.MyRewardIconUrl );
+					RequestIcon( Domain + response.MyRewardIconUrl );
 				}
 				else {
 					rewardIconDone = true;

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
+using DalriVex.FlatArmy2.Character;
 
 namespace DalriVex.FlatArmy
 {

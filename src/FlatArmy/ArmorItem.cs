@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using UnityEngine;
+using DalriVex.FlatArmy2;
 
 namespace DalriVex.FlatArmy
 {

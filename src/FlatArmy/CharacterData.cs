@@ -14,6 +14,9 @@ using Object = UnityEngine.Object;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 
+using DalriVex.FlatArmy2;
+using DalriVex.FlatArmy2.Character;
+
 namespace DalriVex.FlatArmy {
 	[Serializable]
 	public class CharacterData : AccountInfo
@@ -516,8 +519,8 @@ namespace DalriVex.FlatArmy {
 				}
 			};
 
-			// рассчитываем голду и тэги
-			switch (Rating.League)
+			// рассчитываем голду и тэги; League counts from 0, the table from 1 (league_1..league_6)
+			switch (Rating.League + 1)
 			{
 				case 6:
 					nextVersion.Currency[DalriVex.FlatArmy2.CurrencyEnum.Gold] = 1500;
@@ -614,7 +617,7 @@ namespace DalriVex.FlatArmy {
 					DalriVex.FlatArmy2.Stuff.StuffWeapon stuff = null;
 					switch (slot)
 					{
-						case DalriVex.FlatArmy2.WeaponSlotEnum.PrimaryGun:
+						case DalriVex.FlatArmy2.WeaponSlotEnum.Primary:
 							stuff = DalriVex.FlatArmy2.Stuff.StuffHolder.StuffWeapons.Where(o =>
 								o.DamageType == DalriVex.FlatArmy2.DamageTypeEnum.Rifle &&
 								o.Rarity == DalriVex.FlatArmy2.Rarity.Uncommon
@@ -623,7 +626,7 @@ namespace DalriVex.FlatArmy {
 
 						case DalriVex.FlatArmy2.WeaponSlotEnum.Melee:
 							stuff = DalriVex.FlatArmy2.Stuff.StuffHolder.StuffWeapons.Where(o =>
-								o.DamageType == DalriVex.FlatArmy2.DamageTypeEnum.MeleeWeapon &&
+								o.DamageType == DalriVex.FlatArmy2.DamageTypeEnum.Melee &&
 								o.Rarity == DalriVex.FlatArmy2.Rarity.Uncommon
 							).First();
 

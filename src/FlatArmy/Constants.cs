@@ -1,4 +1,5 @@
 using UnityEngine;
+using DalriVex.FlatArmy2;
 
 namespace DalriVex.FlatArmy
 {

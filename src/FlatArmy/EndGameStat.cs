@@ -1,6 +1,7 @@
 namespace DalriVex.FlatArmy
 {
     using System.Collections.Generic;
+    using DalriVex.FlatArmy2.Character;
 
     public class EndGameStat
     {

@@ -7,6 +7,7 @@ using System.Text;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using System.Collections;
+using DalriVex.FlatArmy2;
 
 namespace DalriVex.FlatArmy
 {

@@ -134,6 +134,12 @@ namespace DalriVex.FlatArmy2
             Debug.Log("ClearCurrentSaveData");
         }
 
+        /// <summary>
+        /// The text of an older game version's save that TryToLoadData found under the save key,
+        /// left to the legacy conversion of the account load; null when there is none.
+        /// </summary>
+        public string LegacyData { get; private set; }
+
 		/// <summary>
 		/// load data from local
 		/// </summary>
@@ -142,6 +148,7 @@ namespace DalriVex.FlatArmy2
 
         public CharacterData TryToLoadData()
         {
+            LegacyData = null;
             try
             {
                 // An empty string here, either never saved or cleared, makes this return null
@@ -153,12 +160,23 @@ namespace DalriVex.FlatArmy2
                 // Load
                 if (!String.IsNullOrEmpty(currentData))
                 {
-                    
+                    // A first-generation save is base64 text, not JSON.
+                    if (!currentData.StartsWith("{"))
+                    {
+                        LegacyData = currentData;
+                        return null;
+                    }
                     // A parse failure or bad data is logged and gives null, so callers treat
                     // corrupt saves like no save.
                     JSONNode data = JSONNode.Parse(currentData);
                     if (data == null)
                         throw new Exception("Bad jsondata");
+                    // A FlatArmyBA save keeps its weapons in "weaponsdict".
+                    if (data["data"]["armoryinfo"]["weaponsdict"] is JSONObject)
+                    {
+                        LegacyData = currentData;
+                        return null;
+                    }
                     return CharacterData.Load(data);
                 }
             }
@@ -198,7 +216,9 @@ namespace DalriVex.FlatArmy2
 			            // the data as not sent, and the flag is saved locally either way.
 			            if (result != null && result["result"] == "ok")
 			            {
-                            CharacterData.Instance.IsSendedToServer = true;
+                            // A change marked while the upload was on its way is not on the
+                            // server yet.
+                            CharacterData.Instance.IsSendedToServer = !needUpload;
                             SaveData();
                             return;
 			            }
@@ -237,6 +257,10 @@ namespace DalriVex.FlatArmy2
 		{
 			needSave = true;
 			needUpload = true;
+			// The change is not on the server until the next upload succeeds; the login reads
+			// this flag to prefer the local save.
+			if (CharacterData.Instance != null)
+				CharacterData.Instance.IsSendedToServer = false;
 			// Saves now and tries an upload at once, rather than waiting for the 1 s save timer
 			// and 15 s upload timer in Main.
 			if(forceUpload)

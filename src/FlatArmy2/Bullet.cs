@@ -74,7 +74,7 @@ namespace DalriVex.FlatArmy2
 			RaycastHit[] hits = Physics.RaycastAll(prewPos, bulletVelocity.normalized, bulletVelocity.magnitude, Helper.GetLayerMask (LayerEnum.Level, LayerEnum.Player, LayerEnum.Ragdoll, LayerEnum.Trash));
 			foreach (var hit in hits) {
 				// Level
-				if (hit.transform.gameObject.IsOnLayer(LayerEnum.Level)) {
+				if (Helper.IsOnLayer(hit.transform.gameObject, LayerEnum.Level)) {
 					if (!this.IsRicochet(hit, tmove)) {
 						EffectPool.CreateWallHit(hit.point, hit.normal, instance.Info.WallEffectPrefab);
 						
@@ -83,7 +83,7 @@ namespace DalriVex.FlatArmy2
 					}
 				}
 				// Player
-				else if (hit.transform.gameObject.IsOnLayer(LayerEnum.Player)) {
+				else if (Helper.IsOnLayer(hit.transform.gameObject, LayerEnum.Player)) {
 					bool isOwnerCollider = Owner != null && Owner.GameObject != null && Owner.GameObject == hit.transform.gameObject;
 
 					if (!isOwnerCollider) {

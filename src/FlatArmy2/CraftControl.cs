@@ -6,7 +6,6 @@ using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
 using UnityEngine;
 using UnityEngine.UI;
-using Helper = DalriVex.FlatArmy2.Stuff.Helper;
 
 namespace DalriVex.FlatArmy2
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DalriVex.Center;
 using DalriVex.FlatArmy2.Character;
 using Facebook.Unity;
 using UnityEngine;

@@ -213,7 +213,7 @@ namespace DalriVex.FlatArmy2
 		{
 			if (collider.tag == "bonus") {
 				var bonus = collider.GetComponent<MapPickupBonus>().bonusType;
-				if (bonus == GameRoom.BonusTypeEnum.Health || bonus == GameRoom.BonusTypeEnum.Regeneration) {
+				if (bonus == GameRoom.BonusTypeEnum.Medkit || bonus == GameRoom.BonusTypeEnum.Regeneration) {
 					if (bonus == GameRoom.BonusTypeEnum.Regeneration) {
 						SoundManager.PlayWorldSoundByName(AttachedAvatar.gameObject, "powerup_tonal_01", 0.5f);
 					}
@@ -407,6 +407,32 @@ namespace DalriVex.FlatArmy2
 		}
 		
 		/// <summary>
+		/// Damage as the owner of the victim takes it: accident, hand grenade and void zone damage
+		/// is a fraction of max health (0.1 of 150 takes 15), and a head hit of a bullet weapon is
+		/// multiplied by the headshot multiplier.
+		/// </summary>
+		protected float GetActualDamage(float damage, DamageTypeEnum damageType, DamageHitInfo damageInfo, float maxHitPoints, out BodyPartEnum bodyPart)
+		{
+			bodyPart = BodyPartEnum.Unknown;
+			if (damageType == DamageTypeEnum.Accident || damageType == DamageTypeEnum.HandGrenade || damageType == DamageTypeEnum.VoidZone) {
+				return damage * maxHitPoints;
+			}
+			if ((damageType == DamageTypeEnum.Rifle || damageType == DamageTypeEnum.Shotgun || damageType == DamageTypeEnum.Sniper) && AttachedAvatar != null
+			    && Vector3.Distance(damageInfo.LocalPoint + AttachedAvatar.transform.position, AttachedAvatar.TopColliderPoint) < AttachedAvatar.HeadColliderRadius) {
+				bodyPart = BodyPartEnum.Head;
+				return damage * StuffHolder.Stats.HeadshotMultiplier;
+			}
+			return damage;
+		}
+
+		/// <summary>
+		/// A map pickup reached by this player; the class that owns the player's state applies it.
+		/// </summary>
+		public virtual void TakeBonus(GameRoom.BonusTypeEnum bonus)
+		{
+		}
+
+		/// <summary>
 		/// The task key is unique per effect, so reapplying an effect replaces its end timer
 		/// instead of stacking. The last duration set wins.
 		/// </summary>
@@ -476,8 +502,8 @@ namespace DalriVex.FlatArmy2
 				pid = GetCustomProperty<string> ("PID", "-1")
 			};
 			
-			if (Armors != null && Armors [ArmorSlotEnum.Helm] != null) {
-				stat.avatar = Armors [ArmorSlotEnum.Helm].Icon;
+			if (Armors != null && Armors [ArmorSlotEnum.Headgear] != null) {
+				stat.avatar = Armors [ArmorSlotEnum.Headgear].Icon;
 			}
 
 			return stat;
@@ -510,7 +536,7 @@ namespace DalriVex.FlatArmy2
 				
 				AttachedAvatar.JetpackForce = Mathf.Clamp01(-dy);
 
-				AttachedAvatar.SetLocalPosition((Vector3)PositionSmooth, move:false);
+				AttachedAvatar.SetLocalPosition((Vector3)PositionSmooth, instant:false);
 				
 				AttachedAvatar.IsGrenageInHand = this.IsGrenadeInHand;
 				AttachedAvatar.BodyEffects = this.BodyEffects;

@@ -334,9 +334,8 @@ namespace DalriVex.FlatArmy2
 			foreach (var pl in Players.Values.Where(p => !(p is TutorialBot) || GameType != GameTypeEnum.Tutorial).Where(o => o is GamePlayer).Cast<GamePlayer>())
 			{
 				var pStat = pl.GetStats();
-				// This is true when the player's actor key appears among the room's expected
-				// users.
-				pStat.isPlayWithFriend = ExpectedUsers != null && ExpectedUsers.Contains(Players.Where(o => o.Value == pl).FirstOrDefault().Key.ToString());
+				// True for a player the room expected: the squad's nicknames (JoinSquadRoomState).
+				pStat.isPlayWithFriend = ExpectedUsers != null && ExpectedUsers.Contains(pl.NickName);
 				
 				stat.players.Add(pStat);
 				if (pl.IsLocal)

@@ -114,7 +114,7 @@ namespace DalriVex.FlatArmy2 {
             // clear the display.
             this.secondsLeft = currentRoom.ElapsedTime;
             int tmpTime = Mathf.FloorToInt(this.secondsLeft);
-            if (this.secondsLeft > Stuff.Stats.MatchDuration) {
+            if (this.secondsLeft > Stuff.StuffHolder.Stats.MatchDuration) {
                 this.timer.text = string.Empty;
                 this.counter.text = string.Empty;
                 this.counter2.text = string.Empty;

@@ -63,9 +63,9 @@ namespace DalriVex.FlatArmy2
         {
             if (AttachedPlayer != null)
             {
-                if (AttachedPlayer.Alive && AttachedPlayer.Armors[ArmorSlotEnum.Backpack] != null)
+                if (AttachedPlayer.Alive && AttachedPlayer.Armors[ArmorSlotEnum.Headgear] != null)
                 {
-                    PlayerIcon.sprite = AttachedPlayer.Armors[ArmorSlotEnum.Backpack].Icon;
+                    PlayerIcon.sprite = AttachedPlayer.Armors[ArmorSlotEnum.Headgear].Icon;
                 }
                 else
                 {

@@ -205,7 +205,7 @@ namespace DalriVex.FlatArmy2
                 {
                     c.gameObject.SetActive(false);
                     Cards.Remove(c);
-                    Destroy(c);
+                    Destroy(c.gameObject);
                 });
             });
 

@@ -7,6 +7,7 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Security.Cryptography;
 using Facebook.Unity;
+using DalriVex.FlatArmy2.Stuff;
 
 namespace DalriVex.FlatArmy2 {
     public static class LibExtentions {
@@ -24,14 +25,14 @@ namespace DalriVex.FlatArmy2 {
         }
 
         public static DamageTypeFlagEnum ToDamageTypeFlagEnum(this DamageTypeEnum source) {
-            DamageTypeFlagEnum flag = DamageTypeFlagEnum.None;
+            DamageTypeFlagEnum flag = DamageTypeFlagEnum.Unknown;
             switch(source) {
             case DamageTypeEnum.Rifle      : flag = DamageTypeFlagEnum.Rifle; break;
             case DamageTypeEnum.Shotgun    : flag = DamageTypeFlagEnum.Shotgun; break;
             case DamageTypeEnum.Sniper     : flag = DamageTypeFlagEnum.Sniper; break;
             case DamageTypeEnum.Launcher   : flag = DamageTypeFlagEnum.Launcher; break;
             }
-            // Any kind without a case here maps to None.
+            // Any kind without a case here maps to Unknown.
             return flag;
         }
 

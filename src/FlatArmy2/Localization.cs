@@ -23,13 +23,16 @@ namespace DalriVex.FlatArmy2
         }
 
         /// <summary>
-        /// Loading always resets the current language to English.
+        /// English goes in first, then the language of the options over it, so a key that
+        /// language lacks keeps its English text.
         /// </summary>
         public static void Load(SimpleTree resultNode)
         {
             Localization.Load(resultNode);
             
             Localization.SwitchToLocale("English");
+            if (Options.Language != Options.LanguageEnum.English)
+                Localization.SwitchToLocale(Options.Language.ToString());
         }
 
         /// <summary>
@@ -99,8 +102,8 @@ namespace DalriVex.FlatArmy2
 
         /// <summary>
         /// An unknown language logs an error and falls back to English, which must exist in the
-        /// loaded tree. Entries are merged over existing ones, so keys absent from a language keep
-        /// earlier text.
+        /// loaded tree. CurrentLanguage becomes the language switched to, in lower case. Entries
+        /// are merged over existing ones, so keys absent from a language keep earlier text.
         /// </summary>
         public void SwitchToLocale(string language)
         {
@@ -109,6 +112,7 @@ namespace DalriVex.FlatArmy2
                 UnityEngine.Debug.LogError(string.Format("[Localization.SwitchToLocale] language `{0}` not found.", language));
                 language = "English";
             }
+            CurrentLanguage = language.ToLower();
 
             foreach (var localePair in locales[language])
             {

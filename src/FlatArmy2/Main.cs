@@ -349,7 +349,7 @@ namespace DalriVex.FlatArmy2
         /// </summary>
         /// <param name="eventName"></param>
         /// <param name="args"></param>
-        public static void Send(string eventName, object sender, params object[] args)
+        public static void Send(string eventName, object sender = null, params object[] args)
         {
 
             // The state machine gets the event before the data model listeners do.

@@ -131,7 +131,7 @@ namespace DalriVex.FlatArmy2
 		void Update()
 		{
 			// In the macOS editor the type is forced to Touch and no input is read at all.
-			if (Main.Platform == RuntimePlatform.OSXEditor)
+			if (Application.platform == RuntimePlatform.OSXEditor)
 			{
 				UpdateControlType(ControlTypeEnum.Touch);
 				return;

@@ -56,8 +56,7 @@ namespace DalriVex.FlatArmy2
 			CurrentRoom.LoadBalancingClient = this;
 			CurrentRoom.IsLocalClientInside = true;				
 				
-			CallOnJoinRoom();
-			
+			// Entering Joined raises OnJoinRoom (Client.OnStateChanged), once.
 			State = ClientState.Joined;
 			
 			OnEnterGameroom();

@@ -389,7 +389,7 @@ namespace DalriVex.FlatArmy2
             MapKey = string.Empty;
             IsOpenAtStart = true;
             Lobby = new TypedLobby(null, LobbyType.Default);
-            GameType = GameTypeEnum.TeamDeathMatch;
+            GameType = GameTypeEnum.TeamDeathmatch;
         }
 
         public string MapKey { get; set; }
@@ -427,7 +427,7 @@ namespace DalriVex.FlatArmy2
             roomOptions.CustomRoomPropertiesForLobby = new[] { "Elo","Level", "MapKey", "GameType" , "Opened", };
             roomOptions.CustomRoomProperties = new ExitGames.Client.Photon.Hashtable();
 
-            if (GameType.IsRating())
+            if (GameTypeInfo.IsRating(GameType))
                 roomOptions.CustomRoomProperties.Add("Elo", (float)CharacterData.Instance.Info.Rating.Elo);
             else
                 roomOptions.CustomRoomProperties.Add("Level", (int)CharacterData.Instance.CombatLevelPvP);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DalriVex.Center;
 using DalriVex.FlatArmy2;
 using DalriVex.FlatArmy2.Character;
+using DalriVex.FSM;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy2

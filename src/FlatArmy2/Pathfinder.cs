@@ -159,9 +159,13 @@ namespace DalriVex.FlatArmy2
 
         /// <summary>
         /// A* over waypoint edges; returns the node that reached end, whose parent chain leads back
-        /// to start, or null when end is unreachable.
+        /// to start (start itself when it is end), or null when end is unreachable.
         /// </summary>
         private PathNode SearchPathNode(MapNode start, MapNode end) {
+            if (start == end) {
+                return new PathNode() { node = end };
+            }
+
             List<PathNode> closedList = new List<PathNode>();
             List<PathNode> openList = new List<PathNode>();
 
@@ -243,7 +247,7 @@ namespace DalriVex.FlatArmy2
 
             chosingNode = true;
             AsyncOperations.Invoke<MapNode>(() => {
-                if (desiredNode != null) {
+                if (desiredNode != null && desiredNode != current) {
                     // Captured current is used, so the search starts from the last queued node
                     // rather than the one being walked.
                     PathNode path = SearchPathNode(current, desiredNode);
@@ -255,8 +259,9 @@ namespace DalriVex.FlatArmy2
                     return GetLastNodeFromPath(path);
                 }
 
-                // Random neighbour, excluding the node just left so wandering does not turn
-                // straight back unless no other edge exists.
+                // Random neighbour (also once the queue reaches the goal, where Service holds),
+                // excluding the node just left so wandering does not turn straight back unless no
+                // other edge exists.
                 MapNode node = current
                     .Edges
                     .Where(n => n != previous)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using DalriVex.FlatArmy2.Stuff;
 using UnityEngine.UI;
 namespace DalriVex.FlatArmy2
 {
@@ -24,6 +25,7 @@ namespace DalriVex.FlatArmy2
 
         protected override void Start()
         {
+            base.Start();
             foreach (var toggle in toggles)
                 toggle.onValueChanged.AddListener(OnToggleChanged);
 

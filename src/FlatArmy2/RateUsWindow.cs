@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using DalriVex.FlatArmy2.Stuff;
+using DalriVex.FlatArmy2.Character;
 
 namespace DalriVex.FlatArmy2
 {

@@ -32,6 +32,16 @@ namespace DalriVex.FlatArmy2
             Connected
         }
 
+        /// <summary>
+        /// Error codes of the server's register reply.
+        /// </summary>
+        private enum Statuses
+        {
+            OtherError = 1,
+            BusyNick = 2,
+            BadNick = 3
+        }
+
         void Start()
         {
             inProgress = false;

@@ -24,7 +24,7 @@ namespace DalriVex.FlatArmy2
         [SerializeField] GameObject enableWindow;
 
         bool needOpen;
-        List<SelectAccountInfo> currentCards;
+        List<SelectAccountInfo> currentCards = new List<SelectAccountInfo>();
 
         void Start()
         {
@@ -88,7 +88,6 @@ namespace DalriVex.FlatArmy2
 
         void Close()
         {
-            // Throws if Close runs before any request, since currentCards is still null.
             currentCards.ForEach(o => Destroy(o.gameObject));
             needOpen = false;
             canvasObj.SetActive(false);

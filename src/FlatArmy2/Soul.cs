@@ -116,7 +116,7 @@ namespace DalriVex.FlatArmy2
             inputControl = InGameInputControl.Instance;
             // In the OSX editor actions fire when the stick is released, elsewhere when it is
             // first touched.
-            if (Main.Platform == RuntimePlatform.OSXEditor)
+            if (Application.platform == RuntimePlatform.OSXEditor)
                 inputControl.OnEndAction += OnInputAction;
             else
                 inputControl.OnStartAction += OnInputAction;
@@ -243,9 +243,9 @@ namespace DalriVex.FlatArmy2
                 return;
             }
 
-            // Firing the primary starts the cooldown on every slot, so melee and grenade are
-            // blocked for their own cooldowns too.
-            foreach (var key in timeToShot.Keys.ToList())
+            // Firing the primary starts the cooldown on every slot that holds a weapon, so melee
+            // and grenade are blocked for their own cooldowns too.
+            foreach (var key in timeToShot.Keys.Where(k => Player.Weapons[k] != null).ToList())
             {
                 timeToShot[key] = Player.GetActualCooldown(key);
             }

@@ -105,7 +105,7 @@ namespace DalriVex.FlatArmy2
                 // on the other players.
                 selfInfo.Status = SquadPlayerStatusEnum.Ready;
 
-                if (gameInfo.GameType.IsTeamGametype())
+                if (Helper.IsTeamGametype(gameInfo.GameType))
                 {
                     selfInfo.Team = (int)PlayerTeamEnum.Blue;
                 }
@@ -304,6 +304,8 @@ namespace DalriVex.FlatArmy2
                     return;
                 }
 
+                // Stamped now, or the master's 1 s check would count them timed out at once.
+                player.SetUpdateTime();
                 gameInfo.Players.Add(player);
                 AddChatSystemLine(player.Nickname, L._("player_added"), Color.yellow);
                 Main.Instance.Chat.SendChannelMessage(gameInfo.ChannelName, gameInfo);

@@ -44,7 +44,7 @@ namespace DalriVex.FlatArmy2
 
         public ShootingAbility Shooting { get; set; }
 
-        public bool IsAbleToMove {
+        public override bool IsAbleToMove {
             get {
                 return isAbleToMove;
             }
@@ -76,7 +76,7 @@ namespace DalriVex.FlatArmy2
 
         private TutorialLevel TutorialLevel {
             get {
-                return (TutorialLevel)Level.Instance;
+                return (TutorialLevel)DalriVex.FlatArmy2.Level.Instance;
             }
         }
 
@@ -109,7 +109,7 @@ namespace DalriVex.FlatArmy2
                 Grenades = 0;
 
                 {
-                    Vector2 waypoint = Level.Instance.LevelMapInfo.WayPoints.First(w => w.Id == waypointId).Position;
+                    Vector2 waypoint = DalriVex.FlatArmy2.Level.Instance.LevelMapInfo.WayPoints.First(w => w.Id == waypointId).Position;
 
                     pathfinder.Init(waypoint);
 
@@ -140,7 +140,7 @@ namespace DalriVex.FlatArmy2
         }
 
         public virtual void ManualMovement(int waypointId) {
-            Vector2 waypoint = Level.Instance.LevelMapInfo.WayPoints.First(w => w.Id == waypointId).Position;
+            Vector2 waypoint = DalriVex.FlatArmy2.Level.Instance.LevelMapInfo.WayPoints.First(w => w.Id == waypointId).Position;
 
             desiredPosition = waypoint;
 

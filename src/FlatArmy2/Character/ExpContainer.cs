@@ -147,6 +147,14 @@ namespace DalriVex.FlatArmy2.Character
                 var delta = CurExpCap;
                 var curLevel = GetLevel();
                 
+                // At the maximum level, or on a level without an interval (an empty exp cell), the
+                // exp stays within the cap and no level is gained.
+                if (exp.Value >= delta && (curLevel >= maxLevel() || delta <= 0))
+                {
+                    exp.Value = Math.Max(0, delta);
+                    break;
+                }
+
                 if (exp.Value >= delta)
                 {
                     SetLevel(++curLevel);

@@ -17,6 +17,10 @@ namespace DalriVex.FlatArmy2.Character
 
         private ShopItem item;
 
+        public FavoriteItem()
+        {
+        }
+
         public FavoriteItem(int id)
         {
             this.Id = id;

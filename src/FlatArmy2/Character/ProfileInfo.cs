@@ -1,9 +1,11 @@
+using System;
 using DalriVex.Center;
 using DalriVex.Center.SimpleJSON;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy2.Character
 {
+    [Serializable]
     public class ProfileInfo : BaseSaveObject
     {
         [SaveValue]

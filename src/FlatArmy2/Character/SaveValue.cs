@@ -16,6 +16,7 @@ public class SaveValue : System.Attribute
   // mark field have to save in json
 }
 
+[Serializable]
 public class BaseSaveObject
 {
   /// <summary>

@@ -72,11 +72,11 @@ namespace DalriVex.FlatArmy2.Character
         /// <summary>
         /// Always the default Rarity value.
         /// </summary>
-        public global::DalriVex.FlatArmy2.Stuff.Rarity Rarity
+        public Rarity Rarity
         {
             get
             {
-                return default(global::DalriVex.FlatArmy2.Stuff.Rarity);
+                return default(Rarity);
             }
         }
 

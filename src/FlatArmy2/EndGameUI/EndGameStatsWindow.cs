@@ -87,7 +87,7 @@ namespace DalriVex.FlatArmy2.EndGameUI
                 // click cannot repeat.
                 if (!playerReportCard.isBot)
                 {
-                    WebClient.Abuse(playerReportCard.pid, Main.Instance.Data.GetString("last_game_room"));
+                    WebClient.Abuse(playerReportCard.nickname.text, Main.Instance.Data.GetString("last_game_room"));
                 }
                 playerReportCard.reportButton.interactable = false;
             }

@@ -269,7 +269,7 @@ namespace DalriVex.FlatArmy2.Interface
             // is not timed.
             SwitchBottomState(!CanPurchase && !Content.IsTimed);
 
-            if (Main.Platform == PlatformType.Web)
+            if (Main.Platform == PlatformTypeEnum.Web)
             {
                 // The favourite label is set to match saved favourites while the button itself
                 // stays hidden.
@@ -284,7 +284,7 @@ namespace DalriVex.FlatArmy2.Interface
         {
             botCurrencyIcon.sprite = Helper.GetCurrencyIcon(shopItem.Currency);
 
-            if (Main.Platform == PlatformType.Web)
+            if (Main.Platform == PlatformTypeEnum.Web)
             {
                 FavoriteItem finded = CharacterData.Instance.FavoriteItems.FirstOrDefault(i => i.Id == shopItem.Id);
 

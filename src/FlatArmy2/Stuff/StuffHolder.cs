@@ -54,7 +54,7 @@ namespace DalriVex.FlatArmy2.Stuff
 		/// </summary>
 		public static string[] PrivacyPolicy {
 			get {
-				return privacyPolicy.ContainsKey(Localization.CurrentLanguage) ? privacyPolicy[Localization.CurrentLanguage] : privacyPolicy["english"];
+				return privacyPolicy.ContainsKey(L.Localization.CurrentLanguage) ? privacyPolicy[L.Localization.CurrentLanguage] : privacyPolicy["english"];
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace DalriVex.FlatArmy2.Stuff
 
 		public static string[] TermsOfUse {
 			get {
-				return termsOfUse.ContainsKey(Localization.CurrentLanguage) ? termsOfUse[Localization.CurrentLanguage] : termsOfUse["english"];
+				return termsOfUse.ContainsKey(L.Localization.CurrentLanguage) ? termsOfUse[L.Localization.CurrentLanguage] : termsOfUse["english"];
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace DalriVex.FlatArmy2.Stuff
 		{
 			float discount = Stats.GetFloat("Economy", "Armor_set_offer_multiplier", 0.7f);
 
-			foreach (var saleItem in Sales.Where(o => o.Type == ShopItemTypeEnum.Armor && o.Currency != CurrencyEnum.Real).ToArray())
+			foreach (var saleItem in Sales.Where(o => o.Type == PurchaseType.Armor && o.Currency != CurrencyEnum.Real).ToArray())
 			{
 				
 				if (saleItem.Content.All (o => o is StuffArmor))

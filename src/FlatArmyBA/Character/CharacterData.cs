@@ -104,9 +104,9 @@ namespace DalriVex.FlatArmyBA.Character
 
         public int GetCurrency(CurrencyEnum type)
         {
-            // Throws KeyNotFoundException when the save holds no entry for that currency, because
-            // the dictionary starts empty.
-            return (int)Currency[type];
+            // A currency the save holds no entry for counts as 0.
+            ProtectedInt value;
+            return Currency.TryGetValue(type, out value) ? (int)value : 0;
         }
 
         public bool IsValid()
@@ -137,9 +137,9 @@ namespace DalriVex.FlatArmyBA.Character
                 TokenItems = tokens
             };
 
-            // Starting currency grows with league; unknown or out-of-range leagues get the league
-            // 1 amounts.
-            switch (Info.Rating.League)
+            // Starting currency grows with league; League counts from 0, the table from 1 as the
+            // league names do (league_1..league_6).
+            switch (Info.Rating.League + 1)
             {
                 case 6:
                     result.Currency[CurrencyEnum.Gold] = 1500;
@@ -251,13 +251,13 @@ namespace DalriVex.FlatArmyBA.Character
             }
             set
             {
-                // Setting true marks the current warnings as seen; the setter then throws for
-                // every value, so callers must expect the exception.
+                // Setting false marks the current warnings as seen; only the server can raise the
+                // message, so setting true throws.
                 if (value)
                 {
-                    LocalWarnings = Info.Warnings;
+                    throw new Exception("Operation not allowed");
                 }
-                throw new Exception("Operation not allowed");
+                LocalWarnings = Info.Warnings;
             }
         }
 

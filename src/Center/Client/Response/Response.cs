@@ -68,9 +68,10 @@ namespace DalriVex.Center.Client.Response
 			test = e.Descendants("test").FirstOrDefault().Value == "True";
 			
 			// Image paths are relative and get prefixed with the offer host, so the server must
-			// send them starting with a slash.
-			landscapeImageUrl = "http://offers.portal.example" + e.Descendants("l_img").FirstOrDefault().Value;
-			portraitImageUrl = "http://offers.portal.example" + e.Descendants("p_img").FirstOrDefault().Value;
+			// send them starting with a slash. GAME_PROMO_URL (the promotion stand-in) serves them too.
+			string host = Environment.GetEnvironmentVariable("GAME_PROMO_URL") ?? "http://offers.portal.example";
+			landscapeImageUrl = host + e.Descendants("l_img").FirstOrDefault().Value;
+			portraitImageUrl = host + e.Descendants("p_img").FirstOrDefault().Value;
 			
 			string landscapeCloseButtonCoordsStr = e.Descendants("l_close").FirstOrDefault().Value;
 			string portraitCloseButtonCoordsStr = e.Descendants("p_close").FirstOrDefault().Value;

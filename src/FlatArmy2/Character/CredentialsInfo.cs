@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace DalriVex.FlatArmyBA.Character
+namespace DalriVex.FlatArmy2.Character
 {
     /// <summary>
     /// Login pair; equality compares Uid and Pwd by value.

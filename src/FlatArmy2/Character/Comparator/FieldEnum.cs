@@ -1,0 +1,9 @@
+namespace DalriVex.FlatArmy2.Character.Comparator
+{
+    public enum FieldEnum
+    {
+        Dps,
+        DamageRatio,
+        Accuracy,
+    }
+}

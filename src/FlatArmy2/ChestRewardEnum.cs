@@ -1,0 +1,10 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum ChestRewardEnum
+    {
+        Token,
+        Parts,
+        Gold,
+        Tags,
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum CombatPanelEnum
+    {
+        Score,
+    }
+}

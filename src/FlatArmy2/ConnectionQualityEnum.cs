@@ -1,0 +1,10 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum ConnectionQualityEnum
+    {
+        None,
+        BadConnection,
+        NormalConnection,
+        GoodConnection,
+    }
+}

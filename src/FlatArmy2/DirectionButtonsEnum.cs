@@ -1,0 +1,11 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum DirectionButtonsEnum
+    {
+        None,
+        Up,
+        Bottom,
+        Left,
+        Right,
+    }
+}

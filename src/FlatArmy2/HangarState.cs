@@ -1,0 +1,92 @@
+using System.Linq;
+using DalriVex.FlatArmy2.Interface;
+using DalriVex.FlatArmy2.Stuff;
+using DalriVex.FSM;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace DalriVex.FlatArmy2
+{
+    /// <summary>
+    /// The hangar scene with its panels. "play" starts a match in the chosen combat mode: with
+    /// friends through the squad setup, otherwise at once.
+    /// </summary>
+    [State("HangarState")]
+    class HangarState : State
+    {
+        public override string Enter(string prevState, params object[] args)
+        {
+            Debug.Log("--------- HangarState ---------");
+            Data = Main.Instance.Data;
+            Data.Set(SquadSetupState.GameInfo, null);
+            // The mission panel picks these; until it does, the first open game type and map
+            // ("random").
+            if (Data.Get("mission_gametype") == null)
+                Data.Set("mission_gametype", StuffHolder.GameTypes.FirstOrDefault(o => o.Enabled && o.Type != GameTypeEnum.Tutorial));
+            if (Data.Get("current_selected_map") == null)
+                Data.Set("current_selected_map", StuffHolder.Maps.FirstOrDefault(o => o.Enabled));
+            Main.Instance.PanelSelect(PanelEnum.MainScreen);
+            Analytics.LogScreen("Hangar");
+
+            if (SceneManager.GetActiveScene().buildIndex == 2)
+            {
+                SceneLoadingFader.Hide();
+            }
+            else
+            {
+                SceneLoadingFader.Show();
+                SceneManager.sceneLoaded += OnSceneLoaded;
+                SceneManager.LoadScene(2);
+            }
+            return base.Enter(prevState, args);
+        }
+
+        void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            if (scene.buildIndex != 2)
+                return;
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            SceneLoadingFader.Hide();
+        }
+
+        public override string Exit(string nextState, params object[] args)
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+            return base.Exit(nextState, args);
+        }
+
+        public override string Event(string name, params object[] args)
+        {
+            switch (name)
+            {
+                case "play":
+                    if (Data.Get("selected_online_status", CombatModeEnum.Online) == CombatModeEnum.Friends)
+                    {
+                        Main.Instance.PanelSelect(PanelEnum.TeamSetupCombat);
+                        return "SquadSetupState";
+                    }
+                    return "EnterGameState";
+                case "set_mission_type_tab":
+                    Data.Set("selected_online_status", (CombatModeEnum)args[0]);
+                    break;
+                case "back":
+                    if (Main.Instance.CurrentPanel != PanelEnum.MainScreen)
+                        Main.Instance.PanelSelect(PanelEnum.MainScreen);
+                    break;
+                case "reset_credentials_btn":
+                    AccountManager.ClearCurrentSaveData();
+                    return "LoadDataState";
+                case "messagebox_closed":
+                    // Yes (index 0) to a squad invite joins that squad.
+                    if (args[0].ToString() == MessageBox.Ids.InviteQuestion && (int)args[1] == 0)
+                    {
+                        Main.Instance.PanelSelect(PanelEnum.TeamSetupCombat);
+                        Parent.ChangeState("SquadSetupState", (SquadGameInfo)args[2]);
+                        return string.Empty;
+                    }
+                    break;
+            }
+            return base.Event(name, args);
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using DalriVex.Center;
+using DalriVex.Center.SimpleJSON;
+using DalriVex.FlatArmy2.Character;
+using DalriVex.FSM;
+using UnityEngine;
+
+namespace DalriVex.FlatArmy2
+{
+    /// <summary>
+    /// Logs in with the credentials of args[0]: takes the server's save, or the local one when it
+    /// holds changes not yet sent or the server is out of reach, then starts Photon and the chat.
+    /// </summary>
+    [State("LoginState")]
+    class LoginState : State
+    {
+        private CredentialsInfo credentials;
+        private CharacterData local;
+
+        public override string Enter(string prevState, params object[] args)
+        {
+            Debug.Log("--------- LoginState ---------");
+            Data = Main.Instance.Data;
+            base.Enter(prevState, args);
+            credentials = (CredentialsInfo)args[0];
+            var current = CharacterData.Instance;
+            local = current != null && current.Info.Credentials == credentials ? current : null;
+
+            if (local != null && (!local.IsSendedToServer || Data.GetBool("storage_loaded_locally", true)))
+                return Complete(local);
+            SGBackend.GetUserData(credentials.Base64String, OnUserData);
+            return null;
+        }
+
+        private void OnUserData(JSONNode node)
+        {
+            if (Parent.StateName != Name)
+                return;
+            var server = node != null && node["result"] == "ok" ? CharacterData.Load(node["data"]) : null;
+            var data = server ?? local;
+            if (data == null)
+            {
+                Parent.ChangeState("LoadFailedState");
+                return;
+            }
+            Parent.ChangeState(Complete(data));
+        }
+
+        private string Complete(CharacterData data)
+        {
+            CharacterDataLayer.SetCharacterData(data);
+            // A restored account arrives with its credential files cleared.
+            AccountManager.SaveCredentialsToFile(credentials);
+            Main.Instance.InitClient();
+            Main.Instance.Chat.Connect();
+            return "HangarState";
+        }
+    }
+}

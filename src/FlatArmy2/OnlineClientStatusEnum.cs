@@ -1,0 +1,10 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum OnlineClientStatusEnum
+    {
+        Offline,
+        Connecting,
+        BadConnection,
+        Ready,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum OrientationEnum
+    {
+        Horizontal,
+        Vertical,
+    }
+}

@@ -1,0 +1,12 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum PurchaseType
+    {
+        Tags,
+        Gold,
+        Premium,
+        Armor,
+        Weapon,
+        Set,
+    }
+}

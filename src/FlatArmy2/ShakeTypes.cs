@@ -1,0 +1,9 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum ShakeTypes
+    {
+        Recoil,
+        Explosion,
+        SniperRecoil,
+    }
+}

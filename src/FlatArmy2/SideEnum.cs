@@ -1,0 +1,9 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum SideEnum
+    {
+        Neutral,
+        Ally,
+        Enemy,
+    }
+}

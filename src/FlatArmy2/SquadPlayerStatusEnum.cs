@@ -1,0 +1,9 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum SquadPlayerStatusEnum
+    {
+        Offline,
+        Online,
+        Ready,
+    }
+}

@@ -1,0 +1,12 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum StickerType
+    {
+        None,
+        Moving,
+        Shooting,
+        Grenade,
+        Melee,
+        Reload,
+    }
+}

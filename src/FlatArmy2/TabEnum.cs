@@ -1,0 +1,9 @@
+namespace DalriVex.FlatArmy2
+{
+    public enum TabEnum
+    {
+        None = 0,
+        Weapon,
+        Special,
+    }
+}

@@ -1,0 +1,10 @@
+namespace DalriVex
+{
+    // Answer of a ContinuesPath step.
+    public enum Statuses
+    {
+        Next,
+        Wait,
+        Error,
+    }
+}

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DalriVex.FlatArmy2;
+using DalriVex.FlatArmy2.Character;
+using DalriVex.FSM;
+using UnityEngine;
+using Xunit;
+
+namespace DalriVex.Tests
+{
+    public class FlowTests : GameTest
+    {
+        #region StateMachine and ZData rules
+
+        static readonly List<string> trace = new List<string>();
+
+        abstract class TraceState : State
+        {
+            public override string Enter(string prevState, params object[] args)
+            {
+                trace.Add("enter " + Name + " from " + prevState);
+                return base.Enter(prevState, args);
+            }
+
+            public override string Exit(string nextState, params object[] args)
+            {
+                trace.Add("exit " + Name + " to " + nextState);
+                return base.Exit(nextState, args);
+            }
+        }
+
+        // Changes the state inside its own Enter, as the bot's IdleState does.
+        [State("A")]
+        class StateA : TraceState
+        {
+            public override string Enter(string prevState, params object[] args)
+            {
+                base.Enter(prevState, args);
+                Parent.ChangeState("B", "from A");
+                return null;
+            }
+        }
+
+        // Follows a name returned by Enter; its Event answers "" (stay) or a name.
+        [State("B")]
+        class StateB : TraceState
+        {
+            public override string Enter(string prevState, params object[] args)
+            {
+                base.Enter(prevState, args);
+                return args.Length > 0 && (string)args[0] == "go on" ? "C" : null;
+            }
+
+            public override string Event(string name, params object[] args)
+            {
+                return name == "stay" ? string.Empty : name == "next" ? "C" : null;
+            }
+        }
+
+        [State("C")]
+        class StateC : TraceState
+        {
+        }
+
+        static StateMachine NewMachine()
+        {
+            trace.Clear();
+            var machine = new StateMachine();
+            machine.Add(new StateA());
+            machine.Add(new StateB());
+            machine.Add(new StateC());
+            return machine;
+        }
+
+        [Fact]
+        public void ChangeStateInsideEnterAndReturnedNamesAreFollowed()
+        {
+            var machine = NewMachine();
+            machine.ChangeState("A");
+            Assert.Equal("B", machine.StateName);
+            Assert.Equal(new[] { "enter A from ", "exit A to B", "enter B from A" }, trace);
+
+            trace.Clear();
+            machine.ChangeState("B", "go on");
+            Assert.Equal("C", machine.StateName);
+            Assert.Equal(new[] { "exit B to B", "enter B from B", "exit B to C", "enter C from B" }, trace);
+            Assert.Throws<ArgumentException>(() => machine.ChangeState("Missing"));
+        }
+
+        [Fact]
+        public void EventResultEmptyStaysNameChanges()
+        {
+            var machine = NewMachine();
+            machine.ChangeState("B");
+            machine.Event("stay");
+            machine.Event("unknown");
+            Assert.Equal("B", machine.StateName);
+            machine.Event("next");
+            Assert.Equal("C", machine.StateName);
+        }
+
+        [Fact]
+        public void ZDataTypedReadsConvertStoredValuesAndDefaultMissingKeys()
+        {
+            var data = new ZData();
+            data.Set("panel", (int)PanelEnum.Shop);
+            Assert.Equal(PanelEnum.Shop, data.Get<PanelEnum>("panel"));
+            data.Set("mode", CombatModeEnum.Friends);
+            Assert.Equal((int)CombatModeEnum.Friends, data.GetInt("mode"));
+            Assert.Equal(CombatModeEnum.Offline, data.Get("absent", CombatModeEnum.Offline));
+            Assert.True(data.Get("storage_loaded_locally", true));
+            Assert.Equal(0f, data.Get<float>("absent"));
+            data.Set("progress", 1);
+            Assert.Equal(1f, data.GetFloat("progress"));
+        }
+
+        [Fact]
+        public void ZDataSetRaisesChangeWithKeyValueAndBefore()
+        {
+            var data = new ZData();
+            var seen = new List<object[]>();
+            data.AddChangeFieldEvent("count", e => seen.Add(e.Args));
+            data.Inc("count");
+            data.Inc("count");
+            data.Dec("count");
+            data.Set("other", 5);
+            Assert.Equal(new[] { new object[] { "count", 1, null }, new object[] { "count", 2, 1 }, new object[] { "count", 1, 2 } }, seen);
+        }
+
+        #endregion
+
+        #region Main as the host creates it
+
+        static string StateName
+        {
+            get { return DalriVex.FlatArmy2.Main.Instance.StateMachine.StateName; }
+        }
+
+        /// <summary>
+        /// As the host and Unity's first scene do; Start enters InitState on the first frame.
+        /// </summary>
+        static void StartGame()
+        {
+            new GameObject("Main").AddComponent<DalriVex.FlatArmy2.Main>();
+        }
+
+        List<string> Transitions
+        {
+            get { return Log.Where(l => l.Contains("---------")).Select(l => l.Split(' ')[2]).ToList(); }
+        }
+
+        /// <summary>
+        /// First run: the tutorial; skipped, the registration; a registered nickname logs in.
+        /// </summary>
+        void BootToHangar()
+        {
+            StartGame();
+            Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
+            DalriVex.FlatArmy2.Main.Send("messagebox_closed", null, "leave", 0);
+            Assert.Equal("RegistrationState", StateName);
+            CredentialsInfo credentials = null;
+            WebClient.Register("Tester", (status, info) => credentials = info);
+            Assert.True(RunUntil(() => credentials != null));
+            CharacterData.Instance.SetRegistrationsData("Tester", credentials);
+            CharacterDataLayer.Manager.NeedSave(true);
+            DalriVex.FlatArmy2.Main.Send("register_completed");
+            Assert.Equal("HangarState", StateName);
+        }
+
+        [Fact]
+        public void FirstRunBootsToTheTutorial()
+        {
+            StartBackend();
+            StartGame();
+            Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
+            Assert.Equal(new[] { "InitState", "LoadDataState", "TutorialCombatState" }, Transitions);
+            Assert.False(DalriVex.FlatArmy2.Main.Instance.Data.GetBool("storage_loaded_locally", true));
+        }
+
+        void RestartGame()
+        {
+            EngineLoop.Reset();
+            Application.persistentDataPath = DataPath;
+            Application.logMessageReceived += (text, stack, type) => Log.Add(type + ": " + text);
+            Log.Clear();
+            StartGame();
+        }
+
+        [Fact]
+        public void SavedAccountLogsInToTheHangar()
+        {
+            StartBackend();
+            BootToHangar();
+            Assert.True(RunUntil(() => CharacterData.Instance.IsSendedToServer));
+
+            // The next start on the same data folder takes the server's copy.
+            RestartGame();
+            Assert.True(RunUntil(() => StateName == "HangarState", 30));
+            Assert.Equal(new[] { "InitState", "LoadDataState", "LoginState", "HangarState" }, Transitions);
+            Assert.Contains(Log, l => l.Contains("/api/get_data"));
+            Assert.Equal("Tester", CharacterData.Instance.Info.Nickname);
+
+            // A backend that does not know the account: the local save is kept.
+            Backend.Stop();
+            StartBackend();
+            RestartGame();
+            Assert.True(RunUntil(() => StateName == "HangarState", 30));
+            Assert.Equal("Tester", CharacterData.Instance.Info.Nickname);
+        }
+
+        [Fact]
+        public void LoadFailureIsShownAndRetried()
+        {
+            // Nothing listens there and no copy is cached: the configuration cannot load.
+            Environment.SetEnvironmentVariable("GAME_BACKEND_URL", "http://127.0.0.1:1");
+            StartGame();
+            Assert.True(RunUntil(() => StateName == "LoadFailedState", 30));
+            Assert.Equal("fatal", DalriVex.FlatArmy2.Main.Instance.Data.GetString(MessageBox.Fields.CurrentId, "fatal"));
+
+            StartBackend();
+            DalriVex.FlatArmy2.Main.Send("messagebox_closed", null, "fatal", 0);
+            Assert.Equal("LoadDataState", StateName);
+            Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
+        }
+
+        [Fact]
+        public void PlayInEachCombatModeReachesItsState()
+        {
+            StartBackend();
+            BootToHangar();
+            var main = DalriVex.FlatArmy2.Main.Instance;
+
+            DalriVex.FlatArmy2.Main.Send("set_mission_type_tab", null, CombatModeEnum.Offline);
+            DalriVex.FlatArmy2.Main.Send("play");
+            Assert.True(RunUntil(() => StateName == "CombatState", 10));
+            Assert.True(main.PhotonClient.CurrentRoom.GameStatus >= GameRoom.GameStatusEnum.WaitForOtherPlayers);
+            DalriVex.FlatArmy2.Main.Send("messagebox_closed", null, "leave", 0);
+            Assert.Equal("HangarState", StateName);
+
+            // Online once the Photon client has reached the lobby.
+            DalriVex.FlatArmy2.Main.Send("set_mission_type_tab", null, CombatModeEnum.Online);
+            Assert.True(RunUntil(() => main.OnlineClient.Status == OnlineClientStatusEnum.Ready, 10));
+            Assert.False(main.IsOfflineMode);
+            DalriVex.FlatArmy2.Main.Send("play");
+            Assert.True(RunUntil(() => StateName == "CombatState", 10));
+            // The master started the match (offline and online).
+            Assert.Equal(2, Log.Count(l => l.Contains("ROOM CLOSED")));
+            DalriVex.FlatArmy2.Main.Send("back");
+            DalriVex.FlatArmy2.Main.Send("messagebox_closed", null, "leave", 0);
+            Assert.Equal("HangarState", StateName);
+
+            // The hangar connects again (a match without its level prefab disconnects).
+            Assert.True(RunUntil(() => main.OnlineClient.Status == OnlineClientStatusEnum.Ready, 10));
+            DalriVex.FlatArmy2.Main.Send("set_mission_type_tab", null, CombatModeEnum.Friends);
+            DalriVex.FlatArmy2.Main.Send("play");
+            Assert.Equal("SquadSetupState", StateName);
+            Assert.Equal(PanelEnum.TeamSetupCombat, main.CurrentPanel);
+            // The squad's master alone starts: the squad room, then the match.
+            DalriVex.FlatArmy2.Main.Send(SquadSetupState.PlayButton);
+            Assert.True(RunUntil(() => StateName == "CombatState", 10));
+            Assert.Contains("JoinSquadRoomState", Transitions);
+        }
+
+        [Fact]
+        public void ResumeAfterThirtyMinutesRestartsFromInitState()
+        {
+            StartBackend();
+            StartGame();
+            Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
+
+            EngineLoop.SendApplicationPause(true);
+            EngineLoop.SendApplicationPause(false);
+            Assert.Equal("TutorialCombatState", StateName);
+
+            EngineLoop.SendApplicationPause(true);
+            typeof(DalriVex.FlatArmy2.Main).GetField("pauseTime", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(DalriVex.FlatArmy2.Main.Instance, DateTime.UtcNow.AddMinutes(-31));
+            EngineLoop.SendApplicationPause(false);
+            Assert.Equal("LoadDataState", StateName);
+            Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
+            Assert.Equal(2, Transitions.Count(t => t == "InitState"));
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DalriVex.Center;
+using DalriVex.FlatArmy2;
+using DalriVex.FlatArmy2.Character;
+using DalriVex.FlatArmy2.Stuff;
+using DalriVex.Promo;
+using GameAnalyticsSDK;
+using InControl;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace DalriVex.Tests
+{
+    public class ServicesTests : GameTest
+    {
+        PromoServer promo;
+
+        public ServicesTests()
+        {
+            GameAnalytics.SentEvents.Clear();
+        }
+
+        public override void Dispose()
+        {
+            Advertisement.TestResult = null;
+            UnityPurchasing.TestApprovePurchases = false;
+            Environment.SetEnvironmentVariable("GAME_PROMO_URL", null);
+            if (promo != null)
+                promo.Stop();
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// The scene's SGCenter object with analytics started, as the first scene holds it.
+        /// </summary>
+        static GameObject StartAnalytics()
+        {
+            var center = new GameObject("SGCenter");
+            center.AddComponent<SGAnalytics>();
+            SGAnalytics.Init();
+            return center;
+        }
+
+        PromoServer StartPromo()
+        {
+            promo = PromoServer.Start(0);
+            Environment.SetEnvironmentVariable("GAME_PROMO_URL", promo.Url);
+            return promo;
+        }
+
+        static SGPromo AddPromo()
+        {
+            return new GameObject("SGCenter").AddComponentWithInit<SGPromo>(p => p.appSgCenterKey = "flatarmy");
+        }
+
+        /// <summary>
+        /// As the host does; the first run loads the shop from the backend and stops in the tutorial.
+        /// </summary>
+        static Main StartGame()
+        {
+            var main = new GameObject("Main").AddComponent<Main>();
+            Assert.True(RunUntil(() => main.StateMachine.StateName == "TutorialCombatState", 30));
+            return main;
+        }
+
+        [Fact]
+        public void TheShopsRealMoneyOffersGetStorePricesAndAPurchaseIsDeclined()
+        {
+            StartBackend();
+            StartGame();
+            var item = StuffHolder.Sales.First(o => o.Key == "gold_550");
+            var results = new List<bool>();
+
+            Assert.Equal("$0.99", item.DisplayPrice);
+            IapManager.Buy(item, results.Add);
+
+            Assert.Equal(new[] { false }, results);
+            Assert.Contains(Log, l => l.Contains("PaymentDeclined"));
+        }
+
+        [Fact]
+        public void AnApprovedPurchaseWithAReceiptThatFailsTheLocalCheckIsNotGranted()
+        {
+            StartBackend();
+            StartGame();
+            var item = StuffHolder.Sales.First(o => o.Key == "gold_550");
+            var gold = CharacterData.Instance.GetCurrency(CurrencyEnum.Gold);
+            var results = new List<bool>();
+            UnityPurchasing.TestApprovePurchases = true;
+
+            IapManager.Buy(item, results.Add);
+
+            Assert.Equal(new[] { false }, results);
+            Assert.Contains(Log, l => l.Contains("Invalid receipt"));
+            Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
+        }
+
+        [Fact]
+        public void ACustomEventArrivesAtTheBackendAsItsTableRow()
+        {
+            StartBackend();
+            WebClient.Init();
+
+            Analytics.LogCustomEvent(new Analytics.CraftSchema { CraftResult = "ak_47", CraftType = "Weapon", Rarity = "Rare" });
+
+            Assert.True(RunUntil(() => Backend.CustomEvents.Count == 1));
+            Assert.Equal("craft", (string)Backend.CustomEvents[0]["table"]);
+            Assert.Equal("[\"ak_47\",\"Weapon\",\"Rare\"]", Backend.CustomEvents[0]["fields"].ToJsonString());
+        }
+
+        [Fact]
+        public void AGamepadCancelSendsBackUnlessAMessageBoxIsOpen()
+        {
+            var main = new GameObject("Main").AddComponent<Main>();
+            var pad = new UnityInputDevice(new UnityUnknownDeviceProfile("Wireless Controller"));
+            InputManager.AttachDevice(pad);
+            var backs = 0;
+            main.Data.EventManager.AddEvent("back", e => backs++);
+            main.Data.Set(MessageBox.Fields.CurrentId, null);
+
+            Press(pad.Action1);
+            Press(pad.Action2);
+            Assert.Equal(1, backs);
+            Assert.Equal(ControlTypeEnum.PlayStationGamepad, main.Data.Get<ControlTypeEnum>(MainInputController.controlTypeKey));
+
+            main.Data.Set(MessageBox.Fields.CurrentId, "exit");
+            Press(pad.Action2);
+            Assert.Equal(1, backs);
+        }
+
+        static void Press(InputControl button)
+        {
+            button.SetPressed(true);
+            RunFor(0.1f);
+            button.SetPressed(false);
+            RunFor(0.1f);
+        }
+
+        [Fact]
+        public void AFinishedRewardedVideoReachesTheCallbackAndIsLogged()
+        {
+            StartAnalytics();
+            Advertisement.TestResult = ShowResult.Finished;
+            ShowResultEnum? result = null;
+
+            Assert.True(SGAds.IsVideoReady(true));
+            SGAds.ShowVideo(true, r => result = r, "end_combat");
+
+            Assert.Equal(ShowResultEnum.Finished, result);
+            Assert.Contains("design:SGAds:RewardedVideo:end_combat:2", GameAnalytics.SentEvents);
+        }
+
+        [Fact]
+        public void WithoutAReadyVideoShowingFails()
+        {
+            ShowResultEnum? result = null;
+
+            Assert.False(SGAds.IsVideoReady(true));
+            SGAds.ShowVideo(true, r => result = r);
+
+            Assert.Equal(ShowResultEnum.Failed, result);
+        }
+
+        [Fact]
+        public void DesignEventsAndLoggedErrorsGoToGameAnalyticsOnce()
+        {
+            Analytics.LogScreen("Reward");
+            Assert.Empty(GameAnalytics.SentEvents);
+
+            StartAnalytics();
+            Analytics.LogTutorial("Combat", "completed");
+            Analytics.LogSocial("FBConnect", string.Empty);
+            Analytics.LogNetwork("Endgame", "HumansInRoom", 3);
+            Debug.LogError("socket lost");
+            Debug.LogError("socket lost");
+            Debug.LogWarning("slow frame");
+
+            Assert.Equal(new[] { "design:Tutorial:Combat:completed", "design:Social:FBConnect", "design:Network:Endgame:HumansInRoom:3" },
+                GameAnalytics.SentEvents.Where(e => e.StartsWith("design:")));
+            var errors = GameAnalytics.SentEvents.Where(e => e.StartsWith("error:")).ToList();
+            Assert.Single(errors);
+            Assert.StartsWith("error:Error:socket lost", errors[0]);
+        }
+
+        [Fact]
+        public void PushStartsOnlyWithAnAppIdAndHandsOnReceivedNotifications()
+        {
+            var center = new GameObject("SGCenter");
+            var before = OneSignal.Builder;
+            center.AddComponent<SGNotification>();
+            Assert.Same(before, OneSignal.Builder);
+
+            center.AddComponentWithInit<SGNotification>(n => n.oneSignalAppId = "app-1");
+            var received = new List<OSNotification>();
+            OneSignal.NotificationReceived handler = received.Add;
+            SGNotification.OnNotificationReceived += handler;
+            try
+            {
+                var notification = new OSNotification();
+                OneSignal.Builder.notificationReceivedDelegate(notification);
+
+                Assert.Equal("app-1", OneSignal.Builder.appID);
+                Assert.Equal(new[] { notification }, received);
+            }
+            finally
+            {
+                SGNotification.OnNotificationReceived -= handler;
+            }
+        }
+
+        [Fact]
+        public void APromoOfferIsFetchedFromThePromotionServerWithItsReward()
+        {
+            var server = StartPromo();
+            server.Offers.Add(new PromoOffer { Id = 7 });
+            server.Rewards.Add(new PromoReward { CampaignId = 3, Amount = 50 });
+            var rewards = new List<int>();
+            SGPromo.DRewardReceived handler = r => rewards.AddRange(r.Select(o => o.rewardAmount));
+            SGPromo.OnRewardReceived += handler;
+            try
+            {
+                AddPromo();
+
+                Assert.True(RunUntil(() => SGPromo.IsPromoReady, 20));
+                Assert.Equal(new[] { 50 }, rewards);
+                var start = server.Requests.First(r => r.Key == "/api/start").Value;
+                Assert.Equal(SGCenter.GetUserId(), start.Element("uuid").Value);
+                Assert.Equal("flatarmy", start.Element("application").Value);
+            }
+            finally
+            {
+                SGPromo.OnRewardReceived -= handler;
+            }
+        }
+
+        [Fact]
+        public void APromoServerErrorLeavesNoOfferToShow()
+        {
+            var server = StartPromo();
+            server.Offers.Add(new PromoOffer());
+            server.Failing = true;
+            AddPromo();
+
+            Assert.True(RunUntil(() => Log.Any(l => l.Contains("SGPromo failed")), 20));
+            SGPromo.PromoStatusEnum? status = null;
+            SGPromo.ShowPromo(s => status = s);
+
+            Assert.Equal(SGPromo.PromoStatusEnum.Skipped, status);
+            Assert.False(SGPromo.IsShowingBanner);
+        }
+
+        [Fact]
+        public void SharingOpensTheShareUrlWithEscapedText()
+        {
+            SGSocial.SimpleShareTwitter("Top 1 & more", "http://game.example/p?id=5");
+
+            Assert.Equal("https://twitter.com/intent/tweet?text=Top+1+%26+more&url=http%3A%2F%2Fgame.example%2Fp%3Fid%3D5", Application.LastOpenedUrl);
+        }
+    }
+}
