@@ -40,9 +40,9 @@ namespace DalriVex.Tests
         /// </summary>
         CharacterData RegisterToHangar(string nickname)
         {
-            Game.StartToRegistration(RunUntil);
-            Game.Register(Game.RegisterWindow(), nickname);
-            Assert.True(RunUntil(() => Game.State == "HangarState"));
+            GameRun.StartToRegistration(RunUntil);
+            GameRun.Register(GameRun.RegisterWindow(), nickname);
+            Assert.True(RunUntil(() => GameRun.State == "HangarState"));
             Assert.True(RunUntil(() => CharacterData.Instance.IsSendedToServer));
             return CharacterData.Instance;
         }
@@ -66,8 +66,8 @@ namespace DalriVex.Tests
             // The local save gone, the credentials files fetch the account from the server.
             NextRun(DataPath);
             PlayerPrefs.DeleteAll();
-            Game.Start();
-            Assert.True(RunUntil(() => Game.State == "HangarState", 30));
+            GameRun.Start();
+            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
 
             Assert.Equal(pair, File.ReadAllText(Path.Combine(DataPath, "creds.txt")));
             Assert.Equal(pair, File.ReadAllText(Path.Combine(DataPath, "creds.bkp")));
@@ -90,8 +90,8 @@ namespace DalriVex.Tests
             Assert.True(RunUntil(() => !data.IsSendedToServer));
 
             NextRun(DataPath);
-            Game.Start();
-            Assert.True(RunUntil(() => Game.State == "HangarState", 30));
+            GameRun.Start();
+            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
             Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
             Assert.False(CharacterData.Instance.IsSendedToServer);
         }
@@ -102,7 +102,7 @@ namespace DalriVex.Tests
             var data = RegisterToHangar("Tester");
             FB.TestUserId = "fb-42";
             FacebookManager.Login();
-            Assert.True(RunUntil(() => Backend.FindAccount(data.Info.pid).Info["facebook_id"] != null));
+            Assert.True(RunUntil(() => Backend.FindAccount(data.Info.pid).Info["facebook_id"]?.GetValue<string>() == "fb-42"));
             data.ChangeCurrency(CurrencyEnum.Gold, 123);
             CharacterDataLayer.Manager.NeedSave(true);
             Assert.True(RunUntil(() => data.IsSendedToServer));
@@ -112,14 +112,14 @@ namespace DalriVex.Tests
             NextRun(Path.Combine(DataPath, "other-device"));
             FB.LogOut();
             SystemInfo.deviceUniqueIdentifier = "other-device";
-            Game.StartToRegistration(RunUntil);
-            Game.RegisterWindow();
+            GameRun.StartToRegistration(RunUntil);
+            GameRun.RegisterWindow();
             List<AccountInfo> found = null;
             Main.Instance.Data.EventManager.AddEvent("show_account_selector_window", new DZEvent(e => found = (List<AccountInfo>)e.Args[0]));
             Main.Send("facebook_btn", null);
             Assert.True(RunUntil(() => found != null));
             Main.Send("select_account_btn", null, found[0]);
-            Assert.True(RunUntil(() => Game.State == "HangarState"));
+            Assert.True(RunUntil(() => GameRun.State == "HangarState"));
 
             Assert.Single(found);
             Assert.Equal("Tester", CharacterData.Instance.Info.Nickname);

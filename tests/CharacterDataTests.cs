@@ -17,7 +17,7 @@ namespace DalriVex.Tests
     /// <summary>
     /// The game as the host starts it, and the register window of the missing start scene.
     /// </summary>
-    static class Game
+    static class GameRun
     {
         public static string State
         {
@@ -123,9 +123,9 @@ namespace DalriVex.Tests
         public void ACharacterSavedToPrefsIsLoadedBackEqualOnTheNextRun()
         {
             StartBackend();
-            Game.StartToRegistration(RunUntil);
-            Game.Register(Game.RegisterWindow(), "Tester");
-            Assert.True(RunUntil(() => Game.State == "HangarState"));
+            GameRun.StartToRegistration(RunUntil);
+            GameRun.Register(GameRun.RegisterWindow(), "Tester");
+            Assert.True(RunUntil(() => GameRun.State == "HangarState"));
 
             var data = CharacterData.Instance;
             var rifle = data.AddNewWeapon(StuffHolder.StuffWeapons.First(o => o.Slot == WeaponSlotEnum.Primary && o.Rarity == Rarity.Rare).Key);
@@ -145,6 +145,9 @@ namespace DalriVex.Tests
             data.Quests[0].Load(StuffHolder.StuffTasks[0], 10);
             data.Quests[0].AddProgress(StuffHolder.StuffTasks[0].Type, 4);
             data.OpenChestCount = 2;
+            data.ChestCount.GetReward(false);
+            data.Skills.Add(new SkillItem(StuffHolder.Skills[0].Id) { Level = 2 });
+            data.GetSkillGroup(DamageTypeEnum.Rifle).IsShowNotification = true;
             CharacterDataLayer.Manager.NeedSave();
             RunFor(1.1f);
             var saved = PlayerPrefs.GetString("save_name" + (Options.IsServerTest ? "_test" : string.Empty));
@@ -154,8 +157,8 @@ namespace DalriVex.Tests
             EngineLoop.Reset();
             Application.persistentDataPath = DataPath;
             CharacterData.Instance = null;
-            Game.Start();
-            Assert.True(RunUntil(() => Game.State == "HangarState", 30));
+            GameRun.Start();
+            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
             var loaded = CharacterData.Instance;
 
             Assert.NotSame(data, loaded);
@@ -170,6 +173,8 @@ namespace DalriVex.Tests
             Assert.True(loaded.IsPremiumPlayer);
             Assert.Equal(0.4, loaded.Quests[0].Progress, 3);
             Assert.Equal("set1", loaded.SpecialOfferInfo[7].ArmoreGroup);
+            Assert.Equal(2, loaded.Skills[0].Level);
+            Assert.True(loaded.GetSkillGroup(DamageTypeEnum.Rifle).IsShowNotification);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using DalriVex.Backend;
 using UnityEngine;
@@ -21,6 +22,9 @@ namespace DalriVex.Tests
 
         protected GameTest()
         {
+            // Every test runs under the invariant culture; the others stay loadable (CurrencyFormatter).
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
             EngineLoop.Reset();
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = DataPath;

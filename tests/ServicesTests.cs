@@ -97,6 +97,8 @@ namespace DalriVex.Tests
             Assert.Equal(new[] { false }, results);
             Assert.Contains(Log, l => l.Contains("Invalid receipt"));
             Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
+            // SGBackend.IAP logs the receipt before sending it to /api/iap2: nothing was sent.
+            Assert.DoesNotContain(Log, l => l.Contains("orderReceipt"));
         }
 
         [Fact]
@@ -238,6 +240,41 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void ATapOnTheCloseButtonOrOnTheOfferIsReportedToThePromotionServer()
+        {
+            var server = StartPromo();
+            server.Offers.Add(new PromoOffer { Id = 7 });
+            server.Offers.Add(new PromoOffer { Id = 8 });
+            AddPromo();
+            Assert.True(RunUntil(() => Log.Contains("Log: Offer 7 loaded") && Log.Contains("Log: Offer 8 loaded"), 20));
+            var results = new List<SGPromo.PromoStatusEnum>();
+
+            // The close button covers the whole 1x1 banner, centred on the 1280x720 screen; a tap beside it takes the offer.
+            SGPromo.ShowPromo(results.Add);
+            Tap(640, 360);
+            SGPromo.ShowPromo(results.Add);
+            Tap(5, 5);
+
+            Assert.Equal(new[] { SGPromo.PromoStatusEnum.Showed, SGPromo.PromoStatusEnum.Clicked }, results);
+            Assert.Equal("market://details?id=net.example.promoted", Application.LastOpenedUrl);
+            Assert.True(RunUntil(() => server.Requests.Count(r => r.Key == "/api/offer") == 2));
+            var offers = server.Requests.Where(r => r.Key == "/api/offer").Select(r => r.Value).ToList();
+            Assert.Equal(new[] { "0", "1" }, offers.Select(o => o.Element("result").Value));
+            Assert.Equal(new[] { "7", "8" }, offers.Select(o => o.Element("campaign").Value).OrderBy(c => c));
+            Assert.False(SGPromo.IsPromoReady);
+        }
+
+        // One ended touch after the banner has faded in, then time for it to fade out.
+        static void Tap(float x, float y)
+        {
+            RunFor(0.5f);
+            Input.TestTouches = new[] { new Touch { position = new Vector2(x, y), phase = TouchPhase.Ended } };
+            EngineLoop.RunFrame();
+            Input.TestTouches = null;
+            RunFor(0.5f);
+        }
+
+        [Fact]
         public void APromoServerErrorLeavesNoOfferToShow()
         {
             var server = StartPromo();
@@ -251,6 +288,31 @@ namespace DalriVex.Tests
 
             Assert.Equal(SGPromo.PromoStatusEnum.Skipped, status);
             Assert.False(SGPromo.IsShowingBanner);
+        }
+
+        [Fact]
+        public void ANotificationIsScheduledWithThePluginAndCancelledByItsId()
+        {
+            Main.UpdateNotification(42, "Your chest is ready", 5);
+            SGNotification.CancelNotification(42);
+
+            var calls = AndroidJavaObject.StaticCalls;
+            Assert.Equal(new[] { "SetNotification", "CancelNotification" }, calls.Select(c => c.method));
+            Assert.All(calls, c => Assert.Equal("net.agasper.unitynotification.UnityNotificationManager", c.className));
+            Assert.Equal(new object[] { 42, 301000L, "Flat Army", "Your chest is ready", "Your chest is ready", 1, 1, 1, string.Empty,
+                "notify_icon_small", 0xFFFFFF, "net.dalrivex.flatarmy" }, calls[0].args);
+            Assert.Equal(new object[] { 42 }, calls[1].args);
+        }
+
+        [Fact]
+        public void PricesAreFormattedInTheCurrencysCultureAndUnknownCodesPlainly()
+        {
+            var formatter = new CurrencyFormatter();
+
+            Assert.Equal("$1,234.56", formatter.FormatCurrency("USD", 1234.56));
+            Assert.Equal("£1,234.56", formatter.FormatCurrency("GBP", 1234.56));
+            Assert.Equal("$1.235", formatter.FormatCurrency("CLP", 1234.56)); // "es - CL": no decimals in Chile
+            Assert.Equal("1234.56 XYZ", formatter.FormatCurrency("XYZ", 1234.56));
         }
 
         [Fact]

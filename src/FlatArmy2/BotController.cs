@@ -11,7 +11,7 @@ namespace DalriVex.FlatArmy2
     /// <summary>
     /// The master client's bots: while a match runs it fills the room with bots up to the room's
     /// player limit, one a second, and takes one out while the room holds more. The tutorial adds
-    /// its own bots; the DisableBotSpawn option turns bots off.
+    /// its own bots; there are none without a level or with the DisableBotSpawn option.
     /// </summary>
     public class BotController
     {
@@ -32,7 +32,7 @@ namespace DalriVex.FlatArmy2
         public void Service()
         {
             var room = photonClient.CurrentRoom;
-            if (Options.DisableBotSpawn || Time.time < nextCheckTime || !photonClient.LocalPlayer.IsMasterClient || room.GameType == GameTypeEnum.Tutorial)
+            if (Options.DisableBotSpawn || Level.Instance == null || Time.time < nextCheckTime || !photonClient.LocalPlayer.IsMasterClient || room.GameType == GameTypeEnum.Tutorial)
             {
                 return;
             }

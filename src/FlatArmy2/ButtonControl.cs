@@ -52,13 +52,13 @@ namespace DalriVex.FlatArmy2
             return dataName + "_glow";
         }
 
-        protected virtual void Awake()
+        private void Awake()
         {
             button = GetComponent<Button>();
             button.onClick.AddListener(Click);
         }
 
-        protected virtual void Start()
+        private void Start()
         {
             if (TextContent != null && !string.IsNullOrEmpty(localizationKey))
             {

@@ -42,11 +42,6 @@ namespace DalriVex.FlatArmy2
 
         public Vector2 LastShootingVector { get; set; }
 
-        public string StateName
-        {
-            get { return stateMachine == null ? null : stateMachine.StateName; }
-        }
-
         /// <summary>
         /// A bot that may not move stays where it is (its path is still followed in the background).
         /// </summary>

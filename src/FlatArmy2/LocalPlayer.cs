@@ -23,6 +23,9 @@ namespace DalriVex.FlatArmy2
         private readonly ActionsTracker actionsTracker = new ActionsTracker();
         private readonly Dictionary<BasePlayer, float> lastDamageTime = new Dictionary<BasePlayer, float>();
         private Soul soul;
+        // Charges fired, and those that hit a player.
+        private int chargesFired;
+        private int chargesHit;
 
         public LocalPlayer()
             : base(string.Empty, -1, true, null)
@@ -49,13 +52,6 @@ namespace DalriVex.FlatArmy2
         {
             get { return 1f; }
         }
-
-        /// <summary>
-        /// Charges fired and charges that hit a player.
-        /// </summary>
-        public int ChargesFired { get; private set; }
-
-        public int ChargesHit { get; private set; }
 
         public override bool Alive
         {
@@ -187,12 +183,12 @@ namespace DalriVex.FlatArmy2
 
         public int AddChargeIndex(WeaponSlotEnum slot)
         {
-            return ChargesFired++;
+            return chargesFired++;
         }
 
         public void RemoveChargeIndex(int index, WeaponSlotEnum slot)
         {
-            ChargesHit++;
+            chargesHit++;
         }
 
         /// <summary>

@@ -5,8 +5,8 @@ namespace DalriVex.FlatArmy2
     using UnityEngine;
 
     /// <summary>
-    /// On-screen stick of one StickerType. Its input goes to InGameInputControl while the enabled
-    /// key allows it; the visible key shows it, the guide key shows the tutorial hint.
+    /// On-screen stick of one StickerType: the enabled key lets it go (a disabled stick is let go
+    /// in InGameInputControl), the visible key shows it, the guide key shows the tutorial hint.
     /// </summary>
     public class StickerButtonControl : BaseBindableBehaviour
     {
@@ -31,11 +31,6 @@ namespace DalriVex.FlatArmy2
             return "sticker_" + type.ToString().ToLower() + "_guide";
         }
 
-        private bool Enabled
-        {
-            get { return Model.GetBool(GetEnabledDataname(type), true); }
-        }
-
         private void Start()
         {
             BindChangeField(GetEnabledDataname(type), OnEnabledChanged);
@@ -45,21 +40,10 @@ namespace DalriVex.FlatArmy2
             OnGuideChanged();
         }
 
-        /// <summary>
-        /// Touch input of the stick: the direction and whether it is held.
-        /// </summary>
-        public void SetInput(Vector2 dir, bool state)
-        {
-            if (Enabled)
-            {
-                InGameInputControl.Instance.SetStick(type, dir, state);
-            }
-        }
-
         private void OnEnabledChanged()
         {
             // A stick that is switched off while held is let go.
-            if (!Enabled)
+            if (!Model.GetBool(GetEnabledDataname(type), true))
             {
                 InGameInputControl.Instance.SetStick(type, Vector2.zero, false);
             }

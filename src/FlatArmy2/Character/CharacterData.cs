@@ -373,7 +373,7 @@ namespace DalriVex.FlatArmy2.Character
             Info.pid = credentials.Uid;
             Info.Device_Id = credentials.Pwd;
             Created = ServerSettings.UtcNow;
-            TutorCompleteStage(TutorStatesEnum.Combat);
+            TutorCompleteStage(TutorStatesEnum.NeedRegistration);
             IsReady = true;
             AccountManager.SaveCredentialsToFile(credentials);
         }

@@ -87,6 +87,8 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reset();
             Application.Reset();
+            Input.TestTouches = null;
+            AndroidJavaObject.StaticCalls.Clear();
         }
 
         public static void SendApplicationPause(bool paused) { SendToAll("OnApplicationPause", paused); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input, Touch, TouchPhase and KeyCode: nothing is ever pressed or touched.
+// Stand-in for Unity's UnityEngine.Input, Touch, TouchPhase and KeyCode: nothing is ever pressed; touches only as a test sets them.
 namespace UnityEngine
 {
     public enum TouchPhase
@@ -27,9 +27,12 @@ namespace UnityEngine
     {
         public static Vector3 mousePosition { get { return Vector3.zero; } }
 
-        public static Touch[] touches { get { return new Touch[0]; } }
+        // Test hook: the touches of the next frames (none by default; EngineLoop.Reset clears it).
+        public static Touch[] TestTouches { get; set; }
 
-        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return TestTouches ?? new Touch[0]; } }
+
+        public static int touchCount { get { return touches.Length; } }
 
         public static Touch GetTouch(int index) { return touches[index]; }
 

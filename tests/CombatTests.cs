@@ -1,0 +1,740 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using DalriVex.Center;
+using DalriVex.FlatArmy2;
+using DalriVex.FlatArmy2.Character;
+using DalriVex.FlatArmy2.Stuff;
+using DalriVex.FSM;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace DalriVex.Tests
+{
+    public class CombatTests : GameTest
+    {
+        #region Scene content the test supplies
+
+        GameObject prefabs;
+
+        static void SetField(object target, string name, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform);
+            go.transform.localPosition = new Vector3(x, y, 0);
+            return go;
+        }
+
+        GameObject Prefab(string name, string path = null)
+        {
+            var go = Child(prefabs, name);
+            if (path != null)
+                Resources.Register(path, go);
+            return go;
+        }
+
+        static RagdollPrefabInfo Skeleton(string name)
+        {
+            var go = new GameObject(name);
+            var root = Child(go, "zero");
+            var head = Child(root, "head", 0, 1.6f);
+            var info = go.AddComponent<RagdollPrefabInfo>();
+            info.Config(new List<BoneInfo>(), new List<BodyRagdoll>(), new List<BoneInfo>(), new List<Rigidbody>(), head.transform, root.transform, Child(root, "guns").transform);
+            SetField(info, "topPoint", Child(go, "top", 0, 1.8f).transform);
+            SetField(info, "beefParent", Child(go, "beef").transform);
+            SetField(info, "headBoom", Child(go, "boom").transform);
+            SetField(info, "headRenderer", head.AddComponent<Renderer>());
+            return info;
+        }
+
+        /// <summary>
+        /// What the scenes and prefabs hold that the combat code looks up: the ResourceHolder (soul,
+        /// skeleton, ragdoll), the EffectPool, and the prefabs of weapons, charges, effects, pickups
+        /// and levels under their Resources paths. Levels have a flag (Conquest) at x -7.
+        /// </summary>
+        void BuildSceneContent()
+        {
+            prefabs = new GameObject("prefabs");
+            prefabs.SetActive(false);
+            Object.DontDestroyOnLoad(prefabs);
+
+            var skelet = Skeleton("skelet");
+            Object.DontDestroyOnLoad(skelet.gameObject);
+            var look = skelet.gameObject.AddComponent<PrefabInfo>();
+            look.Animator = skelet.gameObject.AddComponent<Animation>();
+            look.BodySkinRenderers = new SkinnedMeshRenderer[0];
+            look.Jetpacks = new Jetpack[0];
+            look.RespawnEffect = Child(skelet.gameObject, "spawn");
+            look.EnemyTeamMarker = Child(skelet.gameObject, "marker");
+            look.EnemyTeamMarker.AddComponent<Renderer>();
+            look.Effects = Enum.GetValues(typeof(BodyEffectEnum)).Cast<BodyEffectEnum>().Where(o => o != BodyEffectEnum.None)
+                .Select(o => new EffectHolder { Type = o, Particles = new GameObject[0] }).ToArray();
+            skelet.gameObject.AddComponent<CapsuleCollider>();
+            var ragdoll = Skeleton("ragdoll");
+            ragdoll.transform.SetParent(prefabs.transform);
+
+            var soul = Prefab("soul");
+            soul.AddComponent<CharacterController>();
+            var scatter = Child(soul, "scatter").AddComponent<ScatterAngleControl>();
+            SetField(scatter, "render", new List<Renderer>());
+            SetField(scatter, "itemUp", Child(scatter.gameObject, "up").transform);
+            SetField(scatter, "itemDown", Child(scatter.gameObject, "down").transform);
+            soul.AddComponent<Soul>();
+
+            var holderGo = new GameObject("ResourceHolder");
+            holderGo.SetActive(false);
+            Object.DontDestroyOnLoad(holderGo);
+            var holder = holderGo.AddComponent<ResourceHolder>();
+            SetField(holder, "XBoxButtons", new List<ButtonIcon>());
+            SetField(holder, "PSButtons", new List<ButtonIcon>());
+            holder.SoulPrefab = soul;
+            holder.SkeletPrefab = skelet;
+            holder.RagdollPrefab = ragdoll;
+            holderGo.SetActive(true);
+
+            var effects = new[] { "defaultFleshHit", "defaultFleshHitNoBlood", "defaultWallHit", "defaultRichochet", "defaultBloodOnWall" };
+            var poolGo = new GameObject("EffectPool");
+            poolGo.SetActive(false);
+            Object.DontDestroyOnLoad(poolGo);
+            var pool = poolGo.AddComponent<EffectPool>();
+            var effectPrefabs = new List<GameObject>();
+            foreach (var name in effects)
+            {
+                var effect = Prefab(name);
+                effect.AddComponent<ParticleSystem>();
+                SetField(pool, name, effect);
+                effectPrefabs.Add(effect);
+            }
+            SetField(pool, "prefabs", effectPrefabs);
+            poolGo.SetActive(true);
+
+            var gun = Prefab("gun");
+            var gunInfo = gun.AddComponent<GunPrefabInfo>();
+            gunInfo.barrel = new Vector2(0.5f, 0);
+            gunInfo.LaserRay = Child(gun, "laser").transform;
+            var melee = Prefab("melee");
+            melee.AddComponent<MeleePrefabInfo>();
+            foreach (var weapon in StuffHolder.StuffWeapons)
+                Resources.Register("Weapons/__prefabs/" + weapon.Key, weapon.DamageType == DamageTypeEnum.Melee ? melee : gun);
+            Prefab("flash", "Effects/projectors/shoot_flash_prefab").AddComponent<ProjectorBehaviour>();
+            Child(Prefab("ray", "Effects/ray/prefab"), "beam").AddComponent<Renderer>();
+            Prefab("bullet", "Bullets/0/prefab");
+            Prefab("rocket", "Bullets/1/prefab");
+            Prefab("belt", "Bullets/1002/prefab");
+            foreach (GameRoom.BonusTypeEnum type in Enum.GetValues(typeof(GameRoom.BonusTypeEnum)))
+            {
+                var bonus = Prefab("bonus" + type, "InGameBonuses/" + (int)type);
+                bonus.tag = "bonus";
+                bonus.AddComponent<MapPickupBonus>().bonusType = type;
+            }
+
+            foreach (var key in new[] { "u4_city", "u1_arena", "u2_base" })
+            {
+                var level = Prefab(key, "Levels/_prefabs/" + key);
+                level.AddComponent<Level>();
+                var flag = Child(level, "flag", -7, 0).AddComponent<CaptureFlagInfo>();
+                flag.dress = flag.gameObject.AddComponent<Renderer>();
+                flag.progressBar = Child(flag.gameObject, "bar").AddComponent<Renderer>();
+                flag.markGray = Child(flag.gameObject, "gray");
+                flag.markBlue = Child(flag.gameObject, "blue");
+                flag.markRed = Child(flag.gameObject, "red");
+            }
+
+            // The tutorial level: the four markers the steps show, the first at x 3; the medkit of
+            // the healing step lies at the third.
+            var tutorial = Prefab("tutorial_level", "Levels/_prefabs/tutorial_level");
+            var markers = Child(tutorial, "waypoints");
+            var waypointInfo = typeof(Level).Assembly.GetType("DalriVex.FlatArmy2.WaypointInfo");
+            foreach (var x in new[] { 3f, 5f, 4f, 9f })
+            {
+                var marker = Child(markers, "marker", x, 0);
+                SetField(marker.AddComponent(waypointInfo), "waypoint", Child(marker, "arrow"));
+            }
+            Child(markers.transform.GetChild(2).gameObject, "medkit", 0, 0.2f).AddComponent<MapPickupBonus>().bonusType = GameRoom.BonusTypeEnum.Medkit;
+            tutorial.AddComponent<TutorialLevel>();
+        }
+
+        #endregion
+
+        #region Start of the game
+
+        /// <summary>
+        /// Starts the game from Main as on a new device: the backend serves the configuration and
+        /// a new player goes to the combat tutorial. The scene content is built once the data is in.
+        /// </summary>
+        void StartGame()
+        {
+            StartBackend();
+            InGameInputControl.Instance.SetSticksToZero();
+            new GameObject("Main").AddComponent<Main>();
+            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "TutorialCombatState"), Main.Instance.StateMachine.StateName);
+            BuildSceneContent();
+        }
+
+        /// <summary>
+        /// The new player skips the tutorial (the leave prompt, yes) and registers as the register
+        /// window does, which leads through the login to the hangar.
+        /// </summary>
+        void StartInHangar()
+        {
+            StartGame();
+            Main.Send("messagebox_closed", null, "leave", 0);
+            Assert.Equal("RegistrationState", Main.Instance.StateMachine.StateName);
+            WebClient.Register("Tester", (status, info) =>
+            {
+                CharacterData.Instance.SetRegistrationsData("Tester", info);
+                CharacterDataLayer.Manager.NeedSave(true);
+                Main.Send("register_completed", null);
+            });
+            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "HangarState"), Main.Instance.StateMachine.StateName);
+        }
+
+        /// <summary>
+        /// "play" in the hangar with the map and game type chosen, up to the started match.
+        /// </summary>
+        GameRoom Play(GameTypeEnum type, string mapKey = "u4_city", bool offline = true)
+        {
+            var data = Main.Instance.Data;
+            data.Set("current_selected_map", StuffHolder.Maps.First(o => o.Key == mapKey));
+            data.Set("mission_gametype", StuffHolder.GameTypes.First(o => o.Type == type));
+            Main.Send("set_mission_type_tab", null, offline ? CombatModeEnum.Offline : CombatModeEnum.Online);
+            if (!offline)
+                Assert.True(RunUntil(() => Main.Instance.PhotonClient.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby));
+            Main.Send("play", null);
+            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "CombatState" && Room != null && Room.GameStatus == GameRoom.GameStatusEnum.Started));
+            return Room;
+        }
+
+        static GameRoom Room
+        {
+            get { return Main.Instance.PhotonClient == null ? null : Main.Instance.PhotonClient.CurrentRoom; }
+        }
+
+        static LocalPlayer Me
+        {
+            get { return Main.Instance.PhotonClient.LocalPlayer; }
+        }
+
+        static List<CombatBot> Bots
+        {
+            get { return Room.Players.Values.OfType<CombatBot>().ToList(); }
+        }
+
+        /// <summary>
+        /// Stands the soul on ground (nothing is simulated) and respawns the player.
+        /// </summary>
+        static void Respawn()
+        {
+            Me.DoRespawn();
+            Soul.Instance.GetComponent<CharacterController>().isGrounded = true;
+            RunGame(0.2f);
+        }
+
+        static void AdvanceServerClock(double seconds)
+        {
+            ServerSettings.SetTime(ServerSettings.UtcNow.AddSeconds(seconds));
+        }
+
+        public override void Dispose()
+        {
+            ServerSettings.SetTime(DateTime.UtcNow);
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// Runs frames for the game time given, or until the condition holds. Each frame also
+        /// waits a millisecond, so work that runs off the main thread (the bots' path search)
+        /// comes back about as soon as in the game.
+        /// </summary>
+        static bool RunGame(float seconds, Func<bool> until = null)
+        {
+            for (float t = 0; t < seconds; t += EngineLoop.FixedStep)
+            {
+                if (until != null && until())
+                    return true;
+                EngineLoop.RunFrame();
+                Thread.Sleep(1);
+            }
+            return until != null && until();
+        }
+
+        /// <summary>
+        /// The player stands just left of the bot, aims right and holds the melee button until the
+        /// bot dies (false after the time given).
+        /// </summary>
+        static bool MeleeUntilDead(GamePlayer bot, float seconds = 15f)
+        {
+            var input = InGameInputControl.Instance;
+            input.SetStick(StickerType.Shooting, Vector2.right, false);
+            input.SetStick(StickerType.Melee, Vector2.right, true);
+            var dead = RunGame(seconds, () =>
+            {
+                Soul.Instance.transform.position = bot.Position - new Vector2(0.4f, 0);
+                return !bot.Alive;
+            });
+            input.SetSticksToZero();
+            return dead;
+        }
+
+        static T Stat<T>(GamePlayer player, string key)
+        {
+            return (T)(player.CustomProperties[key] ?? default(T));
+        }
+
+        #endregion
+
+        #region Matches
+
+        [Theory]
+        [InlineData(GameTypeEnum.Deathmatch, typeof(GameRoom))]
+        [InlineData(GameTypeEnum.TeamDeathmatch, typeof(TDMRoom))]
+        [InlineData(GameTypeEnum.Collect, typeof(CollectRoom))]
+        [InlineData(GameTypeEnum.Conquest, typeof(ConquestRoom))]
+        public void AnOfflineMatchAgainstBotsEndsByItsTimerWithRankedStatsInRewardState(GameTypeEnum type, Type roomType)
+        {
+            StartInHangar();
+            var room = Play(type);
+
+            Assert.IsType(roomType, room);
+            Assert.True(Me.IsMasterClient);
+            Assert.Equal(1, Me.ID);
+            Respawn();
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            Assert.All(Bots, o => Assert.True(o.ID < 0));
+            if (DalriVex.FlatArmy2.Helper.IsTeamGametype(type))
+            {
+                Assert.Equal(2, room.GamePlayers.Count(o => o.Team == 1));
+                Assert.Equal(2, room.GamePlayers.Count(o => o.Team == 2));
+            }
+            var victim = Bots.First(o => o.Team == 0 || o.Team != Me.Team);
+            Assert.True(MeleeUntilDead(victim));
+            RunGame(5f);
+
+            AdvanceServerClock(200);
+            Assert.True(RunGame(2f, () => Main.Instance.StateMachine.StateName != "CombatState"));
+            Assert.Equal("RewardState", Main.Instance.StateMachine.StateName);
+            var stat = Main.Instance.Data.Get<EndGameStat>("update_end_game_stats");
+            Assert.NotNull(stat);
+            Assert.Equal(type, stat.gameType);
+            Assert.True(stat.isOfflineMode);
+            Assert.Equal(4, stat.players.Count);
+            Assert.Same(stat.localPlayer, stat.players.Single(o => o.nickname == "Tester"));
+            Assert.True(stat.players.Single(o => o.nickname == victim.NickName).deaths >= 1);
+            Assert.True(stat.players.Sum(o => o.kills) >= 1);
+            for (int i = 1; i < stat.players.Count; i++)
+                Assert.True(stat.players[i - 1].realScore >= stat.players[i].realScore);
+            Assert.Equal(Enumerable.Range(1, 4), stat.players.Select(o => o.place).OrderBy(o => o));
+        }
+
+        [Fact]
+        public void AnOnlineMatchRunsThroughThePhotonPeerToRewardState()
+        {
+            StartInHangar();
+            var room = Play(GameTypeEnum.Deathmatch, "u1_arena", offline: false);
+
+            Assert.False(Main.Instance.IsOfflineMode);
+            Assert.IsNotType<OfflineClient>(Main.Instance.PhotonClient);
+            Assert.True(Me.IsMasterClient);
+            Respawn();
+            // Bots join through NpcJoin events that the server hands back to the master.
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            var moved = Me.Position;
+            InGameInputControl.Instance.SetStick(StickerType.Moving, Vector2.right, true);
+            RunGame(0.5f);
+            InGameInputControl.Instance.SetSticksToZero();
+            Assert.True(Me.Position.x > moved.x + 1);
+            var victim = Bots.First();
+            Assert.True(MeleeUntilDead(victim));
+            Assert.True(RunGame(1f, () => Stat<int>(victim, PropertyEnum.Deaths) == 1));
+
+            AdvanceServerClock(200);
+            Assert.True(RunGame(2f, () => Main.Instance.StateMachine.StateName == "RewardState"));
+            var stat = Main.Instance.Data.Get<EndGameStat>("update_end_game_stats");
+            Assert.False(stat.isOfflineMode);
+            Assert.True(stat.isMaster);
+            Assert.Equal(4, stat.players.Count);
+            Assert.NotNull(stat.localPlayer);
+        }
+
+        /// <summary>
+        /// Bots pick the nearest visible enemy within 10 units, go for it along the waypoints and
+        /// fire at it: a charge leaves a bot that has moved from its spawn point, aimed at a player
+        /// within range.
+        /// </summary>
+        [Fact]
+        public void ABotGoesForItsTargetAndFiresAtIt()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            Respawn();
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            var spawns = Bots.ToDictionary(o => o, o => o.Position);
+
+            var flying = new HashSet<Charge>();
+            var aimed = RunGame(60f, () =>
+            {
+                foreach (var charge in BulletPool.Instance.GetComponentsInChildren<Charge>())
+                {
+                    if (!charge.Visible)
+                    {
+                        flying.Remove(charge);
+                        continue;
+                    }
+                    var bot = charge.Owner as CombatBot;
+                    if (bot == null || !flying.Add(charge) || Vector2.Distance(spawns[bot], bot.Position) < 0.5f || charge.Velocity.magnitude < 1)
+                        continue;
+                    if (Room.GamePlayers.Any(p => p != bot && p.Alive && Vector2.Distance(p.Position, bot.Position) <= 10
+                                                  && Vector2.Angle(charge.Velocity, p.Position - bot.Position) < 5))
+                        return true;
+                }
+                return false;
+            });
+            Assert.True(aimed);
+        }
+
+        /// <summary>
+        /// A new player plays the combat tutorial as its guidance says: it presses the control the
+        /// guide points at, walks to the marker shown, and fights each bot hand to hand (a thrown
+        /// grenade meets no ground here, so the third bot too). The third bot's death ends the
+        /// match, and the still unregistered player goes to registration.
+        /// </summary>
+        [Fact]
+        public void TheCombatTutorialIsPlayedToItsEnd()
+        {
+            StartGame();
+            Assert.True(RunGame(5f, () => Soul.Instance != null && Me.Alive));
+            Soul.Instance.GetComponent<CharacterController>().isGrounded = true;
+            Assert.IsType<TutorialLevel>(DalriVex.FlatArmy2.Level.Instance);
+            Assert.Equal(GameTypeEnum.Tutorial, Room.GameType);
+            Assert.Equal(Vector2.zero, Me.Position);
+
+            var input = InGameInputControl.Instance;
+            var data = Main.Instance.Data;
+            var markers = DalriVex.FlatArmy2.Level.Instance.transform.Find("waypoints").GetChilds().ToList();
+            var bots = new HashSet<TutorialBot>();
+            var ended = RunGame(180f, () =>
+            {
+                if (Main.Instance.StateMachine.StateName != "TutorialCombatState")
+                    return true;
+                var marker = markers.FirstOrDefault(o => o.gameObject.activeSelf && o.GetChild(0).gameObject.activeSelf);
+                var bot = Room.Players.Values.OfType<TutorialBot>().FirstOrDefault(o => o.Alive);
+                if (bot != null)
+                    bots.Add(bot);
+                // Hand to hand from 1.2 units: inside the melee weapon's reach, outside the range
+                // in which a bot turns to melee.
+                var target = marker != null ? (float?)marker.position.x : bot != null ? bot.Position.x - 1.2f : null;
+                var guided = new Func<StickerType, bool>(t => data.Get(StickerButtonControl.GetGuideDataname(t), GuideDirectionEnum.None) != GuideDirectionEnum.None);
+                var move = target.HasValue && Mathf.Abs(target.Value - Me.Position.x) > 0.1f ? new Vector2(Mathf.Sign(target.Value - Me.Position.x), 0) : guided(StickerType.Moving) ? Vector2.right : Vector2.zero;
+                input.SetStick(StickerType.Moving, move, move != Vector2.zero);
+                input.SetStick(StickerType.Shooting, Vector2.right, false);
+                input.SetStick(StickerType.Melee, Vector2.right, guided(StickerType.Melee) || (marker == null && bot != null && move == Vector2.zero));
+                input.SetStick(StickerType.Reload, guided(StickerType.Reload) ? Vector2.right : Vector2.zero, guided(StickerType.Reload));
+                input.SetStick(StickerType.Grenade, guided(StickerType.Grenade) ? Vector2.right : Vector2.zero, guided(StickerType.Grenade));
+                return false;
+            });
+            input.SetSticksToZero();
+
+            Assert.True(ended);
+            Assert.Equal(3, bots.Count);
+            Assert.All(bots, o => Assert.Equal(1, Stat<int>(o, PropertyEnum.Deaths)));
+            Assert.Equal(3, Stat<int>(Me, PropertyEnum.Kills));
+            Assert.Equal("RegistrationState", Main.Instance.StateMachine.StateName);
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Fact]
+        public void DamageIsTakenWhereThePlayerIsOwnedWithHeadshotsAndShareOfMaxHealth()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            Respawn();
+            Assert.True(RunGame(10f, () => Bots.Any(o => o.Alive)));
+            var bot = Bots.First(o => o.Alive);
+            var weapon = Me.Weapons[WeaponSlotEnum.Primary].Item.StuffId;
+            var body = new DamageHitInfo { LocalPoint = new Vector3(0, 0.9f, 0) };
+            var head = new DamageHitInfo { LocalPoint = new Vector3(0, 1.8f, 0) };
+
+            var hp = bot.HitPoints;
+            Assert.True(hp > 0 && hp == bot.MaxHitPoints);
+            bot.TakeDamage(Me, Vector3.right, 10, DamageTypeEnum.Rifle, weapon, body);
+            Assert.Equal(hp - 10, bot.HitPoints);
+            bot.TakeDamage(Me, Vector3.right, 10, DamageTypeEnum.Rifle, weapon, head);
+            Assert.Equal(hp - 25, bot.HitPoints);
+            bot.TakeDamage(Me, Vector3.right, 0.1f, DamageTypeEnum.HandGrenade, weapon, body);
+            Assert.Equal(hp - 25 - 0.1f * bot.MaxHitPoints, bot.HitPoints, 3);
+            var actions = Me.ActionsTrackerInst.GetActionsByWeapon();
+            Assert.Equal(1f, actions[ActionTypeEnum.Headshot][weapon]);
+            Assert.Equal(25f + 0.1f * bot.MaxHitPoints, actions[ActionTypeEnum.HurtPeople][weapon], 3);
+
+            // Acid (void zone) takes a share of max health; an invulnerable player takes nothing.
+            var mine = Me.HitPoints;
+            Me.TakeDamage(null, Vector3.zero, 0.1f, DamageTypeEnum.VoidZone);
+            Assert.Equal(mine - 0.1f * Me.MaxHitPoints, Me.HitPoints, 3);
+            Me.Invulnerable = true;
+            Assert.False(Me.CanHitBy(bot));
+            Me.TakeDamage(bot, Vector3.left, 50, DamageTypeEnum.Rifle);
+            Assert.Equal(mine - 0.1f * Me.MaxHitPoints, Me.HitPoints, 3);
+            Me.Invulnerable = false;
+
+            bot.TakeDamage(Me, Vector3.right, hp, DamageTypeEnum.Rifle, weapon, body);
+            Assert.False(bot.Alive);
+            Assert.False(bot.CanHitBy(Me));
+
+            // An explosive belt set off where the player stands: the explosion takes the grenade's
+            // share of max health from everyone within its zone, the player too (no kill credit).
+            Main.Instance.PhotonClient.SendShoot(new ShootInfo { Position = Me.Position + Vector2.up * 0.5f, Direction = Vector2.right, WeaponSlot = WeaponSlotEnum.ExplosiveBelt, DamageType = DamageTypeEnum.HandGrenade, DamageMod = 1 });
+            Assert.False(Me.Alive);
+            Assert.Equal(1, Stat<int>(Me, PropertyEnum.Deaths));
+            Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
+        }
+
+        [Fact]
+        public void KillCreditGoesToTheKillerAndToTheOthersWhoHurtTheVictim()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            Respawn();
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            var victim = Bots[0];
+            var helper = Bots[1];
+            var events = new List<ZEventArgs>();
+            foreach (var name in new[] { "combat_kill_strike", "show_killer_banner_info", "start_respawn_process" })
+                Main.Instance.Data.EventManager.AddEvent(name, events.Add);
+            var helperKills = Stat<int>(helper, PropertyEnum.Kills);
+            var helperAssists = Stat<int>(helper, PropertyEnum.Assists);
+
+            victim.TakeDamage(helper, Vector3.left, 1, DamageTypeEnum.Rifle);
+            victim.TakeDamage(Me, Vector3.left, 10000, DamageTypeEnum.Melee);
+
+            Assert.False(victim.Alive);
+            Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
+            Assert.Equal(1, Me.KillStreak);
+            Assert.Equal(1, Me.Score);
+            Assert.Equal(1, Stat<int>(victim, PropertyEnum.Deaths));
+            Assert.Equal(helperAssists + 1, Stat<int>(helper, PropertyEnum.Assists));
+            Assert.Equal(helperKills, Stat<int>(helper, PropertyEnum.Kills));
+            Assert.Equal(new object[] { 1, victim.NickName }, events.Single().Args);
+            // The master brings the bot back after one to three seconds.
+            Assert.True(RunGame(4f, () => victim.Alive));
+
+            events.Clear();
+            Me.TakeDamage(helper, Vector3.left, 10000, DamageTypeEnum.Rifle);
+            Assert.False(Me.Alive);
+            Assert.Equal(1, Stat<int>(Me, PropertyEnum.Deaths));
+            Assert.Equal(0, Me.KillStreak);
+            Assert.Equal(helperKills + 1, Stat<int>(helper, PropertyEnum.Kills));
+            Assert.Same(helper, ((DeathInfo)events.Single().Args[0]).Killer);
+            Assert.True(RunGame(4f, () => events.Any(o => o.EventName == "start_respawn_process")));
+        }
+
+        [Theory]
+        [InlineData(GameTypeEnum.TeamDeathmatch)]
+        [InlineData(GameTypeEnum.Deathmatch)]
+        public void TeamsRespawnAtTheirEndOfTheMapOtherwiseAwayFromEveryone(GameTypeEnum type)
+        {
+            StartInHangar();
+            Play(type);
+            Respawn();
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            var points = DalriVex.FlatArmy2.Level.Instance.respawnPoints;
+            Assert.Equal(new[] { -8f, -6f, 6f, 8f }, points.Select(o => o.x).OrderBy(o => o));
+
+            for (int i = 0; i < 6; i++)
+            {
+                Me.TakeDamage(null, Vector3.zero, 1, DamageTypeEnum.Accident);
+                // Every player counts, the fallen one where it fell too.
+                var others = Room.GamePlayers.Select(o => o.Position).ToList();
+                Me.DoRespawn();
+                Assert.True(Me.Alive);
+                Assert.Contains(Me.Position, points);
+                if (type == GameTypeEnum.TeamDeathmatch)
+                    Assert.Contains(Me.Position.x, Me.Team == 1 ? new[] { -8f, -6f } : new[] { 6f, 8f });
+                else if (points.Any(p => others.All(o => Vector2.Distance(p, o) > 3)))
+                    Assert.True(others.All(o => Vector2.Distance(Me.Position, o) > 3));
+                RunGame(0.5f);
+            }
+        }
+
+        [Fact]
+        public void PickupsHealArmAndScoreTheOneWhoReachesThem()
+        {
+            StartInHangar();
+            var room = Play(GameTypeEnum.Collect);
+            Respawn();
+            var at = Me.Position;
+
+            Me.TakeDamage(null, Vector3.zero, 0.5f, DamageTypeEnum.Accident);
+            Assert.True(Me.HitPoints < Me.MaxHitPoints);
+            room.OnBonusSpawn(GameRoom.BonusTypeEnum.Medkit, at);
+            var medkit = room.Bonuses.Last();
+            RunGame(0.1f);
+            Assert.True(medkit == null);
+            Assert.Equal(Me.MaxHitPoints, Me.HitPoints);
+
+            var grenades = Me.Grenades;
+            room.OnBonusSpawn(GameRoom.BonusTypeEnum.Grenades, at);
+            RunGame(0.1f);
+            Assert.Equal(grenades + 1, Me.Grenades);
+
+            var cooldown = Me.GetActualCooldown(WeaponSlotEnum.Primary);
+            room.OnBonusSpawn(GameRoom.BonusTypeEnum.Berserk, at);
+            RunGame(0.1f);
+            Assert.True(Me.BodyEffects.HasFlag(BodyEffectEnum.Berserk));
+            Assert.Equal(cooldown / StuffHolder.Stats.BerserkPower, Me.GetActualCooldown(WeaponSlotEnum.Primary), 4);
+
+            room.OnBonusSpawn(GameRoom.BonusTypeEnum.Collect, at);
+            RunGame(0.1f);
+            Assert.Equal(1, Me.Score);
+
+            // Nobody alive there: the pickup stays.
+            Me.TakeDamage(null, Vector3.zero, 1, DamageTypeEnum.Accident);
+            room.OnBonusSpawn(GameRoom.BonusTypeEnum.Medkit, at);
+            RunGame(0.1f);
+            Assert.True(room.Bonuses.Last() != null);
+
+            // The master spawns pickups on bonus waypoints as the remaining time passes each 30 s.
+            var count = room.Bonuses.Count;
+            AdvanceServerClock(31);
+            RunGame(0.1f);
+            Assert.True(room.Bonuses.Count > count);
+            Assert.Contains(room.Bonuses.Last().transform.position.x, new[] { -4f, 0f, 4f });
+        }
+
+        [Fact]
+        public void AConquestFlagGoesToTheTeamThatHoldsItAndScoresForItEverySecond()
+        {
+            StartInHangar();
+            var room = (ConquestRoom)Play(GameTypeEnum.Conquest);
+            Respawn();
+            var flag = room.Flags.Single();
+            Assert.Equal(0, flag.Team);
+            Assert.Equal(SideEnum.Neutral, flag.Side);
+
+            // The player holds the flag; an enemy who comes near it is shot down.
+            Me.Invulnerable = true;
+            Assert.True(RunGame(15f, () =>
+            {
+                Soul.Instance.transform.position = flag.transform.position;
+                foreach (var enemy in Bots.Where(o => o.Alive && o.Team != Me.Team && Vector2.Distance(o.Position, flag.transform.position) < 3))
+                    enemy.TakeDamage(Me, Vector3.right, 10000, DamageTypeEnum.Sniper);
+                return flag.Team == Me.Team;
+            }));
+            Assert.Equal(SideEnum.Ally, flag.Side);
+            Assert.True(Me.Score >= 1);
+            var score = room.ScoreTeam[Me.Team];
+            RunGame(3f);
+            Assert.InRange(room.ScoreTeam[Me.Team] - score, 2, 4);
+            var shown = Main.Instance.Data.Get<string[]>("teams_score_text");
+            Assert.Equal(room.ScoreTeam[Me.Team].ToString("0"), shown[1]);
+        }
+
+        #endregion
+
+        #region Waypoints and pathfinding
+
+        // 1 -> 2 -> 3 -> 6 along the ground (6 units) or 1 -> 4 -> 5 -> 6 over the top (about 14);
+        // 7 only leads to 6, so nothing reaches it.
+        const string Graph = @"<root>
+<n id=""1"" x=""0"" y=""0"" ground=""true""><e>2</e><e>4</e></n>
+<n id=""2"" x=""2"" y=""0"" ground=""true""><e>1</e><e>3</e></n>
+<n id=""3"" x=""4"" y=""0"" ground=""true""><e>2</e><e>6</e></n>
+<n id=""4"" x=""0"" y=""3"" ground=""false""><e>1</e><e>5</e></n>
+<n id=""5"" x=""3"" y=""6"" ground=""true""><e>4</e><e>6</e></n>
+<n id=""6"" x=""6"" y=""0"" ground=""true""><e>3</e><e>5</e></n>
+<n id=""7"" x=""9"" y=""0"" ground=""true""><e>6</e></n>
+</root>";
+
+        static Map LoadMap(string key, string xml)
+        {
+            Resources.Register("Waypoints/" + key, new TextAsset(xml));
+            var map = new Map { Key = key };
+            map.Load();
+            return map;
+        }
+
+        /// <summary>
+        /// Runs the pathfinder frame by frame (its node choice runs on another thread) and lists the
+        /// waypoints it passes.
+        /// </summary>
+        static List<int> Walk(Map map, Pathfinder pathfinder, float seconds)
+        {
+            var passed = new List<int>();
+            for (float t = 0; t < seconds; t += EngineLoop.FixedStep)
+            {
+                EngineLoop.RunFrame();
+                pathfinder.Service();
+                Thread.Sleep(1);
+                AsyncOperations.Update();
+                var node = map.WayPoints.FirstOrDefault(o => Vector2.Distance(o.Position, pathfinder.Position) < 0.01f);
+                if (node != null && (passed.Count == 0 || passed.Last() != node.Id))
+                    passed.Add(node.Id);
+            }
+            return passed;
+        }
+
+        [Fact]
+        public void AStarTakesTheShorterWayHoldsAtTheGoalAndRefusesWhatNoEdgeReaches()
+        {
+            var map = LoadMap("astar", Graph);
+            Assert.Equal(new[] { 2, 4 }, map.WayPoints.First(o => o.Id == 1).Edges.Select(o => o.Id));
+            var pathfinder = new Pathfinder(map, 4f);
+            pathfinder.Init(new Vector2(0.3f, 0.2f));
+
+            Assert.False(pathfinder.SetDesiredPosition(new Vector2(9, 0)));
+            Assert.False(pathfinder.IsDesiredNodeSet);
+            Assert.True(pathfinder.SetDesiredPosition(new Vector2(6, 0.5f)));
+            Assert.Equal(new[] { 1, 2, 3, 6 }, Walk(map, pathfinder, 4f));
+            Assert.Equal(new Vector2(6, 0), pathfinder.Position);
+
+            // A bot that stands on its goal is there (even where no edge leads back), and stays.
+            var standing = new Pathfinder(map, 4f);
+            standing.Init(new Vector2(9, 0));
+            Assert.True(standing.SetDesiredPosition(new Vector2(9, 0.5f)));
+            Assert.Equal(new[] { 7 }, Walk(map, standing, 1f));
+            Assert.True(standing.SetDesiredPosition(new Vector2(6, 0)));
+            Assert.Equal(new[] { 6 }, Walk(map, standing, 2f));
+        }
+
+        [Fact]
+        public void WanderingFollowsEdgesAndTurnsBackOnlyAtADeadEnd()
+        {
+            var map = LoadMap("wander", Graph);
+            var pathfinder = new Pathfinder(map, 6f);
+            pathfinder.Init(new Vector2(9, 0));
+
+            var passed = Walk(map, pathfinder, 20f);
+
+            Assert.True(passed.Count > 8, string.Join(",", passed));
+            Assert.Equal(7, passed[0]);
+            for (int i = 1; i < passed.Count; i++)
+                Assert.Contains(map.WayPoints.First(o => o.Id == passed[i - 1]).Edges, o => o.Id == passed[i]);
+            for (int i = 2; i < passed.Count; i++)
+            {
+                if (passed[i] == passed[i - 2])
+                    Assert.Single(map.WayPoints.First(o => o.Id == passed[i - 1]).Edges);
+            }
+        }
+
+        #endregion
+    }
+}
