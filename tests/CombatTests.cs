@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using DalriVex.Center;
 using DalriVex.FlatArmy2;
 using DalriVex.FlatArmy2.Character;
@@ -259,9 +258,7 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
-        /// Runs frames for the game time given, or until the condition holds. Each frame also
-        /// waits a millisecond, so work that runs off the main thread (the bots' path search)
-        /// comes back about as soon as in the game.
+        /// Runs frames for the game time given, or until the condition holds.
         /// </summary>
         static bool RunGame(float seconds, Func<bool> until = null)
         {
@@ -269,8 +266,7 @@ namespace DalriVex.Tests
             {
                 if (until != null && until())
                     return true;
-                EngineLoop.RunFrame();
-                Thread.Sleep(1);
+                RunFrame();
             }
             return until != null && until();
         }
@@ -361,8 +357,9 @@ namespace DalriVex.Tests
             InGameInputControl.Instance.SetSticksToZero();
             Assert.True(Me.Position.x > moved.x + 1);
             var victim = Bots.First();
+            var deaths = Stat<int>(victim, PropertyEnum.Deaths);
             Assert.True(MeleeUntilDead(victim));
-            Assert.True(RunGame(1f, () => Stat<int>(victim, PropertyEnum.Deaths) == 1));
+            Assert.True(RunGame(1f, () => Stat<int>(victim, PropertyEnum.Deaths) == deaths + 1));
 
             AdvanceServerClock(200);
             Assert.True(RunGame(2f, () => Main.Instance.StateMachine.StateName == "RewardState"));
@@ -501,11 +498,13 @@ namespace DalriVex.Tests
             Assert.False(bot.CanHitBy(Me));
 
             // An explosive belt set off where the player stands: the explosion takes the grenade's
-            // share of max health from everyone within its zone, the player too (no kill credit).
+            // share of max health from everyone within its zone, the player too (no kill credit;
+            // a bot that has come near dies with it).
+            var standing = Bots.Where(o => o.Alive).ToList();
             Main.Instance.PhotonClient.SendShoot(new ShootInfo { Position = Me.Position + Vector2.up * 0.5f, Direction = Vector2.right, WeaponSlot = WeaponSlotEnum.ExplosiveBelt, DamageType = DamageTypeEnum.HandGrenade, DamageMod = 1 });
             Assert.False(Me.Alive);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Deaths));
-            Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
+            Assert.Equal(1 + standing.Count(o => !o.Alive), Stat<int>(Me, PropertyEnum.Kills));
         }
 
         [Fact]
@@ -514,6 +513,8 @@ namespace DalriVex.Tests
             StartInHangar();
             Play(GameTypeEnum.Deathmatch);
             Respawn();
+            // The bots fight on while the test waits: the player keeps out of it until its death.
+            Me.Invulnerable = true;
             Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
             var victim = Bots[0];
             var helper = Bots[1];
@@ -538,6 +539,8 @@ namespace DalriVex.Tests
             Assert.True(RunGame(4f, () => victim.Alive));
 
             events.Clear();
+            helperKills = Stat<int>(helper, PropertyEnum.Kills);
+            Me.Invulnerable = false;
             Me.TakeDamage(helper, Vector3.left, 10000, DamageTypeEnum.Rifle);
             Assert.False(Me.Alive);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Deaths));
@@ -673,18 +676,17 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
-        /// Runs the pathfinder frame by frame (its node choice runs on another thread) and lists the
-        /// waypoints it passes.
+        /// Runs the pathfinder frame by frame (its node choice runs on another thread and comes back
+        /// in the next frame) and lists the waypoints it passes.
         /// </summary>
         static List<int> Walk(Map map, Pathfinder pathfinder, float seconds)
         {
             var passed = new List<int>();
             for (float t = 0; t < seconds; t += EngineLoop.FixedStep)
             {
-                EngineLoop.RunFrame();
-                pathfinder.Service();
-                Thread.Sleep(1);
+                RunFrame();
                 AsyncOperations.Update();
+                pathfinder.Service();
                 var node = map.WayPoints.FirstOrDefault(o => Vector2.Distance(o.Position, pathfinder.Position) < 0.01f);
                 if (node != null && (passed.Count == 0 || passed.Last() != node.Id))
                     passed.Add(node.Id);

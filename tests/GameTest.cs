@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using DalriVex.Backend;
+using DalriVex.FlatArmy2;
+using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +29,11 @@ namespace DalriVex.Tests
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
             EngineLoop.Reset();
+            // Nothing of an earlier test's game: its rooms on the Photon stand-in's in-process
+            // server, the callbacks of its background work.
+            typeof(LoadBalancingClient).Assembly.GetType("ExitGames.Client.Photon.LoadBalancing.LocalServer")
+                .GetMethod("Reset", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            AsyncOperations.Stop();
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Application.persistentDataPath = DataPath;
             Application.logMessageReceived += (text, stack, type) => Log.Add(type + ": " + text);
@@ -35,7 +43,19 @@ namespace DalriVex.Tests
 
         protected static void RunFor(float seconds)
         {
-            EngineLoop.RunFrames((int)Math.Ceiling(seconds / EngineLoop.FixedStep));
+            for (int i = (int)Math.Ceiling(seconds / EngineLoop.FixedStep); i > 0; i--)
+                RunFrame();
+        }
+
+        /// <summary>
+        /// Runs one frame once the game's background work (AsyncOperations: the bots' path search)
+        /// is back, as it is within a frame of the game. A test's frames are far shorter, and the
+        /// thread pool that runs the work also runs the test, so a fixed wait would not do.
+        /// </summary>
+        protected static void RunFrame()
+        {
+            Assert.True(SpinWait.SpinUntil(() => !AsyncOperations.IsRunning, TimeSpan.FromSeconds(10)), "background work still running");
+            EngineLoop.RunFrame();
         }
 
         /// <summary>
@@ -49,7 +69,7 @@ namespace DalriVex.Tests
             {
                 if (clock.Elapsed.TotalSeconds > seconds)
                     return false;
-                EngineLoop.RunFrame();
+                RunFrame();
                 Thread.Sleep(1);
             }
             return true;

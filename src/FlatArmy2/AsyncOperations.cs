@@ -14,6 +14,7 @@ namespace DalriVex.FlatArmy2
         private static readonly object sync = new object();
         private static List<Action> done = new List<Action>();
         private static int generation;
+        private static int running;
 
         public static void Invoke<T>(Func<T> work, Action<T> callback)
         {
@@ -21,6 +22,7 @@ namespace DalriVex.FlatArmy2
             lock (sync)
             {
                 started = generation;
+                running++;
             }
             Task.Run(() =>
             {
@@ -36,11 +38,26 @@ namespace DalriVex.FlatArmy2
                 }
                 lock (sync)
                 {
+                    running--;
                     // Work started before Stop is dropped.
                     if (started == generation)
                         done.Add(finish);
                 }
             });
+        }
+
+        /// <summary>
+        /// True while work handed to Invoke is still running.
+        /// </summary>
+        public static bool IsRunning
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return running > 0;
+                }
+            }
         }
 
         public static void Update()

@@ -45,7 +45,13 @@ namespace DalriVex.FlatArmy2
 				() => canSee ? pathfinder.SetDesiredAttackPosition(target) : pathfinder.SetDesiredPosition(target.Position, true),
 				canChase =>
 				{
-					
+					// The search ran while the frames went on: a bot that has left the chase since
+					// (it died) is not driven by it.
+					if (Parent.StateName != Name)
+					{
+						return;
+					}
+
 					if (!canChase)
 			{
 						Parent.ChangeState("MovingState");

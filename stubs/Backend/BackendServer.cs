@@ -73,12 +73,10 @@ namespace DalriVex.Backend
             }
         }
 
+        // Close alone: after Stop, Close would bind the port once more for a moment, and a
+        // request arriving then throws inside HttpListener.
         public void Stop()
         {
-            if (listener.IsListening)
-            {
-                listener.Stop();
-            }
             listener.Close();
         }
 
