@@ -191,7 +191,7 @@ namespace DalriVex.Tests
         /// The new player skips the tutorial (the leave prompt, yes) and registers as the register
         /// window does, which leads through the login to the hangar.
         /// </summary>
-        void StartInHangar()
+        internal void StartInHangar()
         {
             StartGame();
             Main.Send("messagebox_closed", null, "leave", 0);
@@ -208,7 +208,7 @@ namespace DalriVex.Tests
         /// <summary>
         /// "play" in the hangar with the map and game type chosen, up to the started match.
         /// </summary>
-        GameRoom Play(GameTypeEnum type, string mapKey = "u4_city", bool offline = true)
+        internal GameRoom Play(GameTypeEnum type, string mapKey = "u4_city", bool offline = true)
         {
             var data = Main.Instance.Data;
             data.Set("current_selected_map", StuffHolder.Maps.First(o => o.Key == mapKey));
@@ -239,7 +239,7 @@ namespace DalriVex.Tests
         /// <summary>
         /// Stands the soul on ground (nothing is simulated) and respawns the player.
         /// </summary>
-        static void Respawn()
+        internal static void Respawn()
         {
             Me.DoRespawn();
             Soul.Instance.GetComponent<CharacterController>().isGrounded = true;
