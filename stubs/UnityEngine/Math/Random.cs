@@ -1,12 +1,10 @@
-// Stand-in for Unity's UnityEngine.Random: a seedable generator with Unity's ranges
+// Stand-in for Unity's UnityEngine.Random: a generator with Unity's ranges
 // (int max exclusive, float max inclusive).
 namespace UnityEngine
 {
     public static class Random
     {
         private static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         public static float value { get { return (float)(rng.Next(0, 16777217) / 16777216.0); } }
 

@@ -1,23 +1,10 @@
-// Stand-in for Unity's UnityEngine.Animator: parameters recorded as plain values; nothing is animated.
-using System;
-using System.Collections.Generic;
-
+// Stand-in for Unity's UnityEngine.Animator: nothing is animated.
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        [NonSerialized]
-        private readonly Dictionary<string, bool> triggers = new Dictionary<string, bool>();
+        public void SetTrigger(string name) { }
 
-        public void SetTrigger(string name) { triggers[name] = true; }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            return triggers.TryGetValue(name, out value) && value;
-        }
-
-        // Back to the default state: parameters cleared.
-        public void Rebind() { triggers.Clear(); }
+        public void Rebind() { }
     }
 }

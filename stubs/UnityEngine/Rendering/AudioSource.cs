@@ -23,12 +23,9 @@ namespace UnityEngine
         public AudioRolloffMode rolloffMode { get; set; }
         public bool isPlaying { get; private set; }
 
-        // The last clip handed to PlayOneShot, so a caller can see what would have been heard.
-        public AudioClip lastOneShot { get; private set; }
-
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip) { lastOneShot = clip; }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }
