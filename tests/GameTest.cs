@@ -49,12 +49,13 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// Runs one frame once the game's background work (AsyncOperations: the bots' path search)
-        /// is back, as it is within a frame of the game. A test's frames are far shorter, and the
-        /// thread pool that runs the work also runs the test, so a fixed wait would not do.
+        /// and its web requests are back, as they are within a frame or two of the game on a local
+        /// server. A test's frames are far shorter, and the thread pool that runs the work also
+        /// runs the test, so a fixed wait would not do.
         /// </summary>
         protected static void RunFrame()
         {
-            Assert.True(SpinWait.SpinUntil(() => !AsyncOperations.IsRunning, TimeSpan.FromSeconds(10)), "background work still running");
+            Assert.True(SpinWait.SpinUntil(() => !AsyncOperations.IsRunning && !WWW.IsRunning, TimeSpan.FromSeconds(10)), "background work still running");
             EngineLoop.RunFrame();
         }
 

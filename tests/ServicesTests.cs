@@ -228,7 +228,7 @@ namespace DalriVex.Tests
             {
                 AddPromo();
 
-                Assert.True(RunUntil(() => RealPace(SGPromo.IsPromoReady), 20));
+                Assert.True(RunUntil(() => SGPromo.IsPromoReady));
                 Assert.Equal(new[] { 50 }, rewards);
                 var start = server.Requests.First(r => r.Key == "/api/start").Value;
                 Assert.Equal(SGCenter.GetUserId(), start.Element("uuid").Value);
@@ -247,7 +247,7 @@ namespace DalriVex.Tests
             server.Offers.Add(new PromoOffer { Id = 7 });
             server.Offers.Add(new PromoOffer { Id = 8 });
             AddPromo();
-            Assert.True(RunUntil(() => RealPace(Log.Contains("Log: Offer 7 loaded") && Log.Contains("Log: Offer 8 loaded")), 20));
+            Assert.True(RunUntil(() => Log.Contains("Log: Offer 7 loaded") && Log.Contains("Log: Offer 8 loaded")));
             var results = new List<SGPromo.PromoStatusEnum>();
 
             // The close button covers the whole 1x1 banner, centred on the 1280x720 screen; a tap beside it takes the offer.
@@ -264,13 +264,6 @@ namespace DalriVex.Tests
             Assert.Equal(new[] { "0", "1" }, offers.Select(o => o.Element("result").Value).OrderBy(r => r));
             Assert.Equal(new[] { "7", "8" }, offers.Select(o => o.Element("campaign").Value).OrderBy(c => c));
             Assert.False(SGPromo.IsPromoReady);
-        }
-
-        // Frames at the pace of real time: SGPromo gives a request up after 10 s of game time.
-        static bool RealPace(bool done)
-        {
-            Thread.Sleep((int)(EngineLoop.FixedStep * 1000));
-            return done;
         }
 
         // One ended touch after the banner has faded in, then time for it to fade out.
@@ -291,7 +284,7 @@ namespace DalriVex.Tests
             server.Failing = true;
             AddPromo();
 
-            Assert.True(RunUntil(() => Log.Any(l => l.Contains("SGPromo failed")), 20));
+            Assert.True(RunUntil(() => Log.Any(l => l.Contains("SGPromo failed"))));
             SGPromo.PromoStatusEnum? status = null;
             SGPromo.ShowPromo(s => status = s);
 

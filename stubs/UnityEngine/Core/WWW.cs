@@ -2,6 +2,7 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -9,6 +10,8 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+
+        static int running;
 
         volatile bool finished;
         byte[] data;
@@ -21,6 +24,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData)
         {
             this.url = url;
+            Interlocked.Increment(ref running);
             Task.Run(async () =>
             {
                 try
@@ -47,8 +51,12 @@ namespace UnityEngine
                     errorText = e.Message;
                 }
                 finished = true;
+                Interlocked.Decrement(ref running);
             });
         }
+
+        // Test hook: a request has not finished yet.
+        public static bool IsRunning { get { return running > 0; } }
 
         public string url { get; }
 
