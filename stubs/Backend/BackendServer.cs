@@ -7,17 +7,15 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Threading;
 
 namespace DalriVex.Backend
 {
-    public class BackendServer : IDisposable
+    public class BackendServer : LoopbackServer
     {
         // Reply codes of {result:"error", code}; register passes the code on as its status.
         public const int CodeOtherError = 1;
@@ -29,13 +27,8 @@ namespace DalriVex.Backend
         static readonly JsonDocumentOptions readOptions = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
         static readonly string[] tokenPaths = { "/api/get_data", "/api/set_data", "/api/change_did", "/api/set_timer", "/api/get_timers", "/api/ladder", "/api/abuse", "/api/get_facebook_players" };
 
-        readonly HttpListener listener = new HttpListener();
         readonly object sync = new object();
         int nextPid = 1000;
-
-        public string Url { get; private set; }
-
-        public int Port { get; private set; }
 
         public string DataFolder { get; private set; }
 
@@ -51,17 +44,8 @@ namespace DalriVex.Backend
         // Port 0 picks a free port.
         public static BackendServer Start(int port, string dataFolder)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            var server = new BackendServer { Port = port, Url = "http://127.0.0.1:" + port, DataFolder = dataFolder };
-            server.listener.Prefixes.Add(server.Url + "/");
-            server.listener.Start();
-            new Thread(server.Loop) { IsBackground = true, Name = "Backend" }.Start();
+            var server = new BackendServer { DataFolder = dataFolder };
+            server.Listen(port, "Backend");
             return server;
         }
 
@@ -73,52 +57,7 @@ namespace DalriVex.Backend
             }
         }
 
-        // Close alone: after Stop, Close would bind the port once more for a moment, and a
-        // request arriving then throws inside HttpListener.
-        public void Stop()
-        {
-            listener.Close();
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
-        void Loop()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                try
-                {
-                    Serve(context);
-                }
-                catch (Exception e)
-                {
-                    // A broken request (a bad zip ...) is answered 500.
-                    Console.Error.WriteLine("Backend: " + e.Message);
-                    try
-                    {
-                        context.Response.StatusCode = 500;
-                        context.Response.Close();
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-            }
-        }
-
-        void Serve(HttpListenerContext context)
+        protected override void Serve(HttpListenerContext context)
         {
             // The raw query is split by hand: base64 tokens carry '+', which the usual decoding turns into a space.
             var raw = context.Request.RawUrl ?? "/";
