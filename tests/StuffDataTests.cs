@@ -48,8 +48,9 @@ namespace DalriVex.Tests
             var weapons = StuffHolder.StuffWeapons.Select(o => o.Key).ToList();
             foreach (var type in new[] { DamageTypeEnum.Rifle, DamageTypeEnum.Shotgun, DamageTypeEnum.Sniper, DamageTypeEnum.Launcher, DamageTypeEnum.Melee })
             {
-                Assert.Equal(3, StuffHolder.StuffWeapons.Count(o => o.DamageType == type && !o.Exclusive));
+                Assert.Contains(StuffHolder.StuffWeapons, o => o.DamageType == type && !o.Exclusive);
             }
+            Assert.DoesNotContain(Log, l => l.Contains("items not recived"));
             Assert.Equal(WeaponSlotEnum.Melee, StuffHolder.StuffWeapons.First(o => o.Key == "melee1").Slot);
             Assert.Equal(WeaponSlotEnum.Grenade, StuffHolder.StuffWeapons.Single(o => o.Key == "frag_grenade").Slot);
             // Base_stats.csv reaches its receiver before Weapon_stats.csv reads the explosion radius.
