@@ -69,14 +69,14 @@ namespace DalriVex.Tests
         }
 
         [Fact]
-        public void TheShopsRealMoneyOffersGetStorePricesAndAPurchaseIsDeclined()
+        public void TheShopsRealMoneyOffersShowTheSheetsPricesAndAPurchaseIsDeclined()
         {
             StartBackend();
             StartGame();
             var item = StuffHolder.Sales.First(o => o.Key == "gold_550");
             var results = new List<bool>();
 
-            Assert.Equal("$0.99", item.DisplayPrice);
+            Assert.Equal("$4.99", item.DisplayPrice);
             IapManager.Buy(item, results.Add);
 
             Assert.Equal(new[] { false }, results);

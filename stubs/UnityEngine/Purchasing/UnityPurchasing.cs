@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing.UnityPurchasing: a local store that answers unpaid.
-// Initialising succeeds with the configured products at a fixed price; a purchase fails as
-// PaymentDeclined unless a test has set TestApprovePurchases.
+// Initialising succeeds with the configured products, which carry no store price (the game then
+// shows its own); a purchase fails as PaymentDeclined unless a test has set TestApprovePurchases.
 using System;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
@@ -22,7 +22,7 @@ namespace UnityEngine.Purchasing
             var products = new List<Product>();
             foreach (var definition in builder.products)
             {
-                products.Add(new Product(definition, new ProductMetadata("$0.99", definition.id, string.Empty, "USD", 0.99m), true));
+                products.Add(new Product(definition, new ProductMetadata(string.Empty, string.Empty, 0m), true));
             }
             if (products.Count == 0)
             {
@@ -50,7 +50,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(string productId)
             {
                 var product = products.WithID(productId)
-                    ?? new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata(string.Empty, productId, string.Empty, string.Empty, 0m), false);
+                    ?? new Product(new ProductDefinition(productId, ProductType.Consumable), new ProductMetadata(string.Empty, string.Empty, 0m), false);
                 InitiatePurchase(product);
             }
 
