@@ -1,15 +1,10 @@
-// Stand-in for the AppsFlyer SDK's AppsFlyer class: records the values it is given, sends nothing.
+// Stand-in for the AppsFlyer SDK's AppsFlyer class: records the app id it is given, sends nothing.
 public static class AppsFlyer
 {
-    public static bool IsDebug { get; private set; }
-
     public static string AppId { get; private set; }
-
-    public static string DevKey { get; private set; }
 
     public static void setIsDebug(bool shouldEnable)
     {
-        IsDebug = shouldEnable;
     }
 
     public static void setAppID(string appId)
@@ -19,6 +14,5 @@ public static class AppsFlyer
 
     public static void init(string devKey)
     {
-        DevKey = devKey;
     }
 }

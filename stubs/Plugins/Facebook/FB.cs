@@ -6,9 +6,8 @@ namespace Facebook.Unity
 {
     public static class FB
     {
-        // Test hooks: when TestUserId is set, LogInWithReadPermissions succeeds as that user.
+        // Test hook: when TestUserId is set, LogInWithReadPermissions succeeds as that user.
         public static string TestUserId;
-        public static string TestToken;
 
         public static bool IsInitialized { get; private set; }
 
@@ -40,7 +39,7 @@ namespace Facebook.Unity
             var result = new FacebookResult();
             if (TestUserId != null)
             {
-                AccessToken.CurrentAccessToken = new AccessToken(TestToken ?? "test-token", TestUserId);
+                AccessToken.CurrentAccessToken = new AccessToken("test-token", TestUserId);
                 result.AccessToken = AccessToken.CurrentAccessToken;
             }
             else

@@ -8,11 +8,6 @@ namespace InControl
 
         public bool IsPressed { get; private set; }
 
-        public bool WasPressed
-        {
-            get { return IsPressed && !lastPressed; }
-        }
-
         public bool WasReleased
         {
             get { return !IsPressed && lastPressed; }

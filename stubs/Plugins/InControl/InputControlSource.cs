@@ -3,13 +3,10 @@ namespace InControl
 {
     public class InputControlSource
     {
-        public InputControlSource(bool isButton, int index)
+        public InputControlSource(int index)
         {
-            IsButton = isButton;
             Index = index;
         }
-
-        public bool IsButton { get; private set; }
 
         public int Index { get; private set; }
     }

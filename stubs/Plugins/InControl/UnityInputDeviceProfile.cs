@@ -26,12 +26,12 @@ namespace InControl
 
         protected static InputControlSource Analog(int index)
         {
-            return new InputControlSource(false, index);
+            return new InputControlSource(index);
         }
 
         protected static InputControlSource Button(int index)
         {
-            return new InputControlSource(true, index);
+            return new InputControlSource(index);
         }
     }
 }

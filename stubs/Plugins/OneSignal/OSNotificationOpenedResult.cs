@@ -1,5 +1,4 @@
 // Stand-in for the OneSignal SDK's OSNotificationOpenedResult.
 public class OSNotificationOpenedResult
 {
-    public OSNotification notification;
 }

@@ -7,8 +7,6 @@ namespace UnityEngine.Advertisements
         // Test hook: when set, every placement is ready and Show answers with this result.
         public static ShowResult? TestResult { get; set; }
 
-        public static bool isInitialized { get; private set; }
-
         public static bool isShowing
         {
             get { return false; }
@@ -16,7 +14,6 @@ namespace UnityEngine.Advertisements
 
         public static void Initialize(string gameId, bool testMode)
         {
-            isInitialized = true;
         }
 
         public static bool IsReady(string placementId)

@@ -21,11 +21,6 @@ namespace UnityEngine.Purchasing
             get { return definitions; }
         }
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProducts(new[] { new ProductDefinition(id, type) });
-        }
-
         // A product id already added is kept once.
         public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> products)
         {

@@ -19,10 +19,5 @@ namespace UnityEngine.Purchasing
         public string receipt { get; internal set; }
 
         public string transactionID { get; internal set; }
-
-        public bool hasReceipt
-        {
-            get { return !string.IsNullOrEmpty(receipt); }
-        }
     }
 }

@@ -1,3 +1,4 @@
+// Stand-in for Unity's UnityEngine.AudioListener: the global volume as a plain value; nothing is heard.
 namespace UnityEngine
 {
     public class AudioListener : Behaviour

@@ -22,11 +22,6 @@ namespace UnityEngine
             Answer(callback);
         }
 
-        public static void ReportScore(long score, string board, Action<bool> callback)
-        {
-            Answer(callback);
-        }
-
         public static void ShowAchievementsUI()
         {
         }
