@@ -371,6 +371,36 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
+        /// The master keeps its new online room open for the matchmaking time: another device
+        /// looking for the same map and game type joins it, and the match starts for both.
+        /// </summary>
+        [Fact]
+        public void ASecondDeviceFindsTheMastersOnlineRoomAndBothPlayTheMatch()
+        {
+            StartInHangar();
+            Main.Instance.Data.Set("current_selected_map", StuffHolder.Maps.First(o => o.Key == "u1_arena"));
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Online);
+            Assert.True(RunUntil(() => Main.Instance.PhotonClient.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby));
+            Main.Send("play", null);
+            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "CombatState"));
+
+            var other = new ExitGames.Client.Photon.LoadBalancing.LoadBalancingClient { NickName = "Other" };
+            other.ConnectToRegionMaster(null);
+            Assert.True(RunGame(1f, () => { other.Service(EngineLoop.FixedStep); return other.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby; }));
+            other.OpJoinRandomRoom(new ExitGames.Client.Photon.Hashtable { { "MapKey", "u1_arena" }, { "GameType", (int)GameTypeEnum.Deathmatch }, { "Opened", true } }, 4);
+            RunGame(0.1f, () => { other.Service(EngineLoop.FixedStep); return false; });
+
+            Assert.NotNull(other.CurrentRoom);
+            Assert.Equal(Room.Name, other.CurrentRoom.Name);
+            Assert.Equal(GameRoom.GameStatusEnum.WaitForOtherPlayers, Room.GameStatus);
+            Assert.Contains(Room.Players.Values, o => o is RemotePlayer && o.NickName == "Other");
+            Assert.True(RunGame(StuffHolder.Stats.MatchmakingDuration, () => { other.Service(EngineLoop.FixedStep); return Room.GameStatus == GameRoom.GameStatusEnum.Started; }));
+            RunGame(0.1f, () => { other.Service(EngineLoop.FixedStep); return false; });
+            Assert.Equal((int)GameRoom.GameStatusEnum.Started, other.CurrentRoom.CustomProperties["GS"]);
+            Assert.Equal(false, other.CurrentRoom.CustomProperties["Opened"]);
+        }
+
+        /// <summary>
         /// Bots pick the nearest visible enemy within 10 units, go for it along the waypoints and
         /// fire at it: a charge leaves a bot that has moved from its spawn point, aimed at a player
         /// within range.

@@ -245,8 +245,8 @@ namespace DalriVex.Tests
             Assert.False(main.IsOfflineMode);
             DalriVex.FlatArmy2.Main.Send("play");
             Assert.True(RunUntil(() => StateName == "CombatState", 10));
-            // The master started the match (offline and online).
-            Assert.Equal(2, Log.Count(l => l.Contains("ROOM CLOSED")));
+            // The offline match started at once; online the master's room waits for others.
+            Assert.Equal(1, Log.Count(l => l.Contains("ROOM CLOSED")));
             DalriVex.FlatArmy2.Main.Send("back");
             DalriVex.FlatArmy2.Main.Send("messagebox_closed", null, "leave", 0);
             Assert.Equal("HangarState", StateName);

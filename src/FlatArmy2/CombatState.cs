@@ -1,3 +1,4 @@
+using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
 using UnityEngine;
 
@@ -10,12 +11,27 @@ namespace DalriVex.FlatArmy2
     [State("CombatState")]
     class CombatState : State
     {
+        private float enteredAt;
+
         public override string Enter(string prevState, params object[] args)
         {
             Debug.Log("--------- CombatState ---------");
             Data = Main.Instance.Data;
             Analytics.LogScreen("Combat");
+            enteredAt = Time.time;
             return base.Enter(prevState, args);
+        }
+
+        public override void Service()
+        {
+            base.Service();
+            // The master keeps a room that is still open for the matchmaking time, or until it is
+            // full, then starts the match.
+            var room = Main.Instance.PhotonClient.CurrentRoom;
+            if (room != null && room.GameStatus == GameRoom.GameStatusEnum.WaitForOtherPlayers && room.GetCustomProperty<bool>("Opened", false)
+                && Main.Instance.PhotonClient.LocalPlayer.IsMasterClient
+                && (room.PlayerCount >= room.MaxPlayers || Time.time - enteredAt >= StuffHolder.Stats.MatchmakingDuration))
+                room.StartGame();
         }
 
         public override string Event(string name, params object[] args)

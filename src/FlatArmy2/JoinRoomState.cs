@@ -7,7 +7,7 @@ namespace DalriVex.FlatArmy2
 {
     /// <summary>
     /// Joins a room for the RoomSettings of args[0]: offline a room of its own; online an open room
-    /// of the same map and game type, else a new one. The master starts the match.
+    /// of the same map and game type, else a new one.
     /// </summary>
     [State("JoinRoomState")]
     class JoinRoomState : State
@@ -58,8 +58,9 @@ namespace DalriVex.FlatArmy2
         {
             Main.Instance.PhotonClient.OnJoinRoom -= OnJoinRoom;
             var room = Main.Instance.PhotonClient.CurrentRoom;
-            // Offline the local player is alone in the room.
-            if (Main.Instance.IsOfflineMode || Main.Instance.PhotonClient.LocalPlayer.IsMasterClient)
+            // Offline the local player is alone in the room; online the master starts it from
+            // CombatState once others have had time to join.
+            if (Main.Instance.IsOfflineMode)
                 room.StartGame();
             SceneLoadingFader.Hide();
             Parent.ChangeState("CombatState", room);
