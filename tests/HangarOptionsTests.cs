@@ -59,10 +59,10 @@ namespace DalriVex.Tests
             EngineLoop.RunFrame();
         }
 
-        static ListItemSelector StickerSelector()
+        static ListItemSelector Selector(string dataName)
         {
             var selector = Make<ListItemSelector>();
-            selector.dataName = "sticks_type_selector";
+            selector.dataName = dataName;
             Parts(selector, "valueText", "leftButton", "rightButton");
             Activate(selector);
             EngineLoop.RunFrame();
@@ -104,7 +104,7 @@ namespace DalriVex.Tests
         public void StickersSoundAndBloodAreSetFromTheSelectorAndTheGamepad()
         {
             StartInHangar();
-            var selector = StickerSelector();
+            var selector = Selector("sticks_type_selector");
             BuildOptions();
             Main.Instance.PanelSelect(PanelEnum.Options);
             Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
@@ -132,6 +132,44 @@ namespace DalriVex.Tests
             Assert.False(Options.SoundMusic);
             Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
             Assert.False(SGPlayerPrefs.GetBool("options_IsBloodEnabled", true));
+        }
+
+        static IEnumerable<string> Offered(string dataName)
+        {
+            return Model.Get<List<ISelectorItem>>(ListItemSelector.ValuesDataname(dataName)).Select(o => o.SelectorKey);
+        }
+
+        /// <summary>
+        /// The mission selectors offer the enabled game types and the maps open at the player's
+        /// level, and "play" starts the match chosen with them.
+        /// </summary>
+        [Fact]
+        public void TheMissionSelectorsOfferWhatTheLevelOpensAndPlayStartsTheChoice()
+        {
+            StartInHangar();
+            Assert.Equal(new[] { "deathmatch" }, Offered("mission_gametype"));
+            Assert.Equal(new[] { "random", "u4_city", "u1_arena" }, Offered("current_selected_map"));
+
+            // Back from a match at level 3.
+            CharacterData.Instance.Info.Level = 3;
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Offline);
+            Main.Send("play");
+            Assert.True(RunUntil(() => StateName == "CombatState"));
+            Main.Send("messagebox_closed", null, "leave", 0);
+            Assert.True(RunUntil(() => StateName == "HangarState" && SceneManager.GetActiveScene().buildIndex == 2));
+            Assert.Equal(new[] { "deathmatch", "team_deathmatch", "collect" }, Offered("mission_gametype"));
+            Assert.Equal(new[] { "random", "u4_city", "u1_arena", "u2_base" }, Offered("current_selected_map"));
+
+            var types = Selector("mission_gametype");
+            var maps = Selector("current_selected_map");
+            types.rightButton.onClick.Invoke();
+            for (var i = 0; i < 3; i++)
+                maps.rightButton.onClick.Invoke();
+            Main.Send("play");
+            Assert.True(RunUntil(() => StateName == "CombatState"));
+            var room = Main.Instance.PhotonClient.CurrentRoom;
+            Assert.Equal(GameTypeEnum.TeamDeathmatch, room.GameType);
+            Assert.Equal("u2_base", room.GetCustomProperty<string>("MapKey"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Interface;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
@@ -19,12 +20,17 @@ namespace DalriVex.FlatArmy2
             Debug.Log("--------- HangarState ---------");
             Data = Main.Instance.Data;
             Data.Set(SquadSetupState.GameInfo, null);
-            // The mission panel picks these; until it does, the first open game type and map
-            // ("random").
+            // The mission panel's selectors offer the enabled game types and maps open at the
+            // player's level; until one is chosen, the first of each.
+            var level = (int)CharacterData.Instance.Info.Level;
+            var gameTypes = StuffHolder.GameTypes.Where(o => o.Enabled && o.Type != GameTypeEnum.Tutorial && StuffHolder.GameTypeLevel(o.Type) <= level).Cast<ISelectorItem>().ToList();
+            var maps = StuffHolder.Maps.Where(o => o.Enabled && o.MinLevel <= level).Cast<ISelectorItem>().ToList();
+            Data.Set(ListItemSelector.ValuesDataname("mission_gametype"), gameTypes);
+            Data.Set(ListItemSelector.ValuesDataname("current_selected_map"), maps);
             if (Data.Get("mission_gametype") == null)
-                Data.Set("mission_gametype", StuffHolder.GameTypes.FirstOrDefault(o => o.Enabled && o.Type != GameTypeEnum.Tutorial));
+                Data.Set("mission_gametype", gameTypes.FirstOrDefault());
             if (Data.Get("current_selected_map") == null)
-                Data.Set("current_selected_map", StuffHolder.Maps.FirstOrDefault(o => o.Enabled));
+                Data.Set("current_selected_map", maps.FirstOrDefault());
             Main.Instance.PanelSelect(PanelEnum.MainScreen);
             Analytics.LogScreen("Hangar");
 
