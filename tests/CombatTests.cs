@@ -401,6 +401,29 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
+        /// A squad's master plays on with "next game": the squad of the third round still lists
+        /// the master once.
+        /// </summary>
+        [Fact]
+        public void ASquadsThirdRoundListsItsMasterOnce()
+        {
+            StartInHangar();
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Friends);
+            Assert.True(RunUntil(() => Log.Any(l => l.Contains("Online client READY"))));
+            Main.Send("play", null);
+            for (var round = 1; round < 3; round++)
+            {
+                Main.Send(SquadSetupState.PlayButton);
+                Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "CombatState" && Room.GameStatus == GameRoom.GameStatusEnum.Started));
+                AdvanceServerClock(200);
+                Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "RewardState"));
+                Main.Send(RewardState.Events.NextGameButton);
+                Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "SquadSetupState"));
+            }
+            Assert.Equal(new[] { "Tester" }, Main.Instance.Data.Get<DalriVex.FlatArmy2.Interface.SquadGameInfo>(SquadSetupState.GameInfo).Players.Select(o => o.Nickname));
+        }
+
+        /// <summary>
         /// Bots pick the nearest visible enemy within 10 units, go for it along the waypoints and
         /// fire at it: a charge leaves a bot that has moved from its spawn point, aimed at a player
         /// within range.

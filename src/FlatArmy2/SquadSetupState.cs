@@ -116,6 +116,8 @@ namespace DalriVex.FlatArmy2
 
                 // Published before the master listens for status changes, so members see the squad
                 // with the master in it.
+                // After "next game" the last round's list holds the master already.
+                gameInfo.Players.RemoveAll(o => o.Nickname == selfInfo.Nickname);
                 gameInfo.Players.Add(selfInfo);
                 Data.Set(GameInfo, gameInfo);
 
