@@ -401,16 +401,25 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
+        /// From the hangar, once it has connected to Photon, to the squad lobby as its master.
+        /// </summary>
+        void StartSquad()
+        {
+            StartInHangar();
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Friends);
+            Assert.True(RunUntil(() => Log.Any(l => l.Contains("Online client READY"))));
+            Main.Send("play", null);
+            Assert.Equal("SquadSetupState", Main.Instance.StateMachine.StateName);
+        }
+
+        /// <summary>
         /// A squad's master plays on with "next game": the squad of the third round still lists
         /// the master once.
         /// </summary>
         [Fact]
         public void ASquadsThirdRoundListsItsMasterOnce()
         {
-            StartInHangar();
-            Main.Send("set_mission_type_tab", null, CombatModeEnum.Friends);
-            Assert.True(RunUntil(() => Log.Any(l => l.Contains("Online client READY"))));
-            Main.Send("play", null);
+            StartSquad();
             for (var round = 1; round < 3; round++)
             {
                 Main.Send(SquadSetupState.PlayButton);
@@ -421,6 +430,26 @@ namespace DalriVex.Tests
                 Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "SquadSetupState"));
             }
             Assert.Equal(new[] { "Tester" }, Main.Instance.Data.Get<DalriVex.FlatArmy2.Interface.SquadGameInfo>(SquadSetupState.GameInfo).Players.Select(o => o.Nickname));
+        }
+
+        /// <summary>
+        /// A squad's play with the Photon client out of the lobby shows the connection problem;
+        /// closing it returns to the hangar.
+        /// </summary>
+        [Fact]
+        public void ASquadPlayWhileDisconnectedReturnsToTheHangar()
+        {
+            StartSquad();
+            var boxes = new List<MessageContent>();
+            Main.Instance.Data.EventManager.AddEvent(MessageBox.Events.MessageBoxShow, a => boxes.Add((MessageContent)a.Args[0]));
+            Main.Instance.PhotonClient.Disconnect();
+            Main.Send(SquadSetupState.PlayButton);
+            Assert.True(RunUntil(() => boxes.Count > 0, 3));
+            Assert.Equal("JoinSquadRoomState", Main.Instance.StateMachine.StateName);
+            Assert.Equal(MessageBox.Ids.FatalMsgBox, boxes.Single().Id);
+            Assert.Equal(L._("connection_problem"), boxes.Single().Text);
+            Main.Send("messagebox_closed", null, MessageBox.Ids.FatalMsgBox, 0);
+            Assert.Equal("HangarState", Main.Instance.StateMachine.StateName);
         }
 
         /// <summary>

@@ -36,6 +36,13 @@ namespace DalriVex.FlatArmy2
             if (scene.buildIndex != 3)
                 return;
             SceneManager.sceneLoaded -= OnSceneLoaded;
+            // Rooms are made and joined from the lobby only: without it the join fails as
+            // JoinRoomState's does.
+            if (Main.Instance.PhotonClient.State != ClientState.JoinedLobby)
+            {
+                Main.Send(MessageBox.Events.MessageBoxShow, this, MessageContent.GetWindow(MessageBox.Ids.FatalMsgBox, L._("connection_problem"), "ok"));
+                return;
+            }
             Main.Instance.PhotonClient.OnJoinRoom += OnJoinRoom;
             joining = true;
             TryJoin();
