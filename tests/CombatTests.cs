@@ -371,6 +371,88 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
+        /// The master keeps its new online room open for the matchmaking time: another device
+        /// looking for the same map and game type joins it, and the match starts for both.
+        /// </summary>
+        [Fact]
+        public void ASecondDeviceFindsTheMastersOnlineRoomAndBothPlayTheMatch()
+        {
+            StartInHangar();
+            Main.Instance.Data.Set("current_selected_map", StuffHolder.Maps.First(o => o.Key == "u1_arena"));
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Online);
+            Assert.True(RunUntil(() => Main.Instance.PhotonClient.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby));
+            Main.Send("play", null);
+            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "CombatState"));
+
+            var other = new ExitGames.Client.Photon.LoadBalancing.LoadBalancingClient { NickName = "Other" };
+            other.ConnectToRegionMaster(null);
+            Assert.True(RunGame(1f, () => { other.Service(EngineLoop.FixedStep); return other.State == ExitGames.Client.Photon.LoadBalancing.ClientState.JoinedLobby; }));
+            other.OpJoinRandomRoom(new ExitGames.Client.Photon.Hashtable { { "MapKey", "u1_arena" }, { "GameType", (int)GameTypeEnum.Deathmatch }, { "Opened", true } }, 4);
+            RunGame(0.1f, () => { other.Service(EngineLoop.FixedStep); return false; });
+
+            Assert.NotNull(other.CurrentRoom);
+            Assert.Equal(Room.Name, other.CurrentRoom.Name);
+            Assert.Equal(GameRoom.GameStatusEnum.WaitForOtherPlayers, Room.GameStatus);
+            Assert.Contains(Room.Players.Values, o => o is RemotePlayer && o.NickName == "Other");
+            Assert.True(RunGame(StuffHolder.Stats.MatchmakingDuration, () => { other.Service(EngineLoop.FixedStep); return Room.GameStatus == GameRoom.GameStatusEnum.Started; }));
+            RunGame(0.1f, () => { other.Service(EngineLoop.FixedStep); return false; });
+            Assert.Equal((int)GameRoom.GameStatusEnum.Started, other.CurrentRoom.CustomProperties["GS"]);
+            Assert.Equal(false, other.CurrentRoom.CustomProperties["Opened"]);
+        }
+
+        /// <summary>
+        /// From the hangar, once it has connected to Photon, to the squad lobby as its master.
+        /// </summary>
+        void StartSquad()
+        {
+            StartInHangar();
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Friends);
+            Assert.True(RunUntil(() => Log.Any(l => l.Contains("Online client READY"))));
+            Main.Send("play", null);
+            Assert.Equal("SquadSetupState", Main.Instance.StateMachine.StateName);
+        }
+
+        /// <summary>
+        /// A squad's master plays on with "next game": the squad of the third round still lists
+        /// the master once.
+        /// </summary>
+        [Fact]
+        public void ASquadsThirdRoundListsItsMasterOnce()
+        {
+            StartSquad();
+            for (var round = 1; round < 3; round++)
+            {
+                Main.Send(SquadSetupState.PlayButton);
+                Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "CombatState" && Room.GameStatus == GameRoom.GameStatusEnum.Started));
+                AdvanceServerClock(200);
+                Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "RewardState"));
+                Main.Send(RewardState.Events.NextGameButton);
+                Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "SquadSetupState"));
+            }
+            Assert.Equal(new[] { "Tester" }, Main.Instance.Data.Get<DalriVex.FlatArmy2.Interface.SquadGameInfo>(SquadSetupState.GameInfo).Players.Select(o => o.Nickname));
+        }
+
+        /// <summary>
+        /// A squad's play with the Photon client out of the lobby shows the connection problem;
+        /// closing it returns to the hangar.
+        /// </summary>
+        [Fact]
+        public void ASquadPlayWhileDisconnectedReturnsToTheHangar()
+        {
+            StartSquad();
+            var boxes = new List<MessageContent>();
+            Main.Instance.Data.EventManager.AddEvent(MessageBox.Events.MessageBoxShow, a => boxes.Add((MessageContent)a.Args[0]));
+            Main.Instance.PhotonClient.Disconnect();
+            Main.Send(SquadSetupState.PlayButton);
+            Assert.True(RunUntil(() => boxes.Count > 0, 3));
+            Assert.Equal("JoinSquadRoomState", Main.Instance.StateMachine.StateName);
+            Assert.Equal(MessageBox.Ids.FatalMsgBox, boxes.Single().Id);
+            Assert.Equal(L._("connection_problem"), boxes.Single().Text);
+            Main.Send("messagebox_closed", null, MessageBox.Ids.FatalMsgBox, 0);
+            Assert.Equal("HangarState", Main.Instance.StateMachine.StateName);
+        }
+
+        /// <summary>
         /// Bots pick the nearest visible enemy within 10 units, go for it along the waypoints and
         /// fire at it: a charge leaves a bot that has moved from its spawn point, aimed at a player
         /// within range.
