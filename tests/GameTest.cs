@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using DalriVex.Backend;
+using DalriVex.Center;
 using DalriVex.FlatArmy2;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
@@ -49,13 +50,13 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// Runs one frame once the game's background work (AsyncOperations: the bots' path search)
-        /// and its web requests are back, as they are within a frame or two of the game on a local
-        /// server. A test's frames are far shorter, and the thread pool that runs the work also
-        /// runs the test, so a fixed wait would not do.
+        /// and its web requests (WWW, SGWebRequest's backend calls) are back, as they are within a
+        /// frame or two of the game on a local server. A test's frames are far shorter, and the
+        /// thread pool that runs the work also runs the test, so a fixed wait would not do.
         /// </summary>
         protected static void RunFrame()
         {
-            Assert.True(SpinWait.SpinUntil(() => !AsyncOperations.IsRunning && !WWW.IsRunning, TimeSpan.FromSeconds(10)), "background work still running");
+            Assert.True(SpinWait.SpinUntil(() => !AsyncOperations.IsRunning && !WWW.IsRunning && !SGWebRequest.IsRunning, TimeSpan.FromSeconds(10)), "background work still running");
             EngineLoop.RunFrame();
         }
 

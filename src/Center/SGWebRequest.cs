@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace DalriVex.Center
@@ -21,9 +22,15 @@ namespace DalriVex.Center
 
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
+        static int running;
+
+        // Test hook, as WWW.IsRunning: a request has not finished yet.
+        public static bool IsRunning { get { return running > 0; } }
+
         public static RequestResult Send(string url, string body, Action<string> callback, bool useZip)
         {
             var result = new RequestResult { Callback = callback };
+            Interlocked.Increment(ref running);
             Task.Run(async () =>
             {
                 try
@@ -42,6 +49,7 @@ namespace DalriVex.Center
                     result.Exception = e;
                 }
                 result.IsDone = true;
+                Interlocked.Decrement(ref running);
             });
             return result;
         }
