@@ -136,17 +136,9 @@ namespace DalriVex
                 if (!timerInfo.enabled || Time.time - timerInfo.lastCall < timerInfo.timerInfo.delay)
                     continue;
                 timerInfo.lastCall = Time.time;
+                timerInfo.method.Invoke(target, null);
                 if (timerInfo.timerInfo.oneTime)
                     timerInfo.enabled = false;
-                // Logged like a task's, so one failing timer does not stop the others.
-                try
-                {
-                    timerInfo.method.Invoke(target, null);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException);
-                }
             }
             // Iterates a copy so actions may add or remove tasks while running; a task is removed
             // before it runs, so throwing does not repeat it.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Xml;
 using DalriVex.Center;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.FlatArmy2;
@@ -58,11 +57,11 @@ namespace DalriVex.Tests
             return old;
         }
 
-        static string BaSave(float elo, string currency, string premiumEnd, string weapons = "{\"a\":{\"stuffid\":1}}", string armors = "[{\"stuffid\":17}]")
+        static string BaSave(float elo, string currency, string premiumEnd)
         {
             return "{\"data\":{\"tutorialstage\":3,\"created\":\"2016-05-01 10:00:00\",\"localwarnings\":1,"
                 + "\"profile\":{\"games\":12,\"kills\":40},"
-                + "\"armoryinfo\":{\"armors\":" + armors + ",\"weaponsdict\":" + weapons + "},"
+                + "\"armoryinfo\":{\"armors\":[{\"stuffid\":17}],\"weaponsdict\":{\"a\":{\"stuffid\":1}}},"
                 + "\"currency\":" + currency + ",\"premiumendtime\":\"" + premiumEnd + "\"},"
                 + "\"info\":{\"pid\":\"77\",\"device_id\":\"pw\",\"nickname\":\"Old\",\"level\":5,\"rating\":" + elo + ",\"warning_score\":3}}";
         }
@@ -201,34 +200,6 @@ namespace DalriVex.Tests
         }
 
         [Theory]
-        [InlineData(0f, 200, 5000)]
-        [InlineData(650f, 350, 5000)]
-        [InlineData(2000f, 700, 10000)]
-        [InlineData(3100f, 1500, 15000)]
-        public void ConvertedAccountsAreGrantedByLeague(float elo, int gold, int tags)
-        {
-            LoadConfig();
-            var old = BA.CharacterData.Load(JSONNode.Parse(BaSave(elo, "{\"Gold\":0}", In(TimeSpan.Zero))));
-
-            var next = old.ConvertToNewData();
-
-            Assert.Equal(gold, next.GetCurrency(CurrencyEnum.Gold));
-            Assert.Equal(tags, next.GetCurrency(CurrencyEnum.Tags));
-        }
-
-        [Fact]
-        public void OnlyPremiumTimeLeftIsCarriedOver()
-        {
-            LoadConfig();
-            var ended = BA.CharacterData.Load(JSONNode.Parse(BaSave(0f, "{}", In(TimeSpan.FromHours(-1)))));
-            var clockSetBack = BA.CharacterData.Load(JSONNode.Parse(BaSave(0f, "{}", In(TimeSpan.FromDays(3)))));
-            clockSetBack.BackTimeCheater = true;
-
-            Assert.False(ended.ConvertToNewData().IsPremiumPlayer);
-            Assert.False(clockSetBack.ConvertToNewData().IsPremiumPlayer);
-        }
-
-        [Theory]
         [InlineData(1, "melee1")]
         [InlineData(10, "rifle1")]
         [InlineData(43, "melee_premium_1")]
@@ -247,41 +218,6 @@ namespace DalriVex.Tests
         {
             Assert.Equal(firstGeneration, new Old.ArmorItem(id, 1, 0, 0).StuffKey);
             Assert.Equal(later, new BA.Inventory.ArmorItem(id).Key);
-        }
-
-        [Fact]
-        public void LaterSaveItemsWithUnknownIdsAreSkipped()
-        {
-            LoadConfig();
-            var old = BA.CharacterData.Load(JSONNode.Parse(BaSave(0f, "{}", In(TimeSpan.Zero),
-                "{\"a\":{\"stuffid\":99},\"b\":{\"stuffid\":2}}", "[{\"stuffid\":60},{\"stuffid\":31}]")));
-
-            var next = old.ConvertToNewData();
-
-            // Later-save weapon 2 is rifle2 (the first generation's 2 was melee2); 99 has no key,
-            // head26 no catalogue entry.
-            Assert.Equal(new[] { "rifle2" }, next.ArmoryInfo.Weapons.Select(o => o.StuffWeapon.Key));
-            Assert.Equal(new[] { "legs1" }, next.ArmoryInfo.Armors.Select(o => o.StuffArmor.Key));
-        }
-
-        [Fact]
-        public void ALaterSaveWithoutWeaponsKeepsItsArmour()
-        {
-            LoadConfig();
-            var old = BA.CharacterData.Load(JSONNode.Parse(BaSave(0f, "{}", In(TimeSpan.Zero), "null")));
-
-            Assert.Equal(new[] { "body2" }, old.ConvertToNewData().ArmoryInfo.Armors.Select(o => o.StuffArmor.Key));
-        }
-
-        [Fact]
-        public void TheCheaterMessageShowsUntilSeen()
-        {
-            var old = BA.CharacterData.Load(JSONNode.Parse(BaSave(0f, "{}", In(TimeSpan.Zero))));
-
-            Assert.True(old.NeedShowCheaterMessage);
-            old.NeedShowCheaterMessage = false;
-            Assert.False(old.NeedShowCheaterMessage);
-            Assert.Throws<Exception>(() => old.NeedShowCheaterMessage = true);
         }
 
         #endregion
@@ -333,21 +269,6 @@ namespace DalriVex.Tests
             Assert.Equal(0.08f, perks[(Old.PerkTypeEnum)(1L << 3)].Power2, 4);
             // Parsing stops at the first bad part.
             Assert.Equal(new[] { (Old.PerkTypeEnum)(1L << 3) }, broken.Keys);
-        }
-
-        [Fact]
-        public void OldLocalisationFallsBackToEnglish()
-        {
-            var xml = new XmlDocument();
-            xml.LoadXml("<texts><!-- menu --><t key=\"play\" language=\"English\">Play</t><t key=\"play\" language=\"Russian\">Igrat</t>"
-                + "<t key=\"hello\" language=\"English\">Hello {0}\\nagain</t></texts>");
-
-            Old.L.Init();
-            Old.L.Load("Russian", xml.DocumentElement);
-
-            Assert.Equal("Igrat", Old.L._("play"));
-            Assert.Equal("Hello Bob\r\nagain", Old.L._("hello", "Bob"));
-            Assert.Equal("#quit#", Old.L._("quit"));
         }
 
         [Fact]

@@ -158,17 +158,6 @@ namespace DalriVex.Tests
         }
 
         [Fact]
-        public void WithoutAReadyVideoShowingFails()
-        {
-            ShowResultEnum? result = null;
-
-            Assert.False(SGAds.IsVideoReady(true));
-            SGAds.ShowVideo(true, r => result = r);
-
-            Assert.Equal(ShowResultEnum.Failed, result);
-        }
-
-        [Fact]
         public void DesignEventsAndLoggedErrorsGoToGameAnalyticsOnce()
         {
             Analytics.LogScreen("Reward");

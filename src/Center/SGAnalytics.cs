@@ -78,7 +78,7 @@ namespace DalriVex.Center
 
 			instance.sentErrors = new List<string>();
 
-			if (!string.IsNullOrEmpty(instance.appsFlyerKey))
+			if (instance.appsFlyerKey.Length > 0)
 			{
 				AppsFlyer.setIsDebug(Debug.isDebugBuild);
 				AppsFlyer.setAppID(Bundle.identifier);

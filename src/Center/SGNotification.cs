@@ -23,8 +23,8 @@ namespace DalriVex.Center
 
         private void Awake()
         {
-            // Without an app id (null or empty) OneSignal is not set up.
-            if (!string.IsNullOrEmpty(oneSignalAppId))
+            // A null app id passes this check; only an empty one skips OneSignal setup.
+            if (oneSignalAppId != string.Empty)
             {
                 OneSignal.UnityBuilder unityBuilder = OneSignal.StartInit(oneSignalAppId, googleProjectId);
                 // Handler delegates are cached in static fields, so repeated Awake calls reuse the

@@ -29,7 +29,7 @@ namespace DalriVex.FlatArmy
 
         public static string _(string key, params object[] args)
         {
-            return string.Format(Localization.GetString(key), args);
+            return FlatArmy2.L._(key, args);
         }
 
         public static Texture T(string key)

@@ -32,7 +32,7 @@ namespace DalriVex.FlatArmy
         public void SwitchToLocale(string language)
         {
             // Load must come first; otherwise locales is null and this loop throws.
-            foreach (XmlNode value in locales.SelectNodes("*"))
+            foreach (XmlNode value in locales.ChildNodes)
             {
                 string key = value.GetAttrStr("key");
                 string lang = value.GetAttrStr("language");

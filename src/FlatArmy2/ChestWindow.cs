@@ -189,7 +189,7 @@ namespace DalriVex.FlatArmy2
         void OnWatchVideo()
         {
             // Without a ready video the player gets a notice and no key.
-            if(SGAds.IsVideoReady(true))
+            if(SGAds.IsVideoReady())
             {
                 SGAds.ShowVideo(true, (result) =>
                 {

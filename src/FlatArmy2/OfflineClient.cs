@@ -56,7 +56,8 @@ namespace DalriVex.FlatArmy2
 			CurrentRoom.LoadBalancingClient = this;
 			CurrentRoom.IsLocalClientInside = true;				
 				
-			// Entering Joined raises OnJoinRoom (Client.OnStateChanged), once.
+			CallOnJoinRoom();
+			
 			State = ClientState.Joined;
 			
 			OnEnterGameroom();

@@ -223,13 +223,17 @@ namespace DalriVex.FlatArmy2
             bool beautyIsProceeds = false;
 
             // A bool second argument forces every item into the showy queue; a float sets the
-            // pause before closing instead, and without one the pause is the default second.
+            // pause before closing instead. The pause value persists for later calls that pass
+            // none.
             if (args.Args.Length > 1 && args.Args[1] is bool)
             {
                 beautyIsProceeds = (bool)args.Args[1];
             }
 
-            this.waitFormSecontToClose = args.Args.Length > 1 && args.Args[1] is float ? (float)args.Args[1] : 1.0f;
+            if (args.Args.Length > 1 && args.Args[1] is float)
+            {
+                this.waitFormSecontToClose = (float)args.Args[1];
+            }
 
             foreach (var displayItem in contents)
             {

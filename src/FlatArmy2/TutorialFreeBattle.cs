@@ -35,7 +35,7 @@ namespace DalriVex.FlatArmy2
 			if (CharacterData.Instance.TutorOnStage(this.CurrentState))
 			{
 				CharacterData.Instance.TutorCompleteStage(this.CurrentState);
-				Main.Send("rebuild_craft", null);
+				Main.Send("rebuild_craft");
 			}
 		}
 

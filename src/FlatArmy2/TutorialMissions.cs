@@ -115,7 +115,7 @@ namespace DalriVex.FlatArmy2
 			// If "u4_city" is absent, FirstOrDefault gives null and a null map is selected.
 			ISelectorItem map = StuffHolder.Maps.FirstOrDefault(o => o.Key == "u4_city");
 			Model.Set(SELECT_MAP, map);
-			Main.Send("play", null);
+			Main.Send("play");
 		}
 	}
 }

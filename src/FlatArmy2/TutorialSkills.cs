@@ -137,7 +137,7 @@ namespace DalriVex.FlatArmy2
 		{
 			// Sends the apply itself, so the skill is applied whether or not the player pressed
 			// the button.
-			Main.Send("skill_apply_button", this);
+			Main.Send("skill_apply_button", this, null);
 			ShowMessage(GirlSide.Right, 70);
 			uiPanel.FingerMoveToObject("back", 0);
 			SlectButton("back");

@@ -150,7 +150,7 @@ namespace DalriVex.FlatArmy2
                 weapon = nweapon;
                 CharacterData.Instance.ArmoryInfo.EquipWeapon(weapon);
             }
-            Main.Send("selected_group_armory", this, weapon);
+            Main.Send("selected_group_armory", weapon);
             Main.Instance.Data.Set("equip_item_info_state", true);
             Main.Send("update_weapon_info", null, weapon);           
 

@@ -96,7 +96,7 @@ namespace DalriVex.FlatArmy2
                 CharacterData.Instance.ArmoryInfo.EquipWeapon(weapon);
             }
 
-            Main.Send("selected_group_armory", this, weapon);
+            Main.Send("selected_group_armory", weapon);
             Main.Send("equip_item_info", this);
             ShowMessage(GirlSide.Left, 20);
              

@@ -30,7 +30,7 @@ namespace DalriVex.FlatArmy2
             // Clicks are ignored while the cooldown is still running.
             if (this.ElapsedTime.TotalSeconds <= 0)
             {
-                if (SGAds.IsVideoReady(true))
+                if (SGAds.IsVideoReady(false))
                 {
                     this.isPress = true;
 

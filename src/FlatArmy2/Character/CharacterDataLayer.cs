@@ -122,7 +122,7 @@ namespace DalriVex.FlatArmy2.Character
             {
                 local.isPremiumPlayer = data.IsPremiumPlayer;
                 // The last normal key opens the chest of the premium roll (ChestWindow: 5 - place).
-                local.chestKeyCount = gameType != null && gameType.GivesChestsKeys ? Math.Max(0, 5 - local.place) : 0;
+                local.chestKeyCount = Math.Max(0, 5 - local.place);
                 data.Profile.games++;
                 data.Profile.kills += local.kills;
                 data.Profile.deaths += local.deaths;

@@ -21,9 +21,8 @@ namespace DalriVex.FlatArmy2.Stuff
         {
             List<GameTypeInfo> items = LoadData<GameTypeInfo>(data);
 
-            // Every loaded game type is marked as giving experience and chest keys, regardless of
-            // the file.
-            items.ForEach(o => { o.GivesExp = true; o.GivesChestsKeys = true; });
+            // Every loaded game type is marked as giving experience, regardless of the file.
+            items.ForEach(o => o.GivesExp = true);
 
             StuffHolder.GameTypes = items.OrderBy(o => list.IndexOf(o.Type)).ToList();
         }

@@ -104,9 +104,9 @@ namespace DalriVex.FlatArmyBA.Character
 
         public int GetCurrency(CurrencyEnum type)
         {
-            // A currency the save holds no entry for counts as 0.
-            ProtectedInt value;
-            return Currency.TryGetValue(type, out value) ? (int)value : 0;
+            // Throws KeyNotFoundException when the save holds no entry for that currency, because
+            // the dictionary starts empty.
+            return (int)Currency[type];
         }
 
         public bool IsValid()
@@ -251,13 +251,13 @@ namespace DalriVex.FlatArmyBA.Character
             }
             set
             {
-                // Setting false marks the current warnings as seen; only the server can raise the
-                // message, so setting true throws.
+                // Setting true marks the current warnings as seen; the setter then throws for
+                // every value, so callers must expect the exception.
                 if (value)
                 {
-                    throw new Exception("Operation not allowed");
+                    LocalWarnings = Info.Warnings;
                 }
-                LocalWarnings = Info.Warnings;
+                throw new Exception("Operation not allowed");
             }
         }
 

@@ -178,6 +178,7 @@ namespace UnityEngine
             Attach(c);
             if (c is MonoBehaviour mb)
             {
+                EmptySerializedStrings(mb);
                 MonoBehaviour.live.Add(mb);
                 if (activeInHierarchy)
                 {

@@ -123,8 +123,8 @@ namespace DalriVex.FlatArmyBA.Character.Inventory
         {
             base.LoadFromJson(json);
             // Order is whatever order the dictionary enumerates in, and the string keys are
-            // dropped. A save without this section keeps no weapons.
-            Weapons = weaponsDict != null ? weaponsDict.Values.ToList() : new List<WeaponItem>();
+            // dropped. A save without this section leaves weaponsDict null and this line throws.
+            Weapons = weaponsDict.Values.ToList();
         }
 
         public PlayerInventory()

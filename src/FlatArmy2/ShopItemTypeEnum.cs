@@ -1,7 +1,0 @@
-namespace DalriVex.FlatArmy2
-{
-    public enum ShopItemTypeEnum
-    {
-        Armor,
-    }
-}
