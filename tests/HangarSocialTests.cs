@@ -263,6 +263,8 @@ namespace DalriVex.Tests
             StartInHangar();
             var profile = Make<ProfileTabsControl>();
             var toggles = new List<Toggle> { Part<Toggle>(profile), Part<Toggle>(profile) };
+            var group = profile.gameObject.AddComponent<ToggleGroup>();
+            toggles.ForEach(o => o.group = group);
             Set(profile, "toggles", toggles);
             Set(profile, "scrolls", new List<ScrollRect>());
             Parts(profile, "dummy", "dummyText");
@@ -271,11 +273,17 @@ namespace DalriVex.Tests
             toggles[0].isOn = true;
             Activate(profile);
             Model.Set("rating_enabled", false);
+            Main.Instance.PanelSelect(PanelEnum.Profile);
             RunFor(0.1f);
 
-            toggles[1].isOn = true;
-            toggles[0].isOn = false;
-            Model.Set("rating_enabled", false);
+            // The gamepad's right switches to the rankings tab.
+            var pad = new InputDevice("XBox Controller");
+            InputManager.AttachDevice(pad);
+            pad.DPad.SetVector(Vector2.right);
+            RunFor(0.05f);
+            pad.DPad.SetVector(Vector2.zero);
+            RunFor(0.05f);
+            Assert.True(toggles[1].isOn);
             var dummy = profile.GetComponentsInChildren<Transform>(true).Single(o => o.name == "dummy").gameObject;
             Assert.True(dummy.activeSelf);
             Assert.False(ratings[1].activeSelf);
