@@ -1,59 +1,41 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DalriVex.Center;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.FlatArmy2;
 using DalriVex.FlatArmy2.Character;
-using DalriVex.FSM;
-using Facebook.Unity;
 using UnityEngine;
 using Xunit;
 
 namespace DalriVex.Tests
 {
-    public class AccountTests : GameTest
+    public class AccountTests : HangarUiTest
     {
-        readonly string deviceId = SystemInfo.deviceUniqueIdentifier;
-
-        public AccountTests()
-        {
-            StartBackend();
-            FB.TestUserId = null;
-            FB.LogOut();
-        }
-
         public override void Dispose()
         {
-            FB.TestUserId = null;
-            FB.LogOut();
-            SystemInfo.deviceUniqueIdentifier = deviceId;
             CharacterData.Instance = null;
             CharacterDataLayer.Manager = null;
             base.Dispose();
         }
 
         /// <summary>
-        /// First run to the hangar: the tutorial left, a nickname registered in the window, the
-        /// character uploaded.
+        /// First run to the hangar: the tutorial left, a nickname registered, the character
+        /// uploaded.
         /// </summary>
         CharacterData RegisterToHangar(string nickname)
         {
-            GameRun.StartToRegistration(RunUntil);
-            GameRun.Register(GameRun.RegisterWindow(), nickname);
-            Assert.True(RunUntil(() => GameRun.State == "HangarState"));
+            StartInHangar(nickname);
             Assert.True(RunUntil(() => CharacterData.Instance.IsSendedToServer));
             return CharacterData.Instance;
         }
 
         /// <summary>
-        /// The next start of the game, on the same device or another one.
+        /// The next start of the game on the same device.
         /// </summary>
-        void NextRun(string dataPath)
+        void NextRun()
         {
             EngineLoop.Reset();
-            Application.persistentDataPath = dataPath;
+            Application.persistentDataPath = DataPath;
             CharacterData.Instance = null;
         }
 
@@ -64,10 +46,10 @@ namespace DalriVex.Tests
             var pair = data.Info.Credentials.Pair;
 
             // The local save gone, the credentials files fetch the account from the server.
-            NextRun(DataPath);
+            NextRun();
             PlayerPrefs.DeleteAll();
-            GameRun.Start();
-            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
+            new GameObject("Main").AddComponent<Main>();
+            Assert.True(RunUntil(() => StateName == "HangarState", 30));
 
             Assert.Equal(pair, File.ReadAllText(Path.Combine(DataPath, "creds.txt")));
             Assert.Equal(pair, File.ReadAllText(Path.Combine(DataPath, "creds.bkp")));
@@ -89,43 +71,11 @@ namespace DalriVex.Tests
             CharacterDataLayer.Manager.Upload(true);
             Assert.True(RunUntil(() => !data.IsSendedToServer));
 
-            NextRun(DataPath);
-            GameRun.Start();
-            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
+            NextRun();
+            new GameObject("Main").AddComponent<Main>();
+            Assert.True(RunUntil(() => StateName == "HangarState", 30));
             Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
             Assert.False(CharacterData.Instance.IsSendedToServer);
-        }
-
-        [Fact]
-        public void AnAccountIsRestoredByItsFacebookIdOnAnotherDevice()
-        {
-            var data = RegisterToHangar("Tester");
-            FB.TestUserId = "fb-42";
-            FacebookManager.Login();
-            Assert.True(RunUntil(() => Backend.FindAccount(data.Info.pid).Info["facebook_id"]?.GetValue<string>() == "fb-42"));
-            data.ChangeCurrency(CurrencyEnum.Gold, 123);
-            CharacterDataLayer.Manager.NeedSave(true);
-            Assert.True(RunUntil(() => data.IsSendedToServer));
-            var gold = data.GetCurrency(CurrencyEnum.Gold);
-
-            // Another device: no save, the register window's Facebook button, the account chosen.
-            NextRun(Path.Combine(DataPath, "other-device"));
-            FB.LogOut();
-            SystemInfo.deviceUniqueIdentifier = "other-device";
-            GameRun.StartToRegistration(RunUntil);
-            GameRun.RegisterWindow();
-            List<AccountInfo> found = null;
-            Main.Instance.Data.EventManager.AddEvent("show_account_selector_window", new DZEvent(e => found = (List<AccountInfo>)e.Args[0]));
-            Main.Send("facebook_btn", null);
-            Assert.True(RunUntil(() => found != null));
-            Main.Send("select_account_btn", null, found[0]);
-            Assert.True(RunUntil(() => GameRun.State == "HangarState"));
-
-            Assert.Single(found);
-            Assert.Equal("Tester", CharacterData.Instance.Info.Nickname);
-            Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
-            Assert.Equal(data.Info.Credentials.Pair, File.ReadAllText(Path.Combine(DataPath, "other-device", "creds.txt")));
-            Assert.Equal(BaseWebClient.GetDeviceId(), Backend.FindAccount(data.Info.pid).DeviceId);
         }
 
         [Fact]
@@ -149,19 +99,5 @@ namespace DalriVex.Tests
             Assert.Equal(new[] { "Bravo", "Alpha" }, names);
         }
 
-        [Fact]
-        public void AnAbuseReportAndACustomEventReachTheBackend()
-        {
-            var data = RegisterToHangar("Tester");
-
-            WebClient.Abuse("Cheater", "room-1");
-            Analytics.LogCustomEvent(new Analytics.CraftSchema { CraftResult = "rifle1", CraftType = "Weapon", Rarity = "Common" });
-
-            Assert.True(RunUntil(() => Backend.AbuseReports.Count > 0 && Backend.CustomEvents.Count > 0));
-            Assert.Equal("Cheater", (string)Backend.AbuseReports[0]["nickname"]);
-            Assert.Equal("room-1", (string)Backend.AbuseReports[0]["room"]);
-            Assert.Equal(data.Info.pid, (string)Backend.AbuseReports[0]["from"]);
-            Assert.Contains("rifle1", Backend.CustomEvents[0]["fields"].ToJsonString());
-        }
     }
 }

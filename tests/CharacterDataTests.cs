@@ -9,74 +9,10 @@ using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
 using DalriVex.FlatArmy2.Stuff;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace DalriVex.Tests
 {
-    /// <summary>
-    /// The game as the host starts it, and the register window of the missing start scene.
-    /// </summary>
-    static class GameRun
-    {
-        public static string State
-        {
-            get { return Main.Instance.StateMachine.StateName; }
-        }
-
-        public static void Start()
-        {
-            new GameObject("Main").AddComponent<Main>();
-        }
-
-        /// <summary>
-        /// First run to the registration: the tutorial starts and is left.
-        /// </summary>
-        public static void StartToRegistration(Func<Func<bool>, double, bool> runUntil)
-        {
-            Start();
-            Assert.True(runUntil(() => State == "TutorialCombatState", 30));
-            Main.Send("messagebox_closed", null, "leave", 0);
-            Assert.Equal("RegistrationState", State);
-        }
-
-        /// <summary>
-        /// The scene's RegisterWindow: a nickname field, a register button, a progress image.
-        /// </summary>
-        public static RegisterWindow RegisterWindow()
-        {
-            // The start scene is loaded at the end of a frame; the window belongs to it.
-            EngineLoop.RunFrame();
-            var nickname = new GameObject("nickname");
-            nickname.AddComponent<InputField>();
-            var field = nickname.AddComponent<InputFieldControl>();
-            field.dataName = "register_nickname";
-            var button = new GameObject("register");
-            button.AddComponent<Button>();
-            var control = button.AddComponent<ButtonControl>();
-            control.dataName = "register_btn";
-            var go = new GameObject("RegisterWindow");
-            go.SetActive(false);
-            var window = go.AddComponent<RegisterWindow>();
-            window.progressBar = go.AddComponent<Image>();
-            window.nickname = field;
-            window.registerButton = control;
-            go.SetActive(true);
-            // Start binds the window's events.
-            EngineLoop.RunFrame();
-            return window;
-        }
-
-        /// <summary>
-        /// Types the nickname and presses register, as the player does.
-        /// </summary>
-        public static void Register(RegisterWindow window, string nickname)
-        {
-            window.nickname.InputFieldConponent.text = nickname;
-            window.registerButton.GetComponent<Button>().onClick.Invoke();
-        }
-    }
-
     /// <summary>
     /// The configuration of data/, handed to its receivers as the storage does.
     /// </summary>
@@ -97,7 +33,7 @@ namespace DalriVex.Tests
         }
     }
 
-    public class CharacterDataTests : GameTest
+    public class CharacterDataTests : HangarUiTest
     {
         public override void Dispose()
         {
@@ -122,10 +58,7 @@ namespace DalriVex.Tests
         [Fact]
         public void ACharacterSavedToPrefsIsLoadedBackEqualOnTheNextRun()
         {
-            StartBackend();
-            GameRun.StartToRegistration(RunUntil);
-            GameRun.Register(GameRun.RegisterWindow(), "Tester");
-            Assert.True(RunUntil(() => GameRun.State == "HangarState"));
+            StartInHangar();
 
             var data = CharacterData.Instance;
             var rifle = data.AddNewWeapon(StuffHolder.StuffWeapons.First(o => o.Slot == WeaponSlotEnum.Primary && o.Rarity == Rarity.Rare).Key);
@@ -157,8 +90,8 @@ namespace DalriVex.Tests
             EngineLoop.Reset();
             Application.persistentDataPath = DataPath;
             CharacterData.Instance = null;
-            GameRun.Start();
-            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
+            new GameObject("Main").AddComponent<Main>();
+            Assert.True(RunUntil(() => StateName == "HangarState", 30));
             var loaded = CharacterData.Instance;
 
             Assert.NotSame(data, loaded);

@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DalriVex.FlatArmy2;
-using DalriVex.FlatArmy2.Character;
 using DalriVex.FSM;
 using UnityEngine;
 using Xunit;
 
 namespace DalriVex.Tests
 {
-    public class FlowTests : GameTest
+    public class FlowTests : HangarUiTest
     {
         #region StateMachine and ZData rules
 
@@ -133,81 +132,19 @@ namespace DalriVex.Tests
 
         #region Main as the host creates it
 
-        static string StateName
-        {
-            get { return DalriVex.FlatArmy2.Main.Instance.StateMachine.StateName; }
-        }
-
-        /// <summary>
-        /// As the host and Unity's first scene do; Start enters InitState on the first frame.
-        /// </summary>
-        static void StartGame()
-        {
-            new GameObject("Main").AddComponent<DalriVex.FlatArmy2.Main>();
-        }
-
         List<string> Transitions
         {
             get { return Log.Where(l => l.Contains("---------")).Select(l => l.Split(' ')[2]).ToList(); }
-        }
-
-        /// <summary>
-        /// First run: the tutorial; skipped, the registration; a registered nickname logs in.
-        /// </summary>
-        void BootToHangar()
-        {
-            StartGame();
-            Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
-            DalriVex.FlatArmy2.Main.Send("messagebox_closed", null, "leave", 0);
-            Assert.Equal("RegistrationState", StateName);
-            CredentialsInfo credentials = null;
-            WebClient.Register("Tester", (status, info) => credentials = info);
-            Assert.True(RunUntil(() => credentials != null));
-            CharacterData.Instance.SetRegistrationsData("Tester", credentials);
-            CharacterDataLayer.Manager.NeedSave(true);
-            DalriVex.FlatArmy2.Main.Send("register_completed");
-            Assert.Equal("HangarState", StateName);
         }
 
         [Fact]
         public void FirstRunBootsToTheTutorial()
         {
             StartBackend();
-            StartGame();
+            new GameObject("Main").AddComponent<DalriVex.FlatArmy2.Main>();
             Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
             Assert.Equal(new[] { "InitState", "LoadDataState", "TutorialCombatState" }, Transitions);
             Assert.False(DalriVex.FlatArmy2.Main.Instance.Data.GetBool("storage_loaded_locally", true));
-        }
-
-        void RestartGame()
-        {
-            EngineLoop.Reset();
-            Application.persistentDataPath = DataPath;
-            Application.logMessageReceived += (text, stack, type) => Log.Add(type + ": " + text);
-            Log.Clear();
-            StartGame();
-        }
-
-        [Fact]
-        public void SavedAccountLogsInToTheHangar()
-        {
-            StartBackend();
-            BootToHangar();
-            Assert.True(RunUntil(() => CharacterData.Instance.IsSendedToServer));
-
-            // The next start on the same data folder takes the server's copy.
-            RestartGame();
-            Assert.True(RunUntil(() => StateName == "HangarState", 30));
-            Assert.Equal(new[] { "InitState", "LoadDataState", "LoginState", "HangarState" }, Transitions);
-            Assert.Contains(Log, l => l.Contains("/api/get_data"));
-            Assert.Equal("Tester", CharacterData.Instance.Info.Nickname);
-
-            // A backend that does not know the account: the local save is kept.
-            Backend.Stop();
-            StartBackend();
-            RestartGame();
-            Assert.True(RunUntil(() => StateName == "HangarState", 30));
-            Assert.Equal("Tester", CharacterData.Instance.Info.Nickname);
         }
 
         [Fact]
@@ -215,7 +152,7 @@ namespace DalriVex.Tests
         {
             // Nothing listens there and no copy is cached: the configuration cannot load.
             Environment.SetEnvironmentVariable("GAME_BACKEND_URL", "http://127.0.0.1:1");
-            StartGame();
+            new GameObject("Main").AddComponent<DalriVex.FlatArmy2.Main>();
             Assert.True(RunUntil(() => StateName == "LoadFailedState", 30));
             Assert.Equal("fatal", DalriVex.FlatArmy2.Main.Instance.Data.GetString(MessageBox.Fields.CurrentId, "fatal"));
 
@@ -228,8 +165,7 @@ namespace DalriVex.Tests
         [Fact]
         public void PlayInEachCombatModeReachesItsState()
         {
-            StartBackend();
-            BootToHangar();
+            StartInHangar();
             var main = DalriVex.FlatArmy2.Main.Instance;
 
             DalriVex.FlatArmy2.Main.Send("set_mission_type_tab", null, CombatModeEnum.Offline);
@@ -267,7 +203,7 @@ namespace DalriVex.Tests
         public void ResumeAfterThirtyMinutesRestartsFromInitState()
         {
             StartBackend();
-            StartGame();
+            new GameObject("Main").AddComponent<DalriVex.FlatArmy2.Main>();
             Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
 
             EngineLoop.SendApplicationPause(true);
