@@ -270,6 +270,18 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void TheWheelsRewardIsInTheLocalSaveASecondLater()
+        {
+            StartInHangar();
+            var wheel = TimedButton<MarafonButton>("marafon_btn");
+
+            Click(wheel.GetComponent<Button>());
+            RunFor(1.5f);
+
+            Assert.Equal(CharacterData.Instance.GetCurrency(CurrencyEnum.Tags), new AccountManager().TryToLoadData().GetCurrency(CurrencyEnum.Tags));
+        }
+
+        [Fact]
         public void AWatchedVideoGivesGoldOnceACooldownAndNoVideoGivesANotice()
         {
             StartInHangar();

@@ -239,6 +239,10 @@ namespace DalriVex.FlatArmy2.Character
         public void TutorCompleteStage(TutorStatesEnum stage)
         {
             TutorialStage = Math.Max(TutorialStage, (int)stage + 1);
+            if (CharacterDataLayer.Manager != null)
+            {
+                CharacterDataLayer.Manager.NeedSave();
+            }
         }
 
         #endregion
@@ -315,6 +319,10 @@ namespace DalriVex.FlatArmy2.Character
         {
             item.IsShowNotification = true;
             ArmoryInfo.Add(item);
+            if (CharacterDataLayer.Manager != null)
+            {
+                CharacterDataLayer.Manager.NeedSave();
+            }
             return item;
         }
 

@@ -96,6 +96,10 @@ namespace DalriVex.FlatArmy2.Character
             {
                 Debug.LogWarning("[CharacterDataLayer] Unknown reward " + item);
             }
+            if (Manager != null)
+            {
+                Manager.NeedSave();
+            }
         }
 
         /// <summary>
