@@ -97,6 +97,26 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void TheServersCopyIsKeptAsTheLocalSaveAlreadySent()
+        {
+            var data = RegisterToHangar("Tester");
+            // Another device's progress reached the server.
+            var account = Backend.FindAccount(data.Info.pid);
+            var other = CharacterData.Load(JSONNode.Parse(account.Save));
+            other.ChangeCurrency(CurrencyEnum.Gold, 500);
+            account.Save = other.GetFullStringJsonData();
+            var gold = other.GetCurrency(CurrencyEnum.Gold);
+
+            NextRun(DataPath);
+            GameRun.Start();
+            Assert.True(RunUntil(() => GameRun.State == "HangarState", 30));
+
+            var saved = new AccountManager().TryToLoadData();
+            Assert.Equal(gold, saved.GetCurrency(CurrencyEnum.Gold));
+            Assert.True(saved.IsSendedToServer);
+        }
+
+        [Fact]
         public void AnAccountIsRestoredByItsFacebookIdOnAnotherDevice()
         {
             var data = RegisterToHangar("Tester");

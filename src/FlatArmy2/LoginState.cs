@@ -42,7 +42,13 @@ namespace DalriVex.FlatArmy2
                 Parent.ChangeState("LoadFailedState");
                 return;
             }
-            Parent.ChangeState(Complete(data));
+            if (server != null)
+                server.IsSendedToServer = true;
+            var next = Complete(data);
+            // The server's copy is kept as the local save.
+            if (server != null)
+                CharacterDataLayer.Manager.SaveData();
+            Parent.ChangeState(next);
         }
 
         private string Complete(CharacterData data)
