@@ -355,5 +355,39 @@ namespace DalriVex.Tests
             Assert.False(Model.GetBool(LevelupPopupWindow.Fields.LevelupPopupWindowState));
             Assert.Null(Model.Get("blocking_window"));
         }
+
+        [Fact]
+        public void ARatedWinsNewLevelsAndEloStepShowInThePopUpBackInTheHangar()
+        {
+            StartInHangar();
+            var popup = Make<LevelupPopupWindow>();
+            Parts(popup, "header", "iconObject", "itemIcon", "particles", "rewardContainer", "rewardPrefab", "characterLevelup", "skillgroupLevelup", "weaponLevelup");
+            Parts(popup.GetComponentInChildren<CharacterLevelup>(true), "progressBar", "flash", "level");
+            Parts(popup.GetComponentInChildren<RewardInfo>(true), "imageObject", "imageTextObject", "textObject", "textFull", "iconFull", "icon", "label");
+            Activate(popup);
+            RunFor(0.1f);
+            CharacterData.Instance.Info.Level = 5;
+            CharacterData.Instance.Info.Rating.Elo = 140;
+            var stat = new EndGameStat { gameType = GameTypeEnum.RatingDeathmatch, roomElo = 140, actions = new ActionsTracker() };
+            stat.localPlayer = new EndGamePlayerStat { nickname = "Tester" };
+            stat.players = new List<EndGamePlayerStat> { stat.localPlayer, new EndGamePlayerStat { nickname = "Enemy" }, new EndGamePlayerStat { nickname = "Bot" } };
+            stat.actions.AddAction(StuffHolder.Stats.ExpRewardsPlayer.First(o => o.Value > 0).Key, -1, 100000);
+            CharacterDataLayer.ApplyCombatStats(stat);
+
+            Main.Instance.StateMachine.ChangeState("HangarState");
+
+            var header = popup.GetComponentsInChildren<Text>(true).First(o => o.name == "header");
+            var level = popup.GetComponentInChildren<CharacterLevelup>(true).GetComponentsInChildren<Text>(true).Single();
+            var shown = new List<string>();
+            while (Model.GetBool(LevelupPopupWindow.Fields.LevelupPopupWindowState) && shown.Count < 5)
+            {
+                var rewards = popup.GetComponentsInChildren<RewardInfo>().Select(o => o.label.text);
+                shown.Add(header.text + " " + (level.gameObject.activeInHierarchy ? level.text : string.Join(" ", rewards)));
+                Main.Send(LevelupPopupWindow.Events.CloseLevelupPopupWindow);
+                RunFor(0.5f);
+            }
+            var newLevel = L._("got_new_level");
+            Assert.Equal(new[] { newLevel + " 6", newLevel + " 7", new RatingInfo(150).RankName + " +100" }, shown);
+        }
     }
 }

@@ -31,6 +31,8 @@ namespace DalriVex.FlatArmy2
             if (SceneManager.GetActiveScene().buildIndex == 2)
             {
                 SceneLoadingFader.Hide();
+                // The level-ups and Elo rewards of the last match.
+                Main.Send(LevelupPopupWindow.Events.OpenLevelupPopupWindow, null);
             }
             else
             {
@@ -47,6 +49,7 @@ namespace DalriVex.FlatArmy2
                 return;
             SceneManager.sceneLoaded -= OnSceneLoaded;
             SceneLoadingFader.Hide();
+            Main.Send(LevelupPopupWindow.Events.OpenLevelupPopupWindow, null);
         }
 
         public override string Exit(string nextState, params object[] args)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using DalriVex.FlatArmy2.Character.Inventory;
+using DalriVex.FlatArmy2.Interface;
 using DalriVex.FlatArmy2.Stuff;
 
 namespace DalriVex.FlatArmy2.Character
@@ -154,6 +155,7 @@ namespace DalriVex.FlatArmy2.Character
                 {
                     stat.characterLevelUps.Add(info);
                 }
+                AddLevelupInfo(LevelupPopupWindow.Fields.CharacterLevelUpInfo, new LevelUpContent { Level = level });
             }
             stat.characterStat.IsMaxLevel = data.Info.Level >= StuffHolder.Stats.MaxLevelCharacter;
 
@@ -204,6 +206,8 @@ namespace DalriVex.FlatArmy2.Character
                 {
                     stat.hardEloReward += reward.HardReward;
                     stat.softEloReward += reward.SoftReward;
+                    var step = RatingInfo.FromIndex(index);
+                    AddLevelupInfo(LevelupPopupWindow.Fields.EloLevelUpInfo, new EloRewardContent { Tags = reward.SoftReward, Gold = reward.HardReward, Icon = step.Icon, DisplayText = step.RankName });
                 }
             }
             if (after > data.MaxRating.Elo)
@@ -212,6 +216,20 @@ namespace DalriVex.FlatArmy2.Character
             }
             data.ChangeCurrency(CurrencyEnum.Gold, stat.hardEloReward);
             data.ChangeCurrency(CurrencyEnum.Tags, stat.softEloReward);
+        }
+
+        /// <summary>
+        /// Queues an item for the level-up pop-up, which opens when the player is back in the hangar.
+        /// </summary>
+        private static void AddLevelupInfo(string field, IRewardItem item)
+        {
+            if (Main.Instance == null)
+            {
+                return;
+            }
+            var list = Main.Instance.Data.Get<List<IRewardItem>>(field) ?? new List<IRewardItem>();
+            list.Add(item);
+            Main.Instance.Data.Set(field, list);
         }
     }
 }
