@@ -91,6 +91,20 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void PremiumBoughtForGoldStartsItsDays()
+        {
+            StartInHangar();
+            BuildShop();
+            SetCurrency(CurrencyEnum.Gold, 64);
+
+            Tile("premium_7").Click();
+            Main.Send(ShopControl.Events.BuyShopItem);
+
+            Assert.Equal(14, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
+            Assert.InRange(Saved().PremiumElapsed, TimeSpan.FromDays(7) - TimeSpan.FromMinutes(1), TimeSpan.FromDays(7));
+        }
+
+        [Fact]
         public void WithoutEnoughMoneyNothingIsTakenAndTheItemWaitsForTheNextReward()
         {
             StartInHangar();

@@ -380,6 +380,7 @@ namespace DalriVex.FlatArmy2.Stuff
             Content = new List<IDisplayItem>();
             if (Tags > 0) Content.Add(new CurrencyItem(CurrencyEnum.Tags, Tags));
             if (Gold > 0) Content.Add(new CurrencyItem(CurrencyEnum.Gold, Gold));
+            if (Premium > 0) Content.Add(new PremiumItem { Amount = Premium, Key = Key });
 
             if (TypeItem == RewardItemTypeEnum.Weapon)
                 Content.Add(new RandomWeapon(Rarity, WeaponSubtype));
