@@ -140,7 +140,7 @@ namespace DalriVex.Tests
             data.AddPremiumTime(TimeSpan.FromDays(3), false);
             data.TutorCompleteStage(TutorStatesEnum.Craft);
             data.IapsShowTime["starter_pack"] = 636000000000000000L;
-            data.SpecialOfferInfo[7] = new OfferItemsInfo { ArmoreGroup = "set1", WeaponId = rifle.StuffId };
+            data.SpecialOfferInfo[7] = new OfferItemsInfo { ArmoreGroup = "recruit", WeaponId = rifle.StuffId };
             data.Quests.Add(new QuestItem());
             data.Quests[0].Load(StuffHolder.StuffTasks[0], 10);
             data.Quests[0].AddProgress(StuffHolder.StuffTasks[0].Type, 4);
@@ -172,7 +172,7 @@ namespace DalriVex.Tests
             Assert.Equal(2, loaded.GetInventoryTokenAmount(StuffHolder.StuffTokens[1].Id));
             Assert.True(loaded.IsPremiumPlayer);
             Assert.Equal(0.4, loaded.Quests[0].Progress, 3);
-            Assert.Equal("set1", loaded.SpecialOfferInfo[7].ArmoreGroup);
+            Assert.Equal("recruit", loaded.SpecialOfferInfo[7].ArmoreGroup);
             Assert.Equal(2, loaded.Skills[0].Level);
             Assert.True(loaded.GetSkillGroup(DamageTypeEnum.Rifle).IsShowNotification);
         }

@@ -271,6 +271,20 @@ namespace DalriVex.Tests
             Assert.Equal(PanelEnum.SpecialOffer, Main.Instance.CurrentPanel);
         }
 
+        [Fact]
+        public void TheStarterPackPreviewsAThreePieceSetAndAWeaponKeptForTheCharacter()
+        {
+            StartInHangar();
+            BuildOffer();
+            RunFor(1.5f);
+
+            var preview = Model.Get<List<IArmoryItem>>("preview_items_list");
+            var sets = preview.OfType<ArmorItem>().Select(o => o.StuffArmor.Set).ToList();
+            Assert.Equal(3, sets.Count);
+            Assert.Single(preview.OfType<WeaponItem>());
+            Assert.Equal(new[] { Saved().SpecialOfferInfo[StuffHolder.Sales.Single(o => o.Key == "starter_pack").Id].ArmoreGroup }, sets.Distinct());
+        }
+
         static void Click(Button button)
         {
             button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });

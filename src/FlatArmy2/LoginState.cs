@@ -1,6 +1,7 @@
 using DalriVex.Center;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.FlatArmy2.Character;
+using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
 using UnityEngine;
 
@@ -54,6 +55,11 @@ namespace DalriVex.FlatArmy2
         private string Complete(CharacterData data)
         {
             CharacterDataLayer.SetCharacterData(data);
+            // The shop's timed special offers get their armour set and weapon; a new choice is saved.
+            var offers = data.SpecialOfferInfo.Count;
+            StuffHolder.Sales.ForEach(o => o.CreateSpecialOfferContent());
+            if (data.SpecialOfferInfo.Count != offers)
+                CharacterDataLayer.Manager.NeedSave();
             // A restored account arrives with its credential files cleared.
             AccountManager.SaveCredentialsToFile(credentials);
             Main.Instance.InitClient();
