@@ -91,6 +91,20 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void PremiumBoughtForGoldStartsItsDays()
+        {
+            StartInHangar();
+            BuildShop();
+            SetCurrency(CurrencyEnum.Gold, 64);
+
+            Tile("premium_7").Click();
+            Main.Send(ShopControl.Events.BuyShopItem);
+
+            Assert.Equal(14, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
+            Assert.InRange(Saved().PremiumElapsed, TimeSpan.FromDays(7) - TimeSpan.FromMinutes(1), TimeSpan.FromDays(7));
+        }
+
+        [Fact]
         public void WithoutEnoughMoneyNothingIsTakenAndTheItemWaitsForTheNextReward()
         {
             StartInHangar();
@@ -255,6 +269,20 @@ namespace DalriVex.Tests
             Assert.True(Model.GetBool(ButtonControl.GetEnabledKey(SpecialOfferPanel.ButtonPurchase)));
             Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
             Assert.Equal(PanelEnum.SpecialOffer, Main.Instance.CurrentPanel);
+        }
+
+        [Fact]
+        public void TheStarterPackPreviewsAThreePieceSetAndAWeaponKeptForTheCharacter()
+        {
+            StartInHangar();
+            BuildOffer();
+            RunFor(1.5f);
+
+            var preview = Model.Get<List<IArmoryItem>>("preview_items_list");
+            var sets = preview.OfType<ArmorItem>().Select(o => o.StuffArmor.Set).ToList();
+            Assert.Equal(3, sets.Count);
+            Assert.Single(preview.OfType<WeaponItem>());
+            Assert.Equal(new[] { Saved().SpecialOfferInfo[StuffHolder.Sales.Single(o => o.Key == "starter_pack").Id].ArmoreGroup }, sets.Distinct());
         }
 
         static void Click(Button button)
