@@ -55,7 +55,7 @@ namespace DalriVex.Tests
             var root = Child(go, "zero");
             var head = Child(root, "head", 0, 1.6f);
             var info = go.AddComponent<RagdollPrefabInfo>();
-            info.Config(new List<BoneInfo>(), new List<BodyRagdoll>(), new List<BoneInfo>(), new List<Rigidbody>(), head.transform, root.transform, Child(root, "guns").transform);
+            info.Config(new List<BoneInfo>(), new List<BodyRagdoll>(), new List<BoneInfo>(), new List<Rigidbody>(), head.transform, root.transform, Child(root, "guns", 0, 1f).transform);
             SetField(info, "topPoint", Child(go, "top", 0, 1.8f).transform);
             SetField(info, "beefParent", Child(go, "beef").transform);
             SetField(info, "headBoom", Child(go, "boom").transform);
@@ -86,7 +86,9 @@ namespace DalriVex.Tests
             look.Effects = Enum.GetValues(typeof(BodyEffectEnum)).Cast<BodyEffectEnum>().Where(o => o != BodyEffectEnum.None)
                 .Select(o => new EffectHolder { Type = o, Particles = new GameObject[0] }).ToArray();
             skelet.gameObject.AddComponent<CapsuleCollider>();
+            skelet.gameObject.layer = (int)LayerEnum.Player;
             var ragdoll = Skeleton("ragdoll");
+            ragdoll.HeadBone.gameObject.AddComponent<Rigidbody>();
             ragdoll.transform.SetParent(prefabs.transform);
 
             var soul = Prefab("soul");
@@ -124,6 +126,12 @@ namespace DalriVex.Tests
             SetField(pool, "prefabs", effectPrefabs);
             poolGo.SetActive(true);
 
+            var camera = new GameObject("Main Camera");
+            Object.DontDestroyOnLoad(camera);
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.AddComponent<CombatCamera>();
+
             var gun = Prefab("gun");
             var gunInfo = gun.AddComponent<GunPrefabInfo>();
             gunInfo.barrel = new Vector2(0.5f, 0);
@@ -148,6 +156,9 @@ namespace DalriVex.Tests
             {
                 var level = Prefab(key, "Levels/_prefabs/" + key);
                 level.AddComponent<Level>();
+                var floor = Child(level, "floor", 0, -0.5f);
+                floor.layer = (int)LayerEnum.Level;
+                floor.AddComponent<BoxCollider>().size = new Vector3(30, 1, 1);
                 var flag = Child(level, "flag", -7, 0).AddComponent<CaptureFlagInfo>();
                 flag.dress = flag.gameObject.AddComponent<Renderer>();
                 flag.progressBar = Child(flag.gameObject, "bar").AddComponent<Renderer>();
@@ -289,6 +300,18 @@ namespace DalriVex.Tests
             return dead;
         }
 
+        /// <summary>
+        /// Every bot but the one given falls to an accident, and does again as it comes back; the
+        /// first time, until the charges they fired are gone.
+        /// </summary>
+        static void OutOfTheWay(GamePlayer bot, bool first = false)
+        {
+            foreach (var other in Bots.Where(o => o != bot && o.Alive))
+                other.TakeDamage(null, Vector3.zero, 1, DamageTypeEnum.Accident);
+            if (first)
+                RunGame(2.5f, () => { OutOfTheWay(bot); return false; });
+        }
+
         static T Stat<T>(GamePlayer player, string key)
         {
             return (T)(player.CustomProperties[key] ?? default(T));
@@ -349,6 +372,7 @@ namespace DalriVex.Tests
             Assert.IsNotType<OfflineClient>(Main.Instance.PhotonClient);
             Assert.True(Me.IsMasterClient);
             Respawn();
+            Me.Invulnerable = true;
             // Bots join through NpcJoin events that the server hands back to the master.
             Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
             var moved = Me.Position;
@@ -356,7 +380,7 @@ namespace DalriVex.Tests
             RunGame(0.5f);
             InGameInputControl.Instance.SetSticksToZero();
             Assert.True(Me.Position.x > moved.x + 1);
-            var victim = Bots.First();
+            var victim = Bots.First(o => o.Alive);
             var deaths = Stat<int>(victim, PropertyEnum.Deaths);
             Assert.True(MeleeUntilDead(victim));
             Assert.True(RunGame(1f, () => Stat<int>(victim, PropertyEnum.Deaths) == deaths + 1));
@@ -523,6 +547,7 @@ namespace DalriVex.Tests
                 Main.Instance.Data.EventManager.AddEvent(name, events.Add);
             var helperKills = Stat<int>(helper, PropertyEnum.Kills);
             var helperAssists = Stat<int>(helper, PropertyEnum.Assists);
+            var victimDeaths = Stat<int>(victim, PropertyEnum.Deaths);
 
             victim.TakeDamage(helper, Vector3.left, 1, DamageTypeEnum.Rifle);
             victim.TakeDamage(Me, Vector3.left, 10000, DamageTypeEnum.Melee);
@@ -531,7 +556,7 @@ namespace DalriVex.Tests
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
             Assert.Equal(1, Me.KillStreak);
             Assert.Equal(1, Me.Score);
-            Assert.Equal(1, Stat<int>(victim, PropertyEnum.Deaths));
+            Assert.Equal(victimDeaths + 1, Stat<int>(victim, PropertyEnum.Deaths));
             Assert.Equal(helperAssists + 1, Stat<int>(helper, PropertyEnum.Assists));
             Assert.Equal(helperKills, Stat<int>(helper, PropertyEnum.Kills));
             Assert.Equal(new object[] { 1, victim.NickName }, events.Single().Args);
@@ -548,6 +573,42 @@ namespace DalriVex.Tests
             Assert.Equal(helperKills + 1, Stat<int>(helper, PropertyEnum.Kills));
             Assert.Same(helper, ((DeathInfo)events.Single().Args[0]).Killer);
             Assert.True(RunGame(4f, () => events.Any(o => o.EventName == "start_respawn_process")));
+        }
+
+        /// <summary>
+        /// The player fires its gun at a bot from 2 units, the other bots out of the way for a
+        /// while: its charges hit the bot (hit points fall by the gun's damage) until it dies, and
+        /// the kill is the player's.
+        /// </summary>
+        [Fact]
+        public void GunChargesHitABotUntilItDiesAndTheKillIsTheShooters()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            Respawn();
+            Me.Invulnerable = true;
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            var bot = Bots[0];
+            OutOfTheWay(bot, true);
+            var damage = Me.Weapons[WeaponSlotEnum.Primary].Props.Damage;
+            var deaths = Stat<int>(bot, PropertyEnum.Deaths);
+            var hp = new List<float> { bot.HitPoints };
+
+            InGameInputControl.Instance.SetStick(StickerType.Shooting, Vector2.right, true);
+            var dead = RunGame(10f, () =>
+            {
+                OutOfTheWay(bot);
+                Soul.Instance.transform.position = bot.AttachedAvatar.transform.position - new Vector3(2f, 0);
+                if (bot.HitPoints != hp.Last())
+                    hp.Add(bot.HitPoints);
+                return !bot.Alive;
+            });
+            InGameInputControl.Instance.SetSticksToZero();
+
+            Assert.True(dead);
+            Assert.Equal(damage, hp[0] - hp[1]);
+            Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
+            Assert.Equal(deaths + 1, Stat<int>(bot, PropertyEnum.Deaths));
         }
 
         [Theory]

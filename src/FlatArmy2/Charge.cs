@@ -97,7 +97,8 @@ namespace DalriVex.FlatArmy2
         }
 
         /// <summary>
-        /// A hand grenade bounces off walls at half speed; other charges stop.
+        /// A hand grenade bounces off walls at half speed; other charges stop. The caller still
+        /// moves it by the whole step, so it is set back by that step to end it at the wall.
         /// </summary>
         protected bool IsRicochet(RaycastHit hit, Vector3 move)
         {
@@ -106,6 +107,7 @@ namespace DalriVex.FlatArmy2
                 return false;
             }
             Velocity = (Velocity - 2f * Vector3.Dot(Velocity, hit.normal) * hit.normal) * 0.5f;
+            transform.position = hit.point - move;
             return true;
         }
 
