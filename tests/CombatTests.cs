@@ -395,6 +395,60 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
+        /// The end-of-match rows: the bots are bots, and the player's row holds its best kill
+        /// streak and its head hits; its charges that hit and missed reach the profile's accuracy.
+        /// The player fires at a bot's head height and into the air, takes down two bots, and dies.
+        /// </summary>
+        [Fact]
+        public void TheMatchRowsTellBotsAndCarryThePlayersStreakHeadHitsAndAccuracyToTheProfile()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            Respawn();
+            Me.Invulnerable = true;
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            var bot = Bots[0];
+            OutOfTheWay(bot, true);
+            var input = InGameInputControl.Instance;
+            input.SetStick(StickerType.Shooting, Vector2.right, true);
+            RunGame(0.5f, () =>
+            {
+                OutOfTheWay(bot);
+                Soul.Instance.transform.position = bot.AttachedAvatar.transform.position + new Vector3(-2f, 0.75f);
+                return false;
+            });
+            input.SetStick(StickerType.Shooting, Vector2.up, true);
+            RunGame(0.5f);
+            input.SetSticksToZero();
+            for (var i = 0; i < 2; i++)
+            {
+                Assert.True(RunGame(5f, () => Bots.Any(o => o.CanHitBy(Me))));
+                Bots.First(o => o.CanHitBy(Me)).TakeDamage(Me, Vector3.right, 10000, DamageTypeEnum.Melee);
+            }
+            var kills = Stat<int>(Me, PropertyEnum.Kills);
+            RunGame(2.5f);
+            Me.Invulnerable = false;
+            Me.TakeDamage(null, Vector3.zero, 1, DamageTypeEnum.Accident);
+            Assert.Equal(0, Me.KillStreak);
+
+            AdvanceServerClock(200);
+            Assert.True(RunGame(2f, () => Main.Instance.StateMachine.StateName == "RewardState"));
+            var stat = Main.Instance.Data.Get<EndGameStat>("update_end_game_stats");
+            Assert.Equal(new[] { false, true, true, true }, stat.players.Select(o => o.isBot).OrderBy(o => o));
+            Assert.False(stat.localPlayer.isBot);
+            Assert.True(kills >= 2);
+            Assert.Equal(kills, stat.localPlayer.killstreak);
+            Assert.Equal(Me.ActionsTrackerInst.GetTotalActions()[ActionTypeEnum.Headshot], stat.localPlayer.headshots);
+            Assert.InRange(stat.localPlayer.headshots, 1, stat.localPlayer.shootHits);
+            Assert.True(stat.localPlayer.shootMiss > 0);
+            // Saved by the next save tick; the accuracy is worked out as the profile loads.
+            RunGame(1.5f);
+            var profile = new AccountManager().TryToLoadData().Profile;
+            Assert.Equal(((float)stat.localPlayer.shootHits / (stat.localPlayer.shootHits + stat.localPlayer.shootMiss)).ToString("0.0%"), profile.accuracy);
+            Assert.Equal(kills, profile.killstreak);
+        }
+
+        /// <summary>
         /// Bots pick the nearest visible enemy within 10 units, go for it along the waypoints and
         /// fire at it: a charge leaves a bot that has moved from its spawn point, aimed at a player
         /// within range.

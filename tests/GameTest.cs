@@ -39,7 +39,7 @@ namespace DalriVex.Tests
             Application.logMessageReceived += (text, stack, type) => Log.Add(type + ": " + text);
         }
 
-        protected BackendServer Backend;
+        protected internal BackendServer Backend;
 
         protected static void RunFor(float seconds)
         {

@@ -9,6 +9,7 @@ using DalriVex.FlatArmy2.EndGameUI;
 using DalriVex.FlatArmy2.Interface;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
+using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.EventSystems;
@@ -159,30 +160,52 @@ namespace DalriVex.Tests
             Assert.Equal(5, new AccountManager().TryToLoadData().OpenChestCount);
         }
 
+        /// <summary>
+        /// An online match against the bots, which a second device joins by the room's name; at
+        /// its end the reward screen shows the rows the match gives.
+        /// </summary>
         [Fact]
         public void AReportedPlayerReachesTheServerButABotDoesNot()
         {
-            StartInHangar();
-            // An online match: the tutorial left the player on offline play.
-            Main.Send("set_mission_type_tab", null, CombatModeEnum.Online);
-            BuildEndGameWindow();
-            ShowMatchResult("Cheater");
-            var cards = window.GetComponentsInChildren<EndGamePlayerCard>().Where(o => o.gameObject.activeSelf && o.pid != null).ToList();
-            var boxes = MessageBoxes();
+            using (var match = new CombatTests())
+            {
+                match.StartInHangar();
+                var room = match.Play(GameTypeEnum.Deathmatch, "u1_arena", offline: false);
+                CombatTests.Respawn();
+                Main.Instance.PhotonClient.LocalPlayer.Invulnerable = true;
+                var other = new LoadBalancingClient();
+                other.NickName = "Cheater";
+                other.ConnectToRegionMaster(null);
+                Assert.True(RunUntil(() => { other.Service(0); return other.State == ClientState.JoinedLobby; }));
+                other.OpJoinRoom(room.Name);
+                Assert.True(RunUntil(() => { other.Service(0); return room.Players.Count == room.MaxPlayers && room.GamePlayers.Any(o => o.NickName == "Cheater"); }));
+                var bots = room.GamePlayers.Count(o => o.IsBot);
+                BuildEndGameWindow();
+                var boxes = MessageBoxes();
 
-            Click(cards.Single(o => o.nickname.text == "Cheater").reportButton);
-            Assert.Equal("ask_report", boxes.Single().Id);
-            Main.Send("messagebox_closed", null, "ask_report", 0, null);
-            Click(cards.Single(o => o.isBot).reportButton);
-            Main.Send("messagebox_closed", null, "ask_report", 0, null);
+                ServerSettings.SetTime(ServerSettings.UtcNow.AddSeconds(200));
+                Assert.True(RunUntil(() => StateName == "RewardState"));
+                EngineLoop.RunFrame();
+                var cards = window.GetComponentsInChildren<EndGamePlayerCard>().Where(o => o.gameObject.activeSelf && o.pid != null).ToList();
+                Click(cards.Single(o => o.nickname.text == "Cheater").reportButton);
+                Assert.Equal("ask_report", boxes.Single().Id);
+                Main.Send("messagebox_closed", null, "ask_report", 0, null);
+                foreach (var card in cards.Where(o => o.isBot))
+                {
+                    Click(card.reportButton);
+                    Main.Send("messagebox_closed", null, "ask_report", 0, null);
+                }
 
-            Assert.True(RunUntil(() => Backend.AbuseReports.Count > 0));
-            RunFor(0.5f);
-            var report = Backend.AbuseReports.Single();
-            Assert.Equal("Cheater", (string)report["nickname"]);
-            Assert.Equal("room1", (string)report["room"]);
-            Assert.Equal(CharacterData.Instance.Info.pid, (string)report["from"]);
-            Assert.False(cards.Single(o => o.nickname.text == "Cheater").reportButton.interactable);
+                Assert.True(bots > 0);
+                Assert.Equal(bots, cards.Count(o => o.isBot));
+                Assert.True(RunUntil(() => match.Backend.AbuseReports.Count > 0));
+                RunFor(0.5f);
+                var report = match.Backend.AbuseReports.Single();
+                Assert.Equal("Cheater", (string)report["nickname"]);
+                Assert.Equal(room.GetHashedName(), (string)report["room"]);
+                Assert.Equal(CharacterData.Instance.Info.pid, (string)report["from"]);
+                Assert.False(cards.Single(o => o.nickname.text == "Cheater").reportButton.interactable);
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Character.Inventory;
 using DalriVex.FlatArmy2.Stuff;
 using DalriVex.FSM;
@@ -272,6 +273,13 @@ namespace DalriVex.FlatArmy2
             {
                 SetCustomProperty(PropertyEnum.Assists, GetCustomProperty(PropertyEnum.Assists, 0) + 1);
             }
+        }
+
+        public override EndGamePlayerStat GetStats()
+        {
+            var stat = base.GetStats();
+            stat.isBot = true;
+            return stat;
         }
 
         public override void TakeBonus(GameRoom.BonusTypeEnum bonus)

@@ -26,6 +26,7 @@ namespace DalriVex.FlatArmy2
         // Charges fired, and those that hit a player.
         private int chargesFired;
         private int chargesHit;
+        private int bestKillStreak;
 
         public LocalPlayer()
             : base(string.Empty, -1, true, null)
@@ -112,6 +113,7 @@ namespace DalriVex.FlatArmy2
                 }
             }
             SetCustomProperties(props);
+            chargesFired = chargesHit = bestKillStreak = 0;
 
             Init();
             soul = Object.Instantiate(ResourceHolder.Instance.SoulPrefab).GetComponent<Soul>();
@@ -248,6 +250,7 @@ namespace DalriVex.FlatArmy2
         {
             base.OnKill(info);
             var streak = KillStreak + 1;
+            bestKillStreak = Mathf.Max(bestKillStreak, streak);
             SetCustomProperties(new Hashtable
             {
                 { PropertyEnum.Kills, GetCustomProperty(PropertyEnum.Kills, 0) + 1 },
@@ -260,6 +263,21 @@ namespace DalriVex.FlatArmy2
             {
                 Main.Send("combat_kill_event", this, KillBannerControl.CombatEventEnum.Headshot, victimName);
             }
+        }
+
+        /// <summary>
+        /// The match's best kill streak, head hits, and charges that hit or missed a player.
+        /// </summary>
+        public override EndGamePlayerStat GetStats()
+        {
+            var stat = base.GetStats();
+            float headshots;
+            actionsTracker.GetTotalActions().TryGetValue(ActionTypeEnum.Headshot, out headshots);
+            stat.headshots = (int)headshots;
+            stat.killstreak = bestKillStreak;
+            stat.shootHits = chargesHit;
+            stat.shootMiss = chargesFired - chargesHit;
+            return stat;
         }
 
         public override void OnAssist(DeathInfo info)

@@ -129,6 +129,8 @@ namespace DalriVex.FlatArmy2.Character
                 data.Profile.assists += local.assists;
                 data.Profile.headshots += local.headshots;
                 data.Profile.killstreak = Math.Max(data.Profile.killstreak, local.killstreak);
+                data.Profile.UpdateAccuracy(local.shootHits, true);
+                data.Profile.UpdateAccuracy(local.shootMiss, false);
             }
 
             if (gameType == null || gameType.GivesExp)

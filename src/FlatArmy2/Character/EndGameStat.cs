@@ -27,6 +27,8 @@ namespace DalriVex.FlatArmy2.Character
         public bool isPremiumPlayer;
 
         public string accuracy;
+        public int shootHits;
+        public int shootMiss;
         public float damage;
         public float damageTaken;
         public int headshots;
