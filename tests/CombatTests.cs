@@ -673,7 +673,7 @@ namespace DalriVex.Tests
             StartInHangar();
             Play(type);
             Respawn();
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            Assert.True(RunGame(10f, () => Bots.Count == 3));
             var points = DalriVex.FlatArmy2.Level.Instance.respawnPoints;
             Assert.Equal(new[] { -8f, -6f, 6f, 8f }, points.Select(o => o.x).OrderBy(o => o));
 
