@@ -20,6 +20,8 @@ namespace DalriVex.Tests
     {
         public static void Load()
         {
+            // The texts as InitState and StuffHolder.PostLoading load them.
+            L.Init();
             StuffHolder.Init();
             var receivers = typeof(StuffHolder).Assembly.GetTypes()
                 .Select(t => new { Type = t, From = (RecieveFromAttribute)t.GetCustomAttributes(typeof(RecieveFromAttribute), false).FirstOrDefault() })
@@ -30,6 +32,7 @@ namespace DalriVex.Tests
                 var text = File.ReadAllText(Path.Combine(TestData.Root, "data", r.From.FileName));
                 ((IDataReciever)Activator.CreateInstance(r.Type, true)).Recieve(text);
             }
+            L.Load(StuffHolder.LocalizationData);
         }
     }
 
