@@ -395,6 +395,30 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
+        /// The online client keeps its local player from match to match: each match's stats (its
+        /// experience and quest progress) count only the actions of that match.
+        /// </summary>
+        [Fact]
+        public void ASecondOnlineMatchCountsOnlyItsOwnActions()
+        {
+            StartInHangar();
+            for (var round = 0; round < 2; round++)
+            {
+                Play(GameTypeEnum.Deathmatch, "u1_arena", offline: false);
+                Respawn();
+                Me.Invulnerable = true;
+                Assert.True(RunGame(10f, () => Bots.Any(o => o.Alive)));
+                Bots.First(o => o.Alive).TakeDamage(Me, Vector3.right, 10000, DamageTypeEnum.Melee);
+                AdvanceServerClock(200);
+                Assert.True(RunGame(2f, () => Main.Instance.StateMachine.StateName == "RewardState"));
+                var stat = Main.Instance.Data.Get<EndGameStat>("update_end_game_stats");
+                Assert.Equal(10000, stat.actions.GetTotalActions()[ActionTypeEnum.HurtPeople]);
+                Main.Send(RewardState.Events.ExitButton);
+                Assert.True(RunGame(2f, () => Main.Instance.StateMachine.StateName == "HangarState"));
+            }
+        }
+
+        /// <summary>
         /// The master keeps its new online room open for the matchmaking time: another device
         /// looking for the same map and game type joins it, and the match starts for both.
         /// </summary>

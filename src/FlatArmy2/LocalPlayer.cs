@@ -20,7 +20,7 @@ namespace DalriVex.FlatArmy2
         private const float AssistTime = 10f;
         private const float BonusEffectDuration = 10f;
 
-        private readonly ActionsTracker actionsTracker = new ActionsTracker();
+        private ActionsTracker actionsTracker = new ActionsTracker();
         private readonly Dictionary<BasePlayer, float> lastDamageTime = new Dictionary<BasePlayer, float>();
         private Soul soul;
         // Charges fired, and those that hit a player.
@@ -114,6 +114,7 @@ namespace DalriVex.FlatArmy2
             }
             SetCustomProperties(props);
             chargesFired = chargesHit = bestKillStreak = 0;
+            actionsTracker = new ActionsTracker();
 
             Init();
             soul = Object.Instantiate(ResourceHolder.Instance.SoulPrefab).GetComponent<Soul>();
