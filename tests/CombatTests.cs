@@ -302,14 +302,19 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// Every bot but the one given falls to an accident, and does again as it comes back; the
-        /// first time, until the charges they fired are gone.
+        /// first time, until the charges they fired are gone (2 s of flight, then hidden) and the
+        /// bot given stands: one of them may have killed it, and a bot comes back 1 to 3 s after
+        /// its death (or its joining).
         /// </summary>
         static void OutOfTheWay(GamePlayer bot, bool first = false)
         {
             foreach (var other in Bots.Where(o => o != bot && o.Alive))
                 other.TakeDamage(null, Vector3.zero, 1, DamageTypeEnum.Accident);
             if (first)
+            {
                 RunGame(2.5f, () => { OutOfTheWay(bot); return false; });
+                Assert.True(RunGame(3.5f, () => { OutOfTheWay(bot); return bot.Alive; }));
+            }
         }
 
         static T Stat<T>(GamePlayer player, string key)
@@ -335,14 +340,16 @@ namespace DalriVex.Tests
             Assert.True(Me.IsMasterClient);
             Assert.Equal(1, Me.ID);
             Respawn();
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            // The bots join a second apart, stand 1 to 3 s later and fight one another (again 1 to
+            // 3 s after each death): all three are in, and an enemy stands, by 5 s.
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.Any(o => o.Alive && (o.Team == 0 || o.Team != Me.Team))));
             Assert.All(Bots, o => Assert.True(o.ID < 0));
             if (DalriVex.FlatArmy2.Helper.IsTeamGametype(type))
             {
                 Assert.Equal(2, room.GamePlayers.Count(o => o.Team == 1));
                 Assert.Equal(2, room.GamePlayers.Count(o => o.Team == 2));
             }
-            var victim = Bots.First(o => o.Team == 0 || o.Team != Me.Team);
+            var victim = Bots.First(o => o.Alive && (o.Team == 0 || o.Team != Me.Team));
             Assert.True(MeleeUntilDead(victim));
             RunGame(5f);
 
@@ -373,13 +380,14 @@ namespace DalriVex.Tests
             Assert.True(Me.IsMasterClient);
             Respawn();
             Me.Invulnerable = true;
-            // Bots join through NpcJoin events that the server hands back to the master.
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
             var moved = Me.Position;
             InGameInputControl.Instance.SetStick(StickerType.Moving, Vector2.right, true);
             RunGame(0.5f);
             InGameInputControl.Instance.SetSticksToZero();
             Assert.True(Me.Position.x > moved.x + 1);
+            // Bots join through NpcJoin events that the server hands back to the master (and
+            // fight one another, so not all three need stand at once).
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.Any(o => o.Alive)));
             var victim = Bots.First(o => o.Alive);
             var deaths = Stat<int>(victim, PropertyEnum.Deaths);
             Assert.True(MeleeUntilDead(victim));
@@ -512,7 +520,7 @@ namespace DalriVex.Tests
             Play(GameTypeEnum.Deathmatch);
             Respawn();
             Me.Invulnerable = true;
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            Assert.True(RunGame(10f, () => Bots.Count == 3));
             var bot = Bots[0];
             OutOfTheWay(bot, true);
             var input = InGameInputControl.Instance;
@@ -699,7 +707,9 @@ namespace DalriVex.Tests
             Respawn();
             // The bots fight on while the test waits: the player keeps out of it until its death.
             Me.Invulnerable = true;
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            // They fight one another, so not all three need stand at once: the victim stands (1 to
+            // 3 s after its joining or death).
+            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots[0].Alive));
             var victim = Bots[0];
             var helper = Bots[1];
             var events = new List<ZEventArgs>();
@@ -747,7 +757,7 @@ namespace DalriVex.Tests
             Play(GameTypeEnum.Deathmatch);
             Respawn();
             Me.Invulnerable = true;
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
+            Assert.True(RunGame(10f, () => Bots.Count == 3));
             var bot = Bots[0];
             OutOfTheWay(bot, true);
             var damage = Me.Weapons[WeaponSlotEnum.Primary].Props.Damage;
@@ -873,6 +883,7 @@ namespace DalriVex.Tests
         }
 
         #endregion
+
 
         #region Waypoints and pathfinding
 
