@@ -564,8 +564,8 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// Bots pick the nearest visible enemy within 10 units, go for it along the waypoints and
-        /// fire at it: a charge leaves a bot that has moved from its spawn point, aimed at a player
-        /// within range.
+        /// fire at it: a charge leaves a bot that has moved away from the spawn points, aimed at a
+        /// player within range.
         /// </summary>
         [Fact]
         public void ABotGoesForItsTargetAndFiresAtIt()
@@ -573,13 +573,13 @@ namespace DalriVex.Tests
             StartInHangar();
             Play(GameTypeEnum.Deathmatch);
             Respawn();
-            Assert.True(RunGame(10f, () => Bots.Count == 3 && Bots.All(o => o.Alive)));
-            var spawns = Bots.ToDictionary(o => o, o => o.Position);
+            var spawns = DalriVex.FlatArmy2.Level.Instance.respawnPoints;
 
             var flying = new HashSet<Charge>();
             var aimed = RunGame(60f, () =>
             {
-                foreach (var charge in BulletPool.Instance.GetComponentsInChildren<Charge>())
+                // The hidden charges too: the pool fires them again, each time a new flight.
+                foreach (var charge in BulletPool.Instance.GetComponentsInChildren<Charge>(true))
                 {
                     if (!charge.Visible)
                     {
@@ -587,7 +587,7 @@ namespace DalriVex.Tests
                         continue;
                     }
                     var bot = charge.Owner as CombatBot;
-                    if (bot == null || !flying.Add(charge) || Vector2.Distance(spawns[bot], bot.Position) < 0.5f || charge.Velocity.magnitude < 1)
+                    if (bot == null || !flying.Add(charge) || spawns.Any(o => Vector2.Distance(o, bot.Position) < 0.5f) || charge.Velocity.magnitude < 1)
                         continue;
                     if (Room.GamePlayers.Any(p => p != bot && p.Alive && Vector2.Distance(p.Position, bot.Position) <= 10
                                                   && Vector2.Angle(charge.Velocity, p.Position - bot.Position) < 5))
