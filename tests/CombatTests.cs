@@ -317,6 +317,22 @@ namespace DalriVex.Tests
             }
         }
 
+        /// <summary>
+        /// An offline deathmatch with the player invulnerable, and its first bot alone on the map
+        /// for the player to fire at.
+        /// </summary>
+        CombatBot BotToShootAt()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            Respawn();
+            Me.Invulnerable = true;
+            Assert.True(RunGame(10f, () => Bots.Count == 3));
+            var bot = Bots[0];
+            OutOfTheWay(bot, true);
+            return bot;
+        }
+
         static T Stat<T>(GamePlayer player, string key)
         {
             return (T)(player.CustomProperties[key] ?? default(T));
@@ -516,13 +532,7 @@ namespace DalriVex.Tests
         [Fact]
         public void TheMatchRowsTellBotsAndCarryThePlayersStreakHeadHitsAndAccuracyToTheProfile()
         {
-            StartInHangar();
-            Play(GameTypeEnum.Deathmatch);
-            Respawn();
-            Me.Invulnerable = true;
-            Assert.True(RunGame(10f, () => Bots.Count == 3));
-            var bot = Bots[0];
-            OutOfTheWay(bot, true);
+            var bot = BotToShootAt();
             var input = InGameInputControl.Instance;
             input.SetStick(StickerType.Shooting, Vector2.right, true);
             RunGame(0.5f, () =>
@@ -753,13 +763,7 @@ namespace DalriVex.Tests
         [Fact]
         public void GunChargesHitABotUntilItDiesAndTheKillIsTheShooters()
         {
-            StartInHangar();
-            Play(GameTypeEnum.Deathmatch);
-            Respawn();
-            Me.Invulnerable = true;
-            Assert.True(RunGame(10f, () => Bots.Count == 3));
-            var bot = Bots[0];
-            OutOfTheWay(bot, true);
+            var bot = BotToShootAt();
             var damage = Me.Weapons[WeaponSlotEnum.Primary].Props.Damage;
             var deaths = Stat<int>(bot, PropertyEnum.Deaths);
             var hp = new List<float> { bot.HitPoints };
