@@ -351,35 +351,6 @@ namespace DalriVex.Tests
         }
 
         [Fact]
-        public void LevelUpsQueuedInTheModelShowOneAfterAnother()
-        {
-            StartInHangar();
-            var popup = Make<LevelupPopupWindow>();
-            Parts(popup, "header", "iconObject", "itemIcon", "particles", "rewardContainer", "rewardPrefab", "characterLevelup", "skillgroupLevelup", "weaponLevelup");
-            Parts(popup.GetComponentInChildren<CharacterLevelup>(true), "progressBar", "flash", "level");
-            Activate(popup);
-            RunFor(0.5f);
-            Assert.False(Model.GetBool(LevelupPopupWindow.Fields.LevelupPopupWindowState));
-
-            Model.Set(LevelupPopupWindow.Fields.CharacterLevelUpInfo, new List<IRewardItem> { new LevelUpContent { Level = 2 }, new LevelUpContent { Level = 3 } });
-            Main.Send(LevelupPopupWindow.Events.OpenLevelupPopupWindow);
-            Assert.True(Model.GetBool(LevelupPopupWindow.Fields.LevelupPopupWindowState));
-            Assert.Same(popup, Model.Get("blocking_window"));
-            var level = popup.GetComponentInChildren<CharacterLevelup>(true).GetComponentsInChildren<Text>(true).Single();
-            Assert.Equal("2", level.text);
-            Assert.Null(Model.Get(LevelupPopupWindow.Fields.CharacterLevelUpInfo));
-
-            Main.Send(LevelupPopupWindow.Events.CloseLevelupPopupWindow);
-            RunFor(0.5f);
-            Assert.Equal("3", level.text);
-            Assert.True(Model.GetBool(LevelupPopupWindow.Fields.LevelupPopupWindowState));
-            Main.Send(LevelupPopupWindow.Events.CloseLevelupPopupWindow);
-            RunFor(0.5f);
-            Assert.False(Model.GetBool(LevelupPopupWindow.Fields.LevelupPopupWindowState));
-            Assert.Null(Model.Get("blocking_window"));
-        }
-
-        [Fact]
         public void ARatedWinsNewLevelsAndEloStepShowInThePopUpBackInTheHangar()
         {
             StartInHangar();
@@ -398,6 +369,8 @@ namespace DalriVex.Tests
             CharacterDataLayer.ApplyCombatStats(stat);
 
             Main.Instance.StateMachine.ChangeState("HangarState");
+            Assert.Same(popup, Model.Get("blocking_window"));
+            Assert.Null(Model.Get(LevelupPopupWindow.Fields.CharacterLevelUpInfo));
 
             var header = popup.GetComponentsInChildren<Text>(true).First(o => o.name == "header");
             var level = popup.GetComponentInChildren<CharacterLevelup>(true).GetComponentsInChildren<Text>(true).Single();
@@ -411,6 +384,7 @@ namespace DalriVex.Tests
             }
             var newLevel = L._("got_new_level");
             Assert.Equal(new[] { newLevel + " 6", newLevel + " 7", new RatingInfo(150).RankName + " +100" }, shown);
+            Assert.Null(Model.Get("blocking_window"));
         }
     }
 }
