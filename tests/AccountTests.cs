@@ -4,6 +4,7 @@ using DalriVex.Center;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.FlatArmy2;
 using DalriVex.FlatArmy2.Character;
+using DalriVex.FlatArmy2.Stuff;
 using UnityEngine;
 using Xunit;
 
@@ -29,16 +30,6 @@ namespace DalriVex.Tests
             return CharacterData.Instance;
         }
 
-        /// <summary>
-        /// The next start of the game on the same device.
-        /// </summary>
-        void NextRun()
-        {
-            EngineLoop.Reset();
-            Application.persistentDataPath = DataPath;
-            CharacterData.Instance = null;
-        }
-
         [Fact]
         public void ARegisteredNicknameLogsInWithTheSavedCredentialsOnTheNextRun()
         {
@@ -46,10 +37,8 @@ namespace DalriVex.Tests
             var pair = data.Info.Credentials.Pair;
 
             // The local save gone, the credentials files fetch the account from the server.
-            NextRun();
             PlayerPrefs.DeleteAll();
-            new GameObject("Main").AddComponent<Main>();
-            Assert.True(RunUntil(() => StateName == "HangarState", 30));
+            NextRun();
 
             Assert.Equal(pair, File.ReadAllText(Path.Combine(DataPath, "creds.txt")));
             Assert.Equal(pair, File.ReadAllText(Path.Combine(DataPath, "creds.bkp")));
@@ -60,22 +49,25 @@ namespace DalriVex.Tests
         }
 
         [Fact]
-        public void AnUploadTheServerRefusesKeepsTheChangesLocalForTheNextLogin()
+        public void AnUploadTheServerRefusesKeepsTheChangesLocalAndSendsThemAfterTheNextLogin()
         {
             var data = RegisterToHangar("Tester");
             data.ChangeCurrency(CurrencyEnum.Gold, 123);
             var gold = data.GetCurrency(CurrencyEnum.Gold);
-            Backend.FindAccount(data.Info.pid).Password = "changed";
+            var account = Backend.FindAccount(data.Info.pid);
+            var password = account.Password;
+            account.Password = "changed";
             data.IsSendedToServer = true;
 
             CharacterDataLayer.Manager.Upload(true);
             Assert.True(RunUntil(() => !data.IsSendedToServer));
 
+            account.Password = password;
             NextRun();
-            new GameObject("Main").AddComponent<Main>();
-            Assert.True(RunUntil(() => StateName == "HangarState", 30));
             Assert.Equal(gold, CharacterData.Instance.GetCurrency(CurrencyEnum.Gold));
             Assert.False(CharacterData.Instance.IsSendedToServer);
+            Assert.True(RunUntil(() => CharacterData.Instance.IsSendedToServer));
+            Assert.Equal(gold, CharacterData.Load(JSONNode.Parse(account.Save)).GetCurrency(CurrencyEnum.Gold));
         }
 
         [Fact]
@@ -90,12 +82,31 @@ namespace DalriVex.Tests
             var gold = other.GetCurrency(CurrencyEnum.Gold);
 
             NextRun();
-            new GameObject("Main").AddComponent<Main>();
-            Assert.True(RunUntil(() => StateName == "HangarState", 30));
 
             var saved = new AccountManager().TryToLoadData();
             Assert.Equal(gold, saved.GetCurrency(CurrencyEnum.Gold));
             Assert.True(saved.IsSendedToServer);
+        }
+
+        /// <summary>
+        /// A special offer whose armour set has left the data gets another at the login, and the
+        /// new choice reaches the server: the next start shows the same set.
+        /// </summary>
+        [Fact]
+        public void AnOffersNewSetIsSavedWhenItsOldSetHasLeftTheData()
+        {
+            var data = RegisterToHangar("Tester");
+            var id = StuffHolder.Sales.Single(o => o.Key == "starter_pack").Id;
+            var account = Backend.FindAccount(data.Info.pid);
+            var save = CharacterData.Load(JSONNode.Parse(account.Save));
+            save.SpecialOfferInfo[id] = new OfferItemsInfo { ArmoreGroup = "gone" };
+            account.Save = save.GetFullStringJsonData();
+
+            NextRun();
+            var set = CharacterData.Instance.SpecialOfferInfo[id].ArmoreGroup;
+            Assert.NotEqual("gone", set);
+            Assert.True(RunUntil(() => CharacterData.Instance.IsSendedToServer));
+            Assert.Equal(set, CharacterData.Load(JSONNode.Parse(account.Save)).SpecialOfferInfo[id].ArmoreGroup);
         }
 
         [Fact]

@@ -90,11 +90,7 @@ namespace DalriVex.Tests
             var gold = data.GetCurrency(CurrencyEnum.Gold);
 
             // The next start on the same data folder, with another scramble key.
-            EngineLoop.Reset();
-            Application.persistentDataPath = DataPath;
-            CharacterData.Instance = null;
-            new GameObject("Main").AddComponent<Main>();
-            Assert.True(RunUntil(() => StateName == "HangarState", 30));
+            NextRun();
             var loaded = CharacterData.Instance;
 
             Assert.NotSame(data, loaded);

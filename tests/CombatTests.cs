@@ -13,25 +13,11 @@ using Object = UnityEngine.Object;
 
 namespace DalriVex.Tests
 {
-    public class CombatTests : GameTest
+    public class CombatTests : HangarUiTest
     {
         #region Scene content the test supplies
 
         GameObject prefabs;
-
-        static void SetField(object target, string name, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
-        }
 
         static GameObject Child(GameObject parent, string name, float x = 0, float y = 0)
         {
@@ -56,10 +42,10 @@ namespace DalriVex.Tests
             var head = Child(root, "head", 0, 1.6f);
             var info = go.AddComponent<RagdollPrefabInfo>();
             info.Config(new List<BoneInfo>(), new List<BodyRagdoll>(), new List<BoneInfo>(), new List<Rigidbody>(), head.transform, root.transform, Child(root, "guns", 0, 1f).transform);
-            SetField(info, "topPoint", Child(go, "top", 0, 1.8f).transform);
-            SetField(info, "beefParent", Child(go, "beef").transform);
-            SetField(info, "headBoom", Child(go, "boom").transform);
-            SetField(info, "headRenderer", head.AddComponent<Renderer>());
+            Set(info, "topPoint", Child(go, "top", 0, 1.8f).transform);
+            Set(info, "beefParent", Child(go, "beef").transform);
+            Set(info, "headBoom", Child(go, "boom").transform);
+            Set(info, "headRenderer", head.AddComponent<Renderer>());
             return info;
         }
 
@@ -68,8 +54,9 @@ namespace DalriVex.Tests
         /// skeleton, ragdoll), the EffectPool, and the prefabs of weapons, charges, effects, pickups
         /// and levels under their Resources paths. Levels have a flag (Conquest) at x -7.
         /// </summary>
-        void BuildSceneContent()
+        protected override void BuildSceneContent()
         {
+            InGameInputControl.Instance.SetSticksToZero();
             prefabs = new GameObject("prefabs");
             prefabs.SetActive(false);
             Object.DontDestroyOnLoad(prefabs);
@@ -94,17 +81,17 @@ namespace DalriVex.Tests
             var soul = Prefab("soul");
             soul.AddComponent<CharacterController>();
             var scatter = Child(soul, "scatter").AddComponent<ScatterAngleControl>();
-            SetField(scatter, "render", new List<Renderer>());
-            SetField(scatter, "itemUp", Child(scatter.gameObject, "up").transform);
-            SetField(scatter, "itemDown", Child(scatter.gameObject, "down").transform);
+            Set(scatter, "render", new List<Renderer>());
+            Set(scatter, "itemUp", Child(scatter.gameObject, "up").transform);
+            Set(scatter, "itemDown", Child(scatter.gameObject, "down").transform);
             soul.AddComponent<Soul>();
 
             var holderGo = new GameObject("ResourceHolder");
             holderGo.SetActive(false);
             Object.DontDestroyOnLoad(holderGo);
             var holder = holderGo.AddComponent<ResourceHolder>();
-            SetField(holder, "XBoxButtons", new List<ButtonIcon>());
-            SetField(holder, "PSButtons", new List<ButtonIcon>());
+            Set(holder, "XBoxButtons", new List<ButtonIcon>());
+            Set(holder, "PSButtons", new List<ButtonIcon>());
             holder.SoulPrefab = soul;
             holder.SkeletPrefab = skelet;
             holder.RagdollPrefab = ragdoll;
@@ -120,10 +107,10 @@ namespace DalriVex.Tests
             {
                 var effect = Prefab(name);
                 effect.AddComponent<ParticleSystem>();
-                SetField(pool, name, effect);
+                Set(pool, name, effect);
                 effectPrefabs.Add(effect);
             }
-            SetField(pool, "prefabs", effectPrefabs);
+            Set(pool, "prefabs", effectPrefabs);
             poolGo.SetActive(true);
 
             var camera = new GameObject("Main Camera");
@@ -175,7 +162,7 @@ namespace DalriVex.Tests
             foreach (var x in new[] { 3f, 5f, 4f, 9f })
             {
                 var marker = Child(markers, "marker", x, 0);
-                SetField(marker.AddComponent(waypointInfo), "waypoint", Child(marker, "arrow"));
+                Set(marker.AddComponent(waypointInfo), "waypoint", Child(marker, "arrow"));
             }
             Child(markers.transform.GetChild(2).gameObject, "medkit", 0, 0.2f).AddComponent<MapPickupBonus>().bonusType = GameRoom.BonusTypeEnum.Medkit;
             tutorial.AddComponent<TutorialLevel>();
@@ -184,37 +171,6 @@ namespace DalriVex.Tests
         #endregion
 
         #region Start of the game
-
-        /// <summary>
-        /// Starts the game from Main as on a new device: the backend serves the configuration and
-        /// a new player goes to the combat tutorial. The scene content is built once the data is in.
-        /// </summary>
-        void StartGame()
-        {
-            StartBackend();
-            InGameInputControl.Instance.SetSticksToZero();
-            new GameObject("Main").AddComponent<Main>();
-            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "TutorialCombatState"), Main.Instance.StateMachine.StateName);
-            BuildSceneContent();
-        }
-
-        /// <summary>
-        /// The new player skips the tutorial (the leave prompt, yes) and registers as the register
-        /// window does, which leads through the login to the hangar.
-        /// </summary>
-        internal void StartInHangar()
-        {
-            StartGame();
-            Main.Send("messagebox_closed", null, "leave", 0);
-            Assert.Equal("RegistrationState", Main.Instance.StateMachine.StateName);
-            WebClient.Register("Tester", (status, info) =>
-            {
-                CharacterData.Instance.SetRegistrationsData("Tester", info);
-                CharacterDataLayer.Manager.NeedSave(true);
-                Main.Send("register_completed", null);
-            });
-            Assert.True(RunUntil(() => Main.Instance.StateMachine.StateName == "HangarState"), Main.Instance.StateMachine.StateName);
-        }
 
         /// <summary>
         /// "play" in the hangar with the map and game type chosen, up to the started match.
@@ -783,6 +739,36 @@ namespace DalriVex.Tests
             Assert.Equal(damage, hp[0] - hp[1]);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
             Assert.Equal(deaths + 1, Stat<int>(bot, PropertyEnum.Deaths));
+        }
+
+        /// <summary>
+        /// A charge that hurts two bots standing together in one step is one hit: the player's row
+        /// counts no more hits than charges fired.
+        /// </summary>
+        [Fact]
+        public void AChargeThatHurtsTwoBotsInOneStepIsOneHit()
+        {
+            BotToShootAt();
+            Assert.True(RunGame(5f, () => Bots.Count(o => o.Alive) > 1));
+            var pair = Bots.Where(o => o.Alive).Take(2).ToList();
+            var paths = pair.Select(o => (Pathfinder)typeof(CombatBot).GetField("pathfinder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o)).ToList();
+            var hp = pair.Select(o => o.HitPoints).ToList();
+
+            InGameInputControl.Instance.SetStick(StickerType.Shooting, Vector2.right, true);
+            RunGame(0.5f, () =>
+            {
+                foreach (var other in Bots.Where(o => !pair.Contains(o) && o.Alive))
+                    other.TakeDamage(null, Vector3.zero, 1, DamageTypeEnum.Accident);
+                paths.ForEach(o => o.Init(new Vector2(2, 0)));
+                Soul.Instance.transform.position = Vector3.zero;
+                return false;
+            });
+            InGameInputControl.Instance.SetSticksToZero();
+
+            var stat = Me.GetStats();
+            Assert.All(pair, o => Assert.True(o.HitPoints < hp[pair.IndexOf(o)]));
+            Assert.True(stat.shootHits > 0);
+            Assert.True(stat.shootMiss >= 0);
         }
 
         [Theory]

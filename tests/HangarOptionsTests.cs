@@ -141,7 +141,7 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// The mission selectors offer the enabled game types and the maps open at the player's
-        /// level, and "play" starts the match chosen with them.
+        /// level, and "play" starts the match chosen with them, also after a new level opens more.
         /// </summary>
         [Fact]
         public void TheMissionSelectorsOfferWhatTheLevelOpensAndPlayStartsTheChoice()
@@ -168,6 +168,17 @@ namespace DalriVex.Tests
             Main.Send("play");
             Assert.True(RunUntil(() => StateName == "CombatState"));
             var room = Main.Instance.PhotonClient.CurrentRoom;
+            Assert.Equal(GameTypeEnum.TeamDeathmatch, room.GameType);
+            Assert.Equal("u2_base", room.GetCustomProperty<string>("MapKey"));
+
+            // At level 5 Rating Deathmatch opens before it in the list: the choice stays.
+            CharacterData.Instance.Info.Level = 5;
+            Main.Send("messagebox_closed", null, "leave", 0);
+            Assert.True(RunUntil(() => StateName == "HangarState" && SceneManager.GetActiveScene().buildIndex == 2));
+            Selector("mission_gametype");
+            Main.Send("play");
+            Assert.True(RunUntil(() => StateName == "CombatState"));
+            room = Main.Instance.PhotonClient.CurrentRoom;
             Assert.Equal(GameTypeEnum.TeamDeathmatch, room.GameType);
             Assert.Equal("u2_base", room.GetCustomProperty<string>("MapKey"));
         }

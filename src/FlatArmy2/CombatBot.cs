@@ -18,7 +18,6 @@ namespace DalriVex.FlatArmy2
     public class CombatBot : NpcPlayer
     {
         private const float AssistTime = 10f;
-        private const float BonusEffectDuration = 10f;
 
         protected Pathfinder pathfinder;
         private StateMachine stateMachine;
@@ -30,12 +29,6 @@ namespace DalriVex.FlatArmy2
             : base(client, name, actorID)
         {
         }
-
-        public float HitPoints { get; set; }
-
-        public float MaxHitPoints { get; set; }
-
-        public int Grenades { get; set; }
 
         public int Ammo { get; private set; }
 
@@ -284,31 +277,9 @@ namespace DalriVex.FlatArmy2
 
         public override void TakeBonus(GameRoom.BonusTypeEnum bonus)
         {
-            if (!IsOwner)
+            if (IsOwner)
             {
-                return;
-            }
-            switch (bonus)
-            {
-                case GameRoom.BonusTypeEnum.Medkit:
-                    HitPoints = MaxHitPoints;
-                    break;
-                case GameRoom.BonusTypeEnum.Grenades:
-                case GameRoom.BonusTypeEnum.ClusterGrenade:
-                    Grenades++;
-                    break;
-                case GameRoom.BonusTypeEnum.Berserk:
-                    AddBodyEffect(BodyEffectEnum.Berserk, BonusEffectDuration);
-                    break;
-                case GameRoom.BonusTypeEnum.Regeneration:
-                    AddBodyEffect(BodyEffectEnum.Regen, BonusEffectDuration);
-                    break;
-                case GameRoom.BonusTypeEnum.Collect:
-                    if (CurrentRoom is CollectRoom)
-                    {
-                        SetCustomProperty(PropertyEnum.Score, Score + 1);
-                    }
-                    break;
+                base.TakeBonus(bonus);
             }
         }
 

@@ -425,11 +425,46 @@ namespace DalriVex.FlatArmy2
 			return damage;
 		}
 
+		private const float BonusEffectDuration = 10f;
+
 		/// <summary>
-		/// A map pickup reached by this player; the class that owns the player's state applies it.
+		/// Kept by the device that owns the player (the local player, a bot on the master).
+		/// </summary>
+		public float HitPoints { get; protected set; }
+
+		public virtual float MaxHitPoints { get; set; }
+
+		public int Grenades { get; set; }
+
+		/// <summary>
+		/// A map pickup reached by this player: medkit heals fully, a grenade pickup adds one
+		/// grenade, berserk and regeneration last BonusEffectDuration seconds, and a collect item
+		/// scores one in a collect match.
 		/// </summary>
 		public virtual void TakeBonus(GameRoom.BonusTypeEnum bonus)
 		{
+			switch (bonus)
+			{
+				case GameRoom.BonusTypeEnum.Medkit:
+					HitPoints = MaxHitPoints;
+					break;
+				case GameRoom.BonusTypeEnum.Grenades:
+				case GameRoom.BonusTypeEnum.ClusterGrenade:
+					Grenades++;
+					break;
+				case GameRoom.BonusTypeEnum.Berserk:
+					AddBodyEffect(BodyEffectEnum.Berserk, BonusEffectDuration);
+					break;
+				case GameRoom.BonusTypeEnum.Regeneration:
+					AddBodyEffect(BodyEffectEnum.Regen, BonusEffectDuration);
+					break;
+				case GameRoom.BonusTypeEnum.Collect:
+					if (CurrentRoom is CollectRoom)
+					{
+						SetCustomProperty(PropertyEnum.Score, Score + 1);
+					}
+					break;
+			}
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DalriVex.FlatArmy2.Character;
 using DalriVex.FlatArmy2.Interface;
@@ -21,16 +22,10 @@ namespace DalriVex.FlatArmy2
             Data = Main.Instance.Data;
             Data.Set(SquadSetupState.GameInfo, null);
             // The mission panel's selectors offer the enabled game types and maps open at the
-            // player's level; until one is chosen, the first of each.
+            // player's level.
             var level = (int)CharacterData.Instance.Info.Level;
-            var gameTypes = StuffHolder.GameTypes.Where(o => o.Enabled && o.Type != GameTypeEnum.Tutorial && StuffHolder.GameTypeLevel(o.Type) <= level).Cast<ISelectorItem>().ToList();
-            var maps = StuffHolder.Maps.Where(o => o.Enabled && o.MinLevel <= level).Cast<ISelectorItem>().ToList();
-            Data.Set(ListItemSelector.ValuesDataname("mission_gametype"), gameTypes);
-            Data.Set(ListItemSelector.ValuesDataname("current_selected_map"), maps);
-            if (Data.Get("mission_gametype") == null)
-                Data.Set("mission_gametype", gameTypes.FirstOrDefault());
-            if (Data.Get("current_selected_map") == null)
-                Data.Set("current_selected_map", maps.FirstOrDefault());
+            Offer("mission_gametype", StuffHolder.GameTypes.Where(o => o.Enabled && o.Type != GameTypeEnum.Tutorial && StuffHolder.GameTypeLevel(o.Type) <= level).Cast<ISelectorItem>().ToList());
+            Offer("current_selected_map", StuffHolder.Maps.Where(o => o.Enabled && o.MinLevel <= level).Cast<ISelectorItem>().ToList());
             Main.Instance.PanelSelect(PanelEnum.MainScreen);
             Analytics.LogScreen("Hangar");
 
@@ -47,6 +42,18 @@ namespace DalriVex.FlatArmy2
                 SceneManager.LoadScene(2);
             }
             return base.Enter(prevState, args);
+        }
+
+        /// <summary>
+        /// A selector's new list keeps its choice where the list holds it; until one is chosen,
+        /// or when the choice is not there, the first item.
+        /// </summary>
+        void Offer(string dataName, List<ISelectorItem> values)
+        {
+            var index = Mathf.Max(0, values.IndexOf(Data.Get(dataName) as ISelectorItem));
+            Data.Set(ListItemSelector.ValuesDataname(dataName), values);
+            Data.Set(ListItemSelector.IndexDataname(dataName), index);
+            Data.Set(dataName, values.ElementAtOrDefault(index));
         }
 
         void OnSceneLoaded(Scene scene, LoadSceneMode mode)

@@ -18,14 +18,13 @@ namespace DalriVex.FlatArmy2
         /// A player who hurt this one within this many seconds before its death is an assister.
         /// </summary>
         private const float AssistTime = 10f;
-        private const float BonusEffectDuration = 10f;
 
         private ActionsTracker actionsTracker = new ActionsTracker();
         private readonly Dictionary<BasePlayer, float> lastDamageTime = new Dictionary<BasePlayer, float>();
         private Soul soul;
-        // Charges fired, and those that hit a player.
+        // Charges fired, and the indices of those that hit a player.
         private int chargesFired;
-        private int chargesHit;
+        private readonly HashSet<int> chargesHit = new HashSet<int>();
         private int bestKillStreak;
 
         public LocalPlayer()
@@ -38,16 +37,12 @@ namespace DalriVex.FlatArmy2
             get { return actionsTracker; }
         }
 
-        public float HitPoints { get; private set; }
-
-        public float MaxHitPoints
+        public override float MaxHitPoints
         {
             get { return GetCustomProperty(PropertyEnum.MaxHealth, 0); }
         }
 
         public int CurrentAmmo { get; private set; }
-
-        public int Grenades { get; set; }
 
         public float GlobalDamageMod
         {
@@ -113,7 +108,8 @@ namespace DalriVex.FlatArmy2
                 }
             }
             SetCustomProperties(props);
-            chargesFired = chargesHit = bestKillStreak = 0;
+            chargesFired = bestKillStreak = 0;
+            chargesHit.Clear();
             actionsTracker = new ActionsTracker();
 
             Init();
@@ -191,7 +187,7 @@ namespace DalriVex.FlatArmy2
 
         public void RemoveChargeIndex(int index, WeaponSlotEnum slot)
         {
-            chargesHit++;
+            chargesHit.Add(index);
         }
 
         /// <summary>
@@ -276,8 +272,8 @@ namespace DalriVex.FlatArmy2
             actionsTracker.GetTotalActions().TryGetValue(ActionTypeEnum.Headshot, out headshots);
             stat.headshots = (int)headshots;
             stat.killstreak = bestKillStreak;
-            stat.shootHits = chargesHit;
-            stat.shootMiss = chargesFired - chargesHit;
+            stat.shootHits = chargesHit.Count;
+            stat.shootMiss = chargesFired - chargesHit.Count;
             return stat;
         }
 
@@ -288,33 +284,14 @@ namespace DalriVex.FlatArmy2
         }
 
         /// <summary>
-        /// Medkit heals fully, a grenade pickup adds one grenade, berserk and regeneration last
-        /// BonusEffectDuration seconds, and a collect item scores one in a collect match.
+        /// A grenade pickup also turns the grenade button on.
         /// </summary>
         public override void TakeBonus(GameRoom.BonusTypeEnum bonus)
         {
-            switch (bonus)
+            base.TakeBonus(bonus);
+            if (bonus == GameRoom.BonusTypeEnum.Grenades || bonus == GameRoom.BonusTypeEnum.ClusterGrenade)
             {
-                case GameRoom.BonusTypeEnum.Medkit:
-                    HitPoints = MaxHitPoints;
-                    break;
-                case GameRoom.BonusTypeEnum.Grenades:
-                case GameRoom.BonusTypeEnum.ClusterGrenade:
-                    Grenades++;
-                    Main.Instance.Data.Set(StickerButtonControl.GetEnabledDataname(StickerType.Grenade), true);
-                    break;
-                case GameRoom.BonusTypeEnum.Berserk:
-                    AddBodyEffect(BodyEffectEnum.Berserk, BonusEffectDuration);
-                    break;
-                case GameRoom.BonusTypeEnum.Regeneration:
-                    AddBodyEffect(BodyEffectEnum.Regen, BonusEffectDuration);
-                    break;
-                case GameRoom.BonusTypeEnum.Collect:
-                    if (CurrentRoom is CollectRoom)
-                    {
-                        SetCustomProperty(PropertyEnum.Score, Score + 1);
-                    }
-                    break;
+                Main.Instance.Data.Set(StickerButtonControl.GetEnabledDataname(StickerType.Grenade), true);
             }
         }
 

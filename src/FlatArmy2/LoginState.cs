@@ -1,3 +1,4 @@
+using System.Linq;
 using DalriVex.Center;
 using DalriVex.Center.SimpleJSON;
 using DalriVex.FlatArmy2.Character;
@@ -55,10 +56,11 @@ namespace DalriVex.FlatArmy2
         private string Complete(CharacterData data)
         {
             CharacterDataLayer.SetCharacterData(data);
-            // The shop's timed special offers get their armour set and weapon; a new choice is saved.
-            var offers = data.SpecialOfferInfo.Count;
+            // The shop's timed special offers get their armour set and weapon; a new choice is saved,
+            // and so is a character not yet on the server.
+            var offers = data.SpecialOfferInfo.ToList();
             StuffHolder.Sales.ForEach(o => o.CreateSpecialOfferContent());
-            if (data.SpecialOfferInfo.Count != offers)
+            if (!data.IsSendedToServer || !data.SpecialOfferInfo.All(offers.Contains))
                 CharacterDataLayer.Manager.NeedSave();
             // A restored account arrives with its credential files cleared.
             AccountManager.SaveCredentialsToFile(credentials);
