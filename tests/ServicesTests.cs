@@ -293,6 +293,9 @@ namespace DalriVex.Tests
             Assert.Equal(new object[] { 42, 301000L, "Flat Army", "Your chest is ready", "Your chest is ready", 1, 1, 1, string.Empty,
                 "notify_icon_small", 0xFFFFFF, "net.dalrivex.flatarmy" }, calls[0].args);
             Assert.Equal(new object[] { 42 }, calls[1].args);
+
+            SGNotification.SendRepeatingNotification(TimeSpan.FromSeconds(90), TimeSpan.FromHours(1), "Flat Army", "Daily", Color.white);
+            Assert.Equal(new object[] { 90000L, 3600000L }, new[] { calls[2].args[1], calls[2].args[5] });
         }
 
         [Fact]

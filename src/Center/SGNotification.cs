@@ -58,15 +58,15 @@ namespace DalriVex.Center
 
         static string fullClassName = "net.agasper.unitynotification.UnityNotificationManager";
 
+        // One generator for all ids: a new Random on each call may repeat seeds when calls come close together.
+        static System.Random random = new System.Random();
+
         /// <summary>
-        /// The id is random and is returned; keep it to cancel the notification later. A new Random
-        /// on each call may repeat seeds when calls come close together.
+        /// The id is random and is returned; keep it to cancel the notification later.
         /// </summary>
         public static int SendNotification (TimeSpan delay, string title, string message, Color32 bgColor, bool sound= true, bool vibrate = true, bool lights = true, string bigIcon = "")
         {
-            System.Random rd = new System.Random();
-
-            int id = rd.Next();
+            int id = random.Next();
 
             return SendNotification(id, (long) delay.TotalMilliseconds, title, message, bgColor, sound, vibrate, lights, bigIcon);
         }
@@ -93,18 +93,14 @@ namespace DalriVex.Center
 
         public static int SendRepeatingNotification (TimeSpan delay, TimeSpan timeout, string title, string message, Color32 bgColor, bool sound= true, bool vibrate = true, bool lights = true, string bigIcon = "")
         {
-            System.Random rd = new System.Random();
+            int id = random.Next();
 
-            int id = rd.Next();
-
-            // These overloads pass whole seconds into parameters named delayMs and timeoutMs,
-            // unlike SendNotification, which passes milliseconds; a 90-second delay arrives as 90.
-            return SendRepeatingNotification(id, (long) delay.TotalSeconds, (long) timeout.TotalSeconds, title, message, bgColor, sound, vibrate, lights, bigIcon);
+            return SendRepeatingNotification(id, (long) delay.TotalMilliseconds, (long) timeout.TotalMilliseconds, title, message, bgColor, sound, vibrate, lights, bigIcon);
         }
 
         public static int SendRepeatingNotification (int id, TimeSpan delay, TimeSpan timeout, string title, string message, Color32 bgColor, bool sound= true, bool vibrate = true, bool lights = true, string bigIcon = "")
         {
-            return SendRepeatingNotification(id, (long) delay.TotalSeconds, (long) timeout.TotalSeconds, title, message, bgColor, sound, vibrate, lights, bigIcon);
+            return SendRepeatingNotification(id, (long) delay.TotalMilliseconds, (long) timeout.TotalMilliseconds, title, message, bgColor, sound, vibrate, lights, bigIcon);
         }
 
         public static int SendRepeatingNotification (int id, long delayMs, long timeoutMs, string title, string message, Color32 bgColor, bool sound= true, bool vibrate = true, bool lights = true, string bigIcon = "")
