@@ -230,6 +230,21 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void AFailedRewardIconDownloadStillLetsThePromoCheckTheServer()
+        {
+            var server = StartPromo();
+            server.MyRewardAmount = 50;
+            AddPromo();
+            RunFrame();
+            // The start request is out; the icon is asked where the server has none.
+            Environment.SetEnvironmentVariable("GAME_PROMO_URL", server.Url + "/none");
+            Assert.True(RunUntil(() => Log.Contains("Warning: Could not load reward icon")));
+            Environment.SetEnvironmentVariable("GAME_PROMO_URL", server.Url);
+
+            Assert.True(RunUntil(() => server.Requests.Any(r => r.Key == "/api/check"), 30));
+        }
+
+        [Fact]
         public void ATapOnTheCloseButtonOrOnTheOfferIsReportedToThePromotionServer()
         {
             var server = StartPromo();

@@ -136,6 +136,7 @@ namespace DalriVex.Center {
 			StartCoroutine( Request( BuildUrl( "/start" ), Encoding.UTF8.GetBytes( doc.ToString() ), ( success, www ) => {
 				if ( !success ) {
 					Debug.LogWarning( "Initialization of SGPromo failed due to internet error" );
+					Invoke( "RequestStart", 60 );
 					return;
 				}
 
@@ -168,6 +169,7 @@ namespace DalriVex.Center {
 			StartCoroutine( Request( url, null, ( success, www ) => {
 				if ( !success ) {
 					Debug.LogWarning( "Could not load reward icon" );
+					rewardIconDone = true;
 					return;
 				}
 				
@@ -392,7 +394,7 @@ namespace DalriVex.Center {
 					if ( offer.landscapeImage == null ) {
 						var www = new WWW( offer.landscapeImageUrl );
 						yield return WaitFor ( www, 30 );
-						if ( !string.IsNullOrEmpty( www.error ) ) {
+						if ( !www.isDone || !string.IsNullOrEmpty( www.error ) ) {
 							Debug.LogWarning( string.Format( "Fail to load landscape image for campaign {0} on url: {1}", offer.id, offer.landscapeImageUrl ) );
 							continue;
 						}
@@ -403,7 +405,7 @@ namespace DalriVex.Center {
 					if ( offer.portraitImage == null ) {
 						var www = new WWW( offer.portraitImageUrl );
 						yield return WaitFor ( www, 30 );
-						if ( !string.IsNullOrEmpty( www.error ) ) {
+						if ( !www.isDone || !string.IsNullOrEmpty( www.error ) ) {
 							Debug.LogWarning( string.Format( "Fail to load portrait image for campaign {0} on url: {1}", offer.id, offer.portraitImageUrl ) );
 							continue;
 						}
