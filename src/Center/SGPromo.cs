@@ -23,7 +23,7 @@ namespace DalriVex.Center {
 		public delegate void DPromoResult( PromoStatusEnum status );
 		public delegate void DRewardReceived( IEnumerable<Reward> rewards );
 
-		public const string DOMAIN_URL = "http://promo-server.example";
+		public const string DOMAIN_URL = "https://promo-server.example";
 
 		List<Offer> offers;
 		float lastCheckTime;
