@@ -16,7 +16,7 @@ namespace DalriVex.Center
 
 		private void Awake()
 		{
-			Advertisement.Initialize(androidUnityAdsId, Debug.isDebugBuild);
+			Advertisement.Initialize(Application.platform == RuntimePlatform.IPhonePlayer ? iosUnityAdsId : androidUnityAdsId, Debug.isDebugBuild);
 		}
 
 		public static bool IsVideoReady(bool rewarded = false)
