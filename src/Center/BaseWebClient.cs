@@ -91,15 +91,17 @@ namespace DalriVex.Center
                 // Null, empty or unparsable text falls through to a single null callback.
                 DResult<string> callback = (result) =>
                 {
+                    var parsed = false;
                     try
                     {
                         if (!string.IsNullOrEmpty(result))
                         {
                             var jsonNode = JSONNode.Parse(result);
+                            parsed = true;
                             if (callbackGeneric != null)
                                 (callbackGeneric as DResult<JSONNode>)(jsonNode as JSONNode);
-                            // The return skips the null callback below, so a parsed result is
-                            // delivered only once.
+                            // The return, or parsed when the callback throws, skips the null
+                            // callback below, so a parsed result is delivered only once.
                             return;
                         }
                     }
@@ -108,7 +110,7 @@ namespace DalriVex.Center
                         Debug.LogException(e);
                     }
 
-                    if (callbackGeneric != null)
+                    if (callbackGeneric != null && !parsed)
                         (callbackGeneric as DResult<JSONNode>)(null);
                 };
 
