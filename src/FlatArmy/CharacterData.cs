@@ -719,7 +719,7 @@ namespace DalriVex.FlatArmy {
 		public static CharacterData Deserialize(byte[] data)
 		{
 			var mem = new MemoryStream(Unzip(data));
-			var bf = new BinaryFormatter();
+			var bf = new BinaryFormatter() { Binder = new SaveBinder() };
 			try {
 				return (CharacterData)bf.Deserialize(mem);
 			} finally {
@@ -730,6 +730,26 @@ namespace DalriVex.FlatArmy {
 		public static CharacterData Deserialize(string str)
 		{
 			return Deserialize(Convert.FromBase64String(str));
+		}
+
+		/// <summary>
+		/// A save names only the types that Serialize writes; any other type fails the load.
+		/// </summary>
+		private sealed class SaveBinder : SerializationBinder
+		{
+			static readonly Type[] saveTypes = {
+				typeof(CharacterData), typeof(WeaponItem), typeof(ArmorItem), typeof(InventoryItem), typeof(PerkInfo),
+				typeof(PerkTypeEnum), typeof(Rarity), typeof(ProfileInfo), typeof(Hashtable),
+				typeof(List<WeaponItem>), typeof(List<ArmorItem>), typeof(List<InventoryItem>)
+			};
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				var type = saveTypes.FirstOrDefault(o => o.FullName == typeName);
+				if (type == null)
+					throw new SerializationException("Not a save type: " + typeName);
+				return type;
+			}
 		}
 
 		static private byte[] Zip(byte[] bytes)
