@@ -34,7 +34,7 @@ public class SpecialBoxInfo : Dictionary<string, List<StuffSpecialBox>>
                 {
                     BoxNumber = int.Parse(grid[1, x]),
                     BoxRarity = Helper.StringToEnum<Rarity>(grid[2, x], Rarity.Common),
-                    Chance = float.Parse(grid[3, x]),
+                    Chance = float.Parse(grid[3, x], System.Globalization.CultureInfo.InvariantCulture),
                 });
             }
         }

@@ -251,6 +251,22 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void AccountXmlNumbersReadWithADotUnderACommaLocale()
+        {
+            StuffHolder.Init();
+            var old = (Old.CharacterData)Activator.CreateInstance(typeof(Old.CharacterData), true);
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<info version=\"1.5\"><warnings_score>2.5</warnings_score><device_id>d</device_id><device_name>n</device_name><uid>u</uid><pwd>p</pwd></info>");
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+
+            old.ReadParams(xml.DocumentElement);
+
+            Assert.Equal(2.5f, old.Warnings);
+            Assert.Equal(2.5f, Old.Extentions.GetChildFloat(xml.DocumentElement, "warnings_score"));
+            Assert.Equal(1.5f, Old.Extentions.GetAttrFloat(xml.DocumentElement, "version"));
+        }
+
+        [Fact]
         public void PerksTravelAsAPhotonString()
         {
             Old.StuffManager.Instance.Perks = new List<Old.StuffPerk>

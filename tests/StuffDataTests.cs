@@ -172,6 +172,11 @@ namespace DalriVex.Tests
             Assert.Equal(30f, rifle.Properties.ClipSize);
             // A key the game has no weapon for is dropped; the frag grenade is always there.
             Assert.Equal(new[] { "rifle1", "frag_grenade" }, StuffHolder.StuffWeapons.Select(o => o.Key));
+
+            // Box chances read the same where the device writes a decimal comma.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            new RBoxGacha().Recieve("key,box,rarity,chance\nparts_box,1,Common,0.8\n,1,Rare,0.2\n");
+            Assert.Equal(new[] { 0.8f, 0.2f }, StuffHolder.SpecialBox["parts_box"].Select(o => o.Chance));
         }
 
         [Fact]

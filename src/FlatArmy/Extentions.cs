@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace DalriVex.FlatArmy
@@ -172,9 +173,7 @@ namespace DalriVex.FlatArmy
 		public static float GetAttrFloat(this XmlNode node, string key)
 		{
 			if (node.Attributes[key] == null) throw new KeyNotFoundException(string.Format("Key `{0}` not found in XmlNode: {1}", key, node.OuterXml));
-			// float.Parse uses the current culture, so "1.5" can fail or misread where the decimal
-			// separator is a comma.
-			return float.Parse(node.Attributes[key].Value);
+			return float.Parse(node.Attributes[key].Value, CultureInfo.InvariantCulture);
 		}
 
 		public static float GetAttrFloat(this XmlNode node, string key, float def)
@@ -220,14 +219,14 @@ namespace DalriVex.FlatArmy
 		public static float GetChildFloat(this XmlNode node, string key)
 		{
 			if (node[key] == null) throw new KeyNotFoundException(string.Format("Key `{0}` not found in XmlNode: {1}", key, node.OuterXml));
-			return float.Parse(node[key].InnerText);
+			return float.Parse(node[key].InnerText, CultureInfo.InvariantCulture);
 		}
 
 		public static float TryGetChildFloat(this XmlNode node, string key)
 		{
 			// Only a missing child gives 0; an empty or malformed one still throws.
 			if (node[key] == null) return 0;
-			return float.Parse(node[key].InnerText);
+			return float.Parse(node[key].InnerText, CultureInfo.InvariantCulture);
 		}
 	}
 }
