@@ -129,6 +129,10 @@ namespace DalriVex.Tests
         {
             LoadConfig();
             var old = BA.CharacterData.Load(JSONNode.Parse(BaSave(1300f, "{\"Gold\":120,\"Tags\":30}", In(TimeSpan.FromDays(2)))));
+            // Three warnings on the server, one seen: the message is due until marked seen.
+            Assert.True(old.NeedShowCheaterMessage);
+            old.NeedShowCheaterMessage = true;
+            Assert.False(old.NeedShowCheaterMessage);
 
             var next = old.ConvertToNewData();
 

@@ -251,13 +251,15 @@ namespace DalriVex.FlatArmyBA.Character
             }
             set
             {
-                // Setting true marks the current warnings as seen; the setter then throws for
-                // every value, so callers must expect the exception.
+                // Setting true marks the current warnings as seen; false cannot be set.
                 if (value)
                 {
                     LocalWarnings = Info.Warnings;
                 }
-                throw new Exception("Operation not allowed");
+                else
+                {
+                    throw new Exception("Operation not allowed");
+                }
             }
         }
 
