@@ -45,22 +45,24 @@ public class OrientationFromLinkerKey : MonoBehaviour
 		changeScale = false;
 
 		GetRectFromKey(key);
+		// A key not linked yet gives no offset; UpdatePosition places the rect once it appears.
+		var size = TargetRectTransform != null ? TargetRectTransform.rect.size : Vector2.zero;
 
 		if (angle == 0)
 		{
-			offset = new Vector2(0, -TargetRectTransform.rect.size.y / 2);
+			offset = new Vector2(0, -size.y / 2);
 		}
 		if (angle == 2)
 		{
-			offset = new Vector2(0, TargetRectTransform.rect.size.y / 2);
+			offset = new Vector2(0, size.y / 2);
 		}
 		if (angle == 1)
 		{
-			offset = new Vector2(TargetRectTransform.rect.size.x / 2, 0);
+			offset = new Vector2(size.x / 2, 0);
 		}
 		if (angle == 3)
 		{
-			offset = new Vector2(-TargetRectTransform.rect.size.x / 2, 0);
+			offset = new Vector2(-size.x / 2, 0);
 		}
 		RectTransform.rotation = Quaternion.Euler(0, 0, angle * 90);
 

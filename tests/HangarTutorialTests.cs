@@ -157,6 +157,22 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void AFingerSentToAKeyNotYetLinkedFollowsItOnceLinked()
+        {
+            StartInHangar();
+            BuildTutorialPanel();
+
+            panel.FingerMoveToObject("back", 0);
+            Links("back");
+            var target = Model.Get<RectTransform>(LinkerRect.GetDataName("back"));
+            target.position = new Vector3(10, 20, 0);
+            RunFor(0.1f);
+
+            var finger = panel.GetComponentsInChildren<OrientationFromLinkerKey>().Single(o => o.GetComponent<Image>() != null && o.GetComponent<Button>() == null);
+            Assert.Equal(target.position, finger.transform.position);
+        }
+
+        [Fact]
         public void TheRatePromptWaitsForLevelFourAndADayAfterLaterAndYesEndsIt()
         {
             StartInHangar();
