@@ -37,6 +37,7 @@ public class DivisionLevelBar : ProgressBar
         {
             // Format "+0;-#" gives "+12" for 12 and "-7" for -7.
             progressText.text = lastStat.Value.ToString("+0;-#");
+            progressText.gameObject.SetActive(true);
         }
     }
 

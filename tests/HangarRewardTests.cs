@@ -82,9 +82,9 @@ namespace DalriVex.Tests
         /// A deathmatch won by the local player, against a bot and another player; applied to the
         /// character and shown as RewardState does.
         /// </summary>
-        static EndGameStat ShowMatchResult(string enemyNickname = "Enemy")
+        static EndGameStat ShowMatchResult(string enemyNickname = "Enemy", GameTypeEnum gameType = GameTypeEnum.Deathmatch)
         {
-            var stat = new EndGameStat { gameType = GameTypeEnum.Deathmatch, roomName = "room1" };
+            var stat = new EndGameStat { gameType = gameType, roomName = "room1" };
             stat.localPlayer = new EndGamePlayerStat { pid = CharacterData.Instance.Info.pid, nickname = CharacterData.Instance.Info.Nickname, kills = 5 };
             stat.players = new List<EndGamePlayerStat>
             {
@@ -164,6 +164,21 @@ namespace DalriVex.Tests
         /// An online match against the bots, which a second device joins by the room's name; at
         /// its end the reward screen shows the rows the match gives.
         /// </summary>
+        [Fact]
+        public void ARatedResultClosedAtOnceStillShowsTheRatingChange()
+        {
+            StartInHangar();
+            BuildEndGameWindow();
+            var stat = ShowMatchResult(gameType: GameTypeEnum.RatingDeathmatch);
+
+            Main.Send(RewardState.Events.CloseEndGameStatsList);
+            Main.Send(RewardState.Events.CloseChestsWindow);
+
+            var delta = window.GetComponentInChildren<DivisionLevelBar>(true).GetComponentsInChildren<Text>(true).Single(o => o.name == "progressText");
+            Assert.True(delta.gameObject.activeSelf);
+            Assert.Equal(stat.eloStat.Value.ToString("+0;-#"), delta.text);
+        }
+
         [Fact]
         public void AReportedPlayerReachesTheServerButABotDoesNot()
         {
