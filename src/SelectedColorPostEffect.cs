@@ -16,10 +16,6 @@ public class SelectedColorPostEffect : MonoBehaviour
 	{
 	}
 
-	/// <summary>
-	/// When the shader check fails, the material is still created below, but the effect stays
-	/// disabled so OnRenderImage is not called.
-	/// </summary>
 	void Start()
 	{
 		// Disable the image effect if the shader can't
@@ -34,6 +30,7 @@ public class SelectedColorPostEffect : MonoBehaviour
 		{
 			enabled = false;
 			Disabled = true;
+			return;
 		}
 
 		if (material == null)

@@ -103,12 +103,12 @@ namespace DalriVex.FlatArmy
         }
 
         /// <summary>
-        /// This auto-property has its own storage, separate from the saved upgrades field. A value
-        /// set through IArmoryItem is not seen by the public Upgrades, and the reverse also holds.
+        /// Reads and writes the same saved upgrades field as the public Upgrades.
         /// </summary>
         int IArmoryItem.Upgrades
         {
-            get; set;
+            get { return upgrades; }
+            set { upgrades = value; }
         }
 
         int IArmoryItem.MaximumUpgrades

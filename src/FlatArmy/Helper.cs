@@ -22,9 +22,7 @@ namespace DalriVex.FlatArmy
 
         public static bool IsExplosiveDamageType(DamageTypeEnum type)
         {
-            // Melee counts as explosive here alongside grenades and launchers, so callers
-            // branching on this treat melee hits the same way.
-            return type == DamageTypeEnum.HandGrenade || type == DamageTypeEnum.Launcher || type == DamageTypeEnum.Melee;
+            return type == DamageTypeEnum.HandGrenade || type == DamageTypeEnum.Launcher;
         }
 
         public static Sprite GetCurrencyIcon(CurrencyEnum type)
@@ -175,14 +173,11 @@ namespace DalriVex.FlatArmy
             }
             if (id < 0)
             {
-                // Range with ints excludes the upper bound, so the last word is never picked here.
-                id = Random.Range(0, words.Count - 1);
+                id = Random.Range(0, words.Count);
             }
             else
             {
-                // The modulo uses Count - 1 as well, so the last word is never returned for a
-                // given id either.
-                id = id % (words.Count - 1);
+                id = id % words.Count;
             }
             return words[id];
         }

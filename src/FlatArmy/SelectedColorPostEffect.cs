@@ -27,12 +27,11 @@ namespace DalriVex.FlatArmy
                 return;
             }
 
-            // No return here, unlike the check above, so a material is still created for an
-            // unsupported shader.
             if (!shader || !shader.isSupported)
             {
                 enabled = false;
                 Disabled = true;
+                return;
             }
 
             if (material == null)
