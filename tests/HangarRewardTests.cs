@@ -160,10 +160,6 @@ namespace DalriVex.Tests
             Assert.Equal(5, new AccountManager().TryToLoadData().OpenChestCount);
         }
 
-        /// <summary>
-        /// An online match against the bots, which a second device joins by the room's name; at
-        /// its end the reward screen shows the rows the match gives.
-        /// </summary>
         [Fact]
         public void ARatedResultClosedAtOnceStillShowsTheRatingChange()
         {
@@ -179,6 +175,10 @@ namespace DalriVex.Tests
             Assert.Equal(stat.eloStat.Value.ToString("+0;-#"), delta.text);
         }
 
+        /// <summary>
+        /// An online match against the bots, which a second device joins by the room's name; at
+        /// its end the reward screen shows the rows the match gives.
+        /// </summary>
         [Fact]
         public void AReportedPlayerReachesTheServerButABotDoesNot()
         {
