@@ -129,6 +129,10 @@ namespace DalriVex.Tests
         {
             LoadConfig();
             var old = BA.CharacterData.Load(JSONNode.Parse(BaSave(1300f, "{\"Gold\":120,\"Tags\":30}", In(TimeSpan.FromDays(2)))));
+            // Three warnings on the server, one seen: the message is due until marked seen.
+            Assert.True(old.NeedShowCheaterMessage);
+            old.NeedShowCheaterMessage = true;
+            Assert.False(old.NeedShowCheaterMessage);
 
             var next = old.ConvertToNewData();
 
@@ -248,6 +252,22 @@ namespace DalriVex.Tests
             Assert.Equal(0f, old.Rating.Elo.Value);
             old.AddElo(20000f);
             Assert.Equal(8999f, old.Rating.Elo.Value);
+        }
+
+        [Fact]
+        public void AccountXmlNumbersReadWithADotUnderACommaLocale()
+        {
+            StuffHolder.Init();
+            var old = (Old.CharacterData)Activator.CreateInstance(typeof(Old.CharacterData), true);
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<info version=\"1.5\"><warnings_score>2.5</warnings_score><device_id>d</device_id><device_name>n</device_name><uid>u</uid><pwd>p</pwd></info>");
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+
+            old.ReadParams(xml.DocumentElement);
+
+            Assert.Equal(2.5f, old.Warnings);
+            Assert.Equal(2.5f, Old.Extentions.GetChildFloat(xml.DocumentElement, "warnings_score"));
+            Assert.Equal(1.5f, Old.Extentions.GetAttrFloat(xml.DocumentElement, "version"));
         }
 
         [Fact]
