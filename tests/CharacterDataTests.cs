@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DalriVex.Center;
@@ -126,6 +127,16 @@ namespace DalriVex.Tests
             Assert.Equal(count, loaded.ArmoryInfo.Weapons.Count);
             Assert.DoesNotContain(loaded.ArmoryInfo.Weapons, o => o.StuffId == 99999);
             Assert.Equal(0, loaded.GetCurrency(CurrencyEnum.Gold));
+        }
+
+        [Fact]
+        public void AFractionalRatingLoadsBackOnADeviceWritingDecimalCommas()
+        {
+            var data = NewPlayer();
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            data.Info.Rating.Elo = 140.5f;
+
+            Assert.Equal(140.5f, (float)CharacterData.Load(JSONNode.Parse(data.GetFullStringJsonData())).Info.Rating.Elo);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DalriVex.Backend;
@@ -196,6 +197,9 @@ namespace DalriVex.Tests
             Assert.ThrowsAny<Exception>(() => stats.GetFloat("Currency", "Gold_for_tags"));
             Assert.ThrowsAny<Exception>(() => stats.GetFloat("Premium", "Premium  Bonus"));
             Assert.ThrowsAny<Exception>(() => stats.QuestPaycostBase);
+            // A device whose locale writes decimal commas reads the table's points alike.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Assert.Equal(2, stats.GoldForVideo);
 
             StuffHolder.Init();
             Assert.ThrowsAny<Exception>(() => new RBaseStats().Recieve("Character,Start gold,50\n"));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using DalriVex.Center.SimpleJSON;
@@ -236,7 +237,7 @@ public class BaseSaveObject
 
     if (valueType == typeof(RatingInfo))
     {
-      return new RatingInfo(float.Parse(value));
+      return new RatingInfo(float.Parse(value, CultureInfo.InvariantCulture));
     }
 
     if (valueType == typeof(DateTime))

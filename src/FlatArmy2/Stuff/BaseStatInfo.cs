@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace DalriVex.FlatArmy2.Stuff
 {
@@ -99,7 +100,8 @@ namespace DalriVex.FlatArmy2.Stuff
             public void Load(string[,] grid)
             {
                 string group = null;
-                // GetUpperBound returns the last index, so with < the final row is never read.
+                // GetUpperBound returns the last index, that of CsvReader's spare row, so < reads
+                // every line.
                 for (int j = 0; j < grid.GetUpperBound(1); j++)
                 {
                     var tmpk = grid[0, j].Trim();
@@ -151,7 +153,7 @@ namespace DalriVex.FlatArmy2.Stuff
                 {
                     if (this[group].ContainsKey(key))
                     {
-                        if (float.TryParse(this[group][key], out value))
+                        if (float.TryParse(this[group][key], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         {
                             return value;
                         }
@@ -181,7 +183,7 @@ namespace DalriVex.FlatArmy2.Stuff
                 {
                     if (this[group].ContainsKey(key))
                     {
-                        if (float.TryParse(this[group][key], out value))
+                        if (float.TryParse(this[group][key], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value))
                         {
                             return value;
                         }
