@@ -115,6 +115,25 @@ namespace DalriVex.Tests
             Assert.Equal(L._("invite_question", "Anna"), boxes.Single().Text);
         }
 
+        /// <summary>
+        /// The squad lobby opened while the chat reconnects: its squad list, sent before the
+        /// channel is joined, is published once the connection joins it.
+        /// </summary>
+        [Fact]
+        public void TheSquadLobbysFirstMessageWaitsForTheChatToReconnect()
+        {
+            StartInHangar();
+            Main.Instance.Chat.OnDisconnected();
+            Main.Instance.Chat.Connect();
+            Main.Send("set_mission_type_tab", null, CombatModeEnum.Friends);
+            Main.Send("play");
+            var info = Model.Get<SquadGameInfo>(SquadSetupState.GameInfo);
+            var got = new List<object>();
+            Main.Instance.Chat.BindChannelAction(info.ChannelName, a => got.AddRange((object[])a.Args[1]));
+            RunFor(0.2f);
+            Assert.Equal(new object[] { info }, got);
+        }
+
         MessageInfo boxInfo;
 
         /// <summary>

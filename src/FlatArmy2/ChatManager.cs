@@ -209,10 +209,7 @@ namespace DalriVex.FlatArmy2
 
 		public void SubscribeChannel(string channel)
 		{
-			// Clears messages queued before this call, so only messages sent after subscribing are
-			// published on success.
-			if(channelsQues.ContainsKey(channel))
-				channelsQues[channel].Clear();
+			// Messages queued before this call stay queued and are published on success.
 			Debug.Log("SubscribeChannel " + channel);
 			chatClient.Subscribe(new string[] {channel});
 		}
