@@ -145,6 +145,12 @@ namespace DalriVex.Tests
             Assert.True(RunUntil(() => StateName == "TutorialCombatState", 30));
             Assert.Equal(new[] { "InitState", "LoadDataState", "TutorialCombatState" }, Transitions);
             Assert.False(DalriVex.FlatArmy2.Main.Instance.Data.GetBool("storage_loaded_locally", true));
+
+            // A scene loaded again brings its own Main: the copy stays inert.
+            var logged = Log.Count;
+            new GameObject("Main").AddComponent<DalriVex.FlatArmy2.Main>();
+            RunFor(0.1f);
+            Assert.DoesNotContain(Log.Skip(logged), l => l.StartsWith("Exception"));
         }
 
         [Fact]

@@ -144,10 +144,11 @@ namespace DalriVex.FlatArmy2
 
         private void Awake()
         {
-            // Only the first instance sets itself up; later copies return and do nothing, so extra
-            // Main objects in reloaded scenes stay inert.
+            // Only the first instance sets itself up; later copies disable themselves, so extra
+            // Main objects in reloaded scenes stay inert (no Start, Update or OnDisable).
             if (Instance != null)
             {
+                enabled = false;
                 return;
             }
 
