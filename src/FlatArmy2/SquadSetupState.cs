@@ -348,9 +348,13 @@ namespace DalriVex.FlatArmy2
                     {
                         SquadPlayerInfo player = (SquadPlayerInfo)args[0];
                         // Inviting someone clears any earlier kick, then adds them to the list
-                        // right away.
+                        // right away; a full squad sends them a removal and no invite.
                         kicked.Remove(player.Nickname);
                         UpdatePlayer(player);
+                        if (kicked.Contains(player.Nickname))
+                        {
+                            break;
+                        }
                         PrivateMessage pm = new PrivateMessage();
                         pm.Type = PrivateMessage.TypeEnum.InviteToSquad;
                         pm.Message = gameInfo;
