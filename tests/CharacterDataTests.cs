@@ -140,6 +140,15 @@ namespace DalriVex.Tests
         }
 
         [Fact]
+        public void RemovingTheOnlyEquippedItemOfItsKindLeavesNoReplacement()
+        {
+            var inventory = NewPlayer().ArmoryInfo;
+
+            Assert.Null(inventory.RemoveItem(inventory.GetEquippedWeapon(WeaponSlotEnum.Melee)));
+            Assert.Null(inventory.RemoveItem(inventory.Armors.First(inventory.IsEquipedItem)));
+        }
+
+        [Fact]
         public void ExperienceGainsSeveralLevelsAtOnceWithOneSkillPointEachAndStopsAtTheMaximum()
         {
             var data = NewPlayer();

@@ -130,9 +130,9 @@ namespace DalriVex.FlatArmy2.Character.Inventory
 
                 if (IsEquipedItem(armor))
                 {
-                    // Returns a replacement for the freed slot, taking the lowest stuff id; First
-                    // throws if no armor of that slot remains.
-                    var equipment = Armors.OrderBy(o => o.StuffId).First(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
+                    // Returns a replacement for the freed slot, taking the lowest stuff id, or null
+                    // if no armor of that slot remains.
+                    var equipment = Armors.OrderBy(o => o.StuffId).FirstOrDefault(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
                     return equipment;
                 }
             }
@@ -145,12 +145,12 @@ namespace DalriVex.FlatArmy2.Character.Inventory
                 if (IsEquipedItem(weapon))
                 {
                     // Prefers a weapon with the same damage type and otherwise one for the same
-                    // slot.
+                    // slot, or null if neither remains.
                     var equipment = Weapons.OrderBy(o => o.StuffId).FirstOrDefault(o => o.StuffWeapon.DamageType == weapon.StuffWeapon.DamageType);
 
                     if (equipment == null)
                     {
-                        equipment = Weapons.First(o => o.StuffWeapon.Slot == weapon.StuffWeapon.Slot);
+                        equipment = Weapons.FirstOrDefault(o => o.StuffWeapon.Slot == weapon.StuffWeapon.Slot);
                     }
 
                     return equipment;
