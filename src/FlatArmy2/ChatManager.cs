@@ -86,11 +86,12 @@ namespace DalriVex.FlatArmy2
 			// An empty or null list leaves the current friends unchanged, so it never clears them.
 			if(list == null || list.Count == 0) return;
 			if (IsConnected && chatClient != null) {
-				// Friends missing from the new list are removed from the chat server, but they
-				// stay in currentFriends because the loop below only adds or overwrites.
+				// Friends missing from the new list are removed from the chat server and from
+				// currentFriends.
 				var deleteList = currentFriends.Keys.Where(o => list.Count(f => f.Nickname == o) == 0).ToArray();
 				if(deleteList.Length > 0) {
 					chatClient.RemoveFriends(deleteList);
+					foreach (var nickname in deleteList) currentFriends.Remove(nickname);
 				}
 				var addList = list.Where(o => !currentFriends.ContainsKey(o.Nickname)).Select(o => o.Nickname).ToArray();
 				if(addList.Length > 0) chatClient.AddFriends(addList);

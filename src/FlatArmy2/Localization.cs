@@ -44,7 +44,7 @@ namespace DalriVex.FlatArmy2
             if (Localization == null)
                 throw new System.Exception("You must initialize Localization first by calling Init() method.");
             else
-                return string.Format(Localization.GetString(key, sender));
+                return Localization.GetString(key, sender);
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace DalriVex.FlatArmy2
                 {
                     SetPingStatus(ConnectionQualityEnum.GoodConnection);
                 }
-                else if (PhotonClient.loadBalancingPeer.RoundTripTime > 220 &&
+                else if (PhotonClient.loadBalancingPeer.RoundTripTime > 220 ||
                          PhotonClient.loadBalancingPeer.RoundTripTimeVariance > 150)
                 {
                     SetPingStatus(ConnectionQualityEnum.BadConnection);
@@ -274,13 +274,16 @@ namespace DalriVex.FlatArmy2
                     var addrLag = addr.Split(':')[0];
                     info.ip = Dns.GetHostEntry(addrLag).AddressList[0].ToString();
                     info.ping = new Ping(info.ip);
-                    // infos is not cleared on entry, so it relies on WaitForPingDone having
+                    // infos is not cleared on entry: WaitForPingDone, or the error below, has
                     // cleared it on the previous run.
                     infos.Add(info);
                 }
                 catch (Exception e)
                 {
                     Debug.LogWarning(string.Format("Exception while adding a region. {0}: {1}", PhotonClient.AvailableRegions[i], e.Message));
+                    // The pings already started are dropped, as WaitForPingDone does.
+                    infos.ForEach(o => o.ping.DestroyPing());
+                    infos.Clear();
                     Fail(FailStatusEnum.PhotonPingFail);
                     return Statuses.Error;
                 }

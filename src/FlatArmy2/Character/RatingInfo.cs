@@ -75,13 +75,13 @@ namespace DalriVex.FlatArmy2.Character
         }
 
         /// <summary>
-        /// Returns null when the index is 2, so there is no step before Elo 300 to 449.
+        /// Returns null at index 0, so there is no step before Elo 0 to 149.
         /// </summary>
         public RatingInfo Previous
         {
             get 
             {
-                if (Index == 2)
+                if (Index == 0)
                 {
                     return null;
                 }

@@ -230,7 +230,7 @@ namespace DalriVex.FlatArmy2.Stuff
 				if (wepon.Currency != CurrencyEnum.Unknown)
 				{
 					
-					// The regular shop offer; its price is reduced at the end of this block.
+					// The regular shop offer, at the weapon's price.
 					var normalShopItem = new ShopItem {
 						Enabled = true,
 						Currency = wepon.Currency,
@@ -265,8 +265,8 @@ namespace DalriVex.FlatArmy2.Stuff
 						shortOfferShopItem.RawPrice = CurrencyItem.ConvertTagsToGold(wepon.Price);
 					}
 
-					// E.g. price 1000 gives (int)70 * 10 = 700.
-					normalShopItem.RawPrice = ((int)(normalShopItem.RawPrice * 0.07f)) * ROTATIONSWEAPONGROUP;
+					// The short offer takes its 30% off, e.g. price 1000 gives (int)70 * 10 = 700.
+					shortOfferShopItem.RawPrice = ((int)(shortOfferShopItem.RawPrice * 0.07f)) * ROTATIONSWEAPONGROUP;
 					
 					Sales.Add(shortOfferShopItem);
 				}

@@ -168,9 +168,9 @@ namespace DalriVex.FlatArmy2.Stuff
 			
 			var effectType = EquipPropsEnum.Custom;
 
-			// IsDefined is case-sensitive though the Parse below ignores case; unknown names fall
+			// Names match in any letter case, as the Parse below reads them; unknown names fall
 			// back to Custom and are logged.
-			if (Enum.IsDefined(typeof(EquipPropsEnum), effect))
+			if (Array.Exists(Enum.GetNames(typeof(EquipPropsEnum)), o => string.Equals(o, effect, StringComparison.OrdinalIgnoreCase)))
 			{
 				effectType = (EquipPropsEnum) Enum.Parse(typeof (EquipPropsEnum), effect, true);
 			} else {
