@@ -15,7 +15,7 @@ public class SpecialBoxInfo : Dictionary<string, List<StuffSpecialBox>>
     public void Load(string[,] grid)
     {
         string key = null;
-        // GetUpperBound returns the last index, so the final column is never read.
+        // GetUpperBound returns the last index, that of CsvReader's spare row, so < reads every line.
         for (var x = 0; x < grid.GetUpperBound(1); x++)
         {
             // A non-empty first row opens a new box key; blank cells add rows to the last key.
