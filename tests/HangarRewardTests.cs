@@ -82,7 +82,7 @@ namespace DalriVex.Tests
         /// A deathmatch won by the local player, against a bot and another player; applied to the
         /// character and shown as RewardState does.
         /// </summary>
-        static EndGameStat ShowMatchResult(string enemyNickname = "Enemy")
+        static EndGameStat ShowMatchResult(string enemyNickname = "Enemy", int place = 1)
         {
             var stat = new EndGameStat { gameType = GameTypeEnum.Deathmatch, roomName = "room1" };
             stat.localPlayer = new EndGamePlayerStat { pid = CharacterData.Instance.Info.pid, nickname = CharacterData.Instance.Info.Nickname, kills = 5 };
@@ -92,6 +92,8 @@ namespace DalriVex.Tests
                 new EndGamePlayerStat { pid = "bot", nickname = "Bot", isBot = true, kills = 3 },
                 new EndGamePlayerStat { pid = "2000", nickname = enemyNickname, kills = 1 },
             };
+            for (var i = 1; i < place; i++)
+                stat.players.Insert(0, new EndGamePlayerStat { pid = "bot" + i, nickname = "Bot" + i, isBot = true, kills = 9 });
             Model.Set("last_game_room", "room1");
             Model.Set("show_end_game_stats", true);
             Model.Set("combat_panel_value", CombatPanelEnum.Score);
@@ -158,6 +160,14 @@ namespace DalriVex.Tests
             // Saved by the next save tick.
             RunFor(1.5f);
             Assert.Equal(5, new AccountManager().TryToLoadData().OpenChestCount);
+
+            // The next match, at fifth place: five new chests, no key, the video offer and exit.
+            ShowMatchResult(place: 5);
+            Main.Send(RewardState.Events.CloseChestsWindow);
+            EngineLoop.RunFrame();
+            Assert.Equal(5, Chests.Count);
+            Assert.True(Model.GetBool(ButtonControl.GetEnabledKey("exit_button_state")));
+            Assert.True(((GameObject)typeof(ChestWindow).GetField("videoPanel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(chests)).activeSelf);
         }
 
         /// <summary>

@@ -53,11 +53,14 @@ namespace DalriVex.FlatArmy2
         public void Show(EndGameStat stat)
         {
             videoPanel.gameObject.SetActive(false);
-            // Exit and next stay disabled until the last key is spent in OnClick.
+            isPremKeyRecived = false;
+            // Exit and next stay disabled until the last key is spent in OnClick, or below when
+            // there is no key.
             Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), false);
             Model.Set(ButtonControl.GetEnabledKey("next_button_state"), false);
             currentStats = stat;
-            // Each Show clones five new chests; earlier clones are not removed here.
+            // Each Show clones five new chests in place of the last match's, and its keys anew.
+            chests?.ForEach(o => Destroy(o.gameObject));
             chests = new List<ChestButton>();
             gameObject.SetActive(true);
             for (int i = 0; i < 5; i++)
@@ -67,9 +70,9 @@ namespace DalriVex.FlatArmy2
                 chest.Button.onClick.AddListener(() => OnClick(chest));
                 chests.Add(chest);
             }
+            keys?.ToList().ForEach(o => Destroy(o));
             keys = new Queue<GameObject>();
-            // One normal key per earned key; with zero keys and no premium key, no chest can be
-            // opened and exit stays disabled.
+            // One normal key per earned key.
             for (int i = 0; i < stat.localPlayer.chestKeyCount; i++)
             {
                 var keyObject = keyNormal.Clone(true);
@@ -86,6 +89,14 @@ namespace DalriVex.FlatArmy2
                 // Marks the single extra key as used up, which hides the video offer for premium
                 // players.
                 isPremKeyRecived = true;
+            }
+
+            // No key to spend: the video offer and the way out show at once.
+            if (keys.Count == 0)
+            {
+                videoPanel.gameObject.SetActive(!isPremKeyRecived);
+                Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), true);
+                Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != 3);
             }
         }
 
