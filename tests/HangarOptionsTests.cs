@@ -132,6 +132,10 @@ namespace DalriVex.Tests
             Assert.False(Options.SoundMusic);
             Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
             Assert.False(SGPlayerPrefs.GetBool("options_IsBloodEnabled", true));
+
+            // An empty list leaves the choice as it was.
+            Model.Set(ListItemSelector.ValuesDataname("sticks_type_selector"), new List<ISelectorItem>());
+            Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
         }
 
         static IEnumerable<string> Offered(string dataName)

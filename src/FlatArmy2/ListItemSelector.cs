@@ -60,16 +60,15 @@ namespace DalriVex.FlatArmy2
         {
             try
             {
-                // Runs when the index changes before any list has been read.
-                if (this.values == null)
+                // Runs when the index changes before any list has been read, or with an empty
+                // list, where no index is in range.
+                if (this.values == null || this.values.Count == 0)
                 {
                     Debug.LogError(dataName + " has empty values");
                     return;
                 }
 
                 var index = Model.GetInt(IndexDataname(dataName), 0);
-                // With an empty list the upper bound is -1, so Clamp yields -1 and the item lookup
-                // below throws into the catch.
                 var ind = Mathf.Clamp(index, 0, this.values.Count - 1);
                 // An out-of-range index is corrected in the model and then returns. The write is
                 // expected to fire this handler again with the clamped value.
