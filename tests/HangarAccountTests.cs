@@ -132,6 +132,11 @@ namespace DalriVex.Tests
             var shown = new List<SelectAccountInfo>();
             Assert.True(RunUntil(() => (shown = selector.GetComponentsInChildren<SelectAccountInfo>().Where(o => o.gameObject.activeSelf).ToList()).Count > 0));
             Assert.Equal("Original", shown.Single().GetComponentsInChildren<Text>().First().text);
+            // Out and in again: the selector shows the new answer's card alone.
+            Main.Send("facebook_btn");
+            Main.Send("facebook_btn");
+            RunFor(0.5f);
+            shown = selector.GetComponentsInChildren<SelectAccountInfo>().Where(o => o.gameObject.activeSelf).ToList();
 
             shown.Single().GetComponentInChildren<Button>().OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
 

@@ -64,8 +64,8 @@ namespace DalriVex.FlatArmy2
             {
                 canvasGroup.interactable = true;
                 canvasGroup.blocksRaycasts = true;
-                // Earlier cards are not destroyed here, so a second request before Close leaves
-                // the old cards in place.
+                // A second request before Close replaces the earlier cards.
+                currentCards.ForEach(o => Destroy(o.gameObject));
                 currentCards = new List<SelectAccountInfo>();
                 // Args[0] must be a List<AccountInfo> and Args[1] a string; any other shape is
                 // logged and the window stays closed.
