@@ -138,6 +138,25 @@ namespace DalriVex.Tests
             Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
         }
 
+        [Fact]
+        public void TheServerSliderSwitchesTheServerOnceAtEachDragPastItsEnd()
+        {
+            StartInHangar();
+            var slider = Make<Slider>();
+            slider.gameObject.AddComponent<ServerSelect>();
+            Activate(slider);
+            EngineLoop.RunFrame();
+            var test = Options.IsServerTest;
+
+            slider.value = 0.85f;
+            slider.value = 0.9f;
+            Assert.NotEqual(test, Options.IsServerTest);
+            Assert.Equal(2, Log.Count(l => l.Contains("--------- LoadDataState")));
+            slider.value = 0.5f;
+            slider.value = 0.9f;
+            Assert.Equal(test, Options.IsServerTest);
+        }
+
         static IEnumerable<string> Offered(string dataName)
         {
             return Model.Get<List<ISelectorItem>>(ListItemSelector.ValuesDataname(dataName)).Select(o => o.SelectorKey);
