@@ -33,6 +33,8 @@ namespace DalriVex.Tests
             view.playerCardPrefab.gameObject.AddComponent<CanvasGroup>();
             Parts(view.playerCardPrefab, "PlayerIcon", "PlayerName", "PlayerKda");
             Activate(view);
+            EngineLoop.RunFrame();
+            Main.Send("open_leaderboard_partial");
 
             // The bots join one a second; each join rebuilds the cards.
             Assert.True(RunUntil(() => client.CurrentRoom.GamePlayers.Count(o => o.IsBot && o.Alive) == 3, 30));
@@ -52,6 +54,8 @@ namespace DalriVex.Tests
                 Assert.Equal(cards[i].AttachedPlayer.NickName, cards[i].PlayerName.text);
                 Assert.Equal(cards[i].AttachedPlayer.Score.ToString(), cards[i].PlayerKda.text);
                 Assert.Equal(-90f * i, ((RectTransform)cards[i].transform).anchoredPosition.y);
+                // Collapsed before the bots joined, the board stays so.
+                Assert.Equal(255f, ((RectTransform)cards[i].transform).sizeDelta.x);
                 if (i > 0)
                     Assert.True(cards[i - 1].AttachedPlayer.Score >= cards[i].AttachedPlayer.Score);
             }

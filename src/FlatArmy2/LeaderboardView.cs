@@ -219,7 +219,7 @@ namespace DalriVex.FlatArmy2
                 if (newCard.AttachedPlayer.IsLocal)
                     newCard.SetColor(colorSelf);
 
-                // New cards are laid out at full width no matter what state the board is in.
+                // New cards are laid out at full width here; the loop below sets the board's.
                 newCard.InitPosition(Cards.Count, widthMax);
 
                 Cards.Add(newCard);
@@ -230,11 +230,11 @@ namespace DalriVex.FlatArmy2
             currentPlayers = new List<BasePlayer>(players);
 
 
-            // After a change, every card snaps straight to its list position; the ordering loop
-            // then animates them into sorted order.
+            // After a change, every card snaps straight to its list position at the width of the
+            // board's state; the ordering loop then animates them into sorted order.
             for (var i = 0; i < Cards.Count; i++)
             {
-                Cards[i].InitPosition(i, widthMax);
+                Cards[i].InitPosition(i, Status == LeaderBoardStatusEnum.Partial ? widthMin : widthMax);
             }
             isStopped = false;
         }
