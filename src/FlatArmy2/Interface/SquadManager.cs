@@ -265,9 +265,9 @@ namespace DalriVex.FlatArmy2.Interface
         {
             if (!Main.Instance.Chat.IsHaveFriends)
             {
-                // The rows are destroyed but the dictionary keeps their keys, so entries point at
-                // destroyed objects until friends reappear.
+                // The rows are destroyed and the map emptied, so no destroyed row is reached later.
                 currentRows.ToList().ForEach(o => Destroy(o.Value.gameObject));
+                currentRows.Clear();
                 message.gameObject.SetActive(true);
                 message.text = L._("friends_not_found");
                 return;
