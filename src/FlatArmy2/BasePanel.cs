@@ -181,14 +181,14 @@ namespace DalriVex.FlatArmy2
         {
             var content = scroll.content;
             var view = scroll.transform as RectTransform;
-            // Compares diagonal lengths, so content that overflows on one axis only can still be
-            // skipped.
-            if (content.rect.size.magnitude < view.rect.size.magnitude)
+            // Skipped only when the content fits the view on both axes; an axis that fits stays
+            // put.
+            if (content.rect.width <= view.rect.width && content.rect.height <= view.rect.height)
             {
                 return;
             }
 
-            var viewow = content.rect.size - view.rect.size;            
+            var viewow = new Vector2(Mathf.Max(0, content.rect.width - view.rect.width), Mathf.Max(0, content.rect.height - view.rect.height));
             var offset = content.anchoredPosition + dir * this.speed;
             content.anchoredPosition = offset.ClampPositive(viewow);
         }

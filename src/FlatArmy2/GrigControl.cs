@@ -60,9 +60,9 @@ namespace DalriVex.FlatArmy2
         private void FixedColumnGrid(Vector2 pos, Vector2 size)
         {
             var childs = this.transform.GetChilds().Where(o => o.gameObject.activeSelf).ToList();
-            var colcount = optionValue;
-            // Rows needed, e.g. 7 items in 3 columns gives 3 rows. A column count of 0 divides by
-            // zero.
+            // At least one column.
+            var colcount = Mathf.Max(1, optionValue);
+            // Rows needed, e.g. 7 items in 3 columns gives 3 rows.
             var rowCount = Mathf.CeilToInt((float)childs.Count / (float)colcount);
             // Cells are stretched to fill the width. Width 300, spacing 10 and 3 columns give
             // (300+10)/3-10 ≈ 93.3.

@@ -234,8 +234,8 @@ namespace DalriVex.FlatArmy2
         {
             // Neighbours are clamped into range. On empty text they default to space and newline,
             // so the first character can never be an apostrophe or a space.
-            var current = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : ' ';
-            var next = text.Length > 0 ? text[Mathf.Clamp(pos + 1, 0, text.Length - 1)] : '\n';
+            var current = text.Length > 0 ? text[Mathf.Clamp(pos - 1, 0, text.Length - 1)] : ' ';
+            var next = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : '\n';
 
             if (char.IsLetter(ch) || char.IsDigit(ch))
             {

@@ -296,6 +296,7 @@ namespace DalriVex.FlatArmy2.Interface
         {
             // Assumes tabsInfo has one entry per root child, filled in SetupSelectors.
             var tabInfo = tabsInfo[index];
+            tabsInfo.Where(o => o.SecondaryCheckmark != null).ToList().ForEach(o => o.SecondaryCheckmark.SetActive(false));
             if(tabInfo.SecondaryCheckmark != null)
             {
                 tabInfo.SecondaryCheckmark.SetActive(true);

@@ -151,7 +151,7 @@ namespace DalriVex.FlatArmy2.Interface
 
             Action<int> action = (int index) =>
             {
-                OnItemSelected(tabInfo.Selection.CurrentChild.CurrentChild);
+                OnItemSelected(tabInfo.Selection.Childs[1].CurrentChild);
             };
             tabInfo.Selection.Childs[1].SetChildSelection(OrientationEnum.Horizontal, action, null);
         }
