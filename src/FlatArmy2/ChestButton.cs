@@ -63,6 +63,7 @@ namespace DalriVex.FlatArmy2
             animator.Rebind();
             iconItem.gameObject.SetActive(false);
             currencyItem.gameObject.SetActive(false);
+            openEffects.SetActive(false);
         }
 
         IEnumerator ShowCard(IDisplayItem item, Action callback)

@@ -468,6 +468,7 @@ namespace DalriVex.FlatArmy2
             this.commonInfo.group.ChangeState(false);
 
             this.canvas.enabled = false;
+            this.nowOpenedCoolWindow = false;
             // Sends the same name as Events.OnWindowClosedWindow, so listeners bound to that
             // constant receive it.
             Main.Send("on_closed_reward_window", this);

@@ -43,6 +43,7 @@ namespace DalriVex.FlatArmy2
 		Color inactiveColor = Color.clear;
 		[SerializeField, Tooltip("Graphic objects with custom material, for selection color override")]
 		List<Graphic> images = new List<Graphic>();
+		bool materialsCloned;
 
 		[SerializeField, Tooltip("Enable/Disable objects by selection")]
 		List<GameObject> stateCheckmarks = new List<GameObject>();
@@ -93,11 +94,14 @@ namespace DalriVex.FlatArmy2
 		protected override void OnEnable()
 		{
 			base.OnEnable();
+			if (materialsCloned)
+				return;
+			materialsCloned = true;
 
 			foreach (var img in images)
 			{
-				// Each enable clones the material so the colour override touches only this object
-				// and not every graphic sharing the asset.
+				// The first enable clones the material so the colour override touches only this
+				// object and not every graphic sharing the asset.
 				img.material = new Material(img.material);
 			}
 		}

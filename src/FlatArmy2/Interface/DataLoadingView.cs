@@ -23,10 +23,14 @@ namespace DalriVex.FlatArmy2.Interface
 			Refresh(null);
 		}
 
+		void OnDestroy()
+		{
+			if (Main.Instance != null)
+				Main.Instance.Data.EventManager.RemoveEvent(Refresh);
+		}
+
 		void Refresh(ZEventArgs args)
 		{
-			// The Unity null check catches a destroyed object whose data-change callbacks are
-			// still registered.
 			if (this.Equals(null) || gameObject == null || gameObject.Equals(null))
 				return;
 
