@@ -132,6 +132,29 @@ namespace DalriVex.Tests
             Assert.False(Options.SoundMusic);
             Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
             Assert.False(SGPlayerPrefs.GetBool("options_IsBloodEnabled", true));
+
+            // An empty list leaves the choice as it was.
+            Model.Set(ListItemSelector.ValuesDataname("sticks_type_selector"), new List<ISelectorItem>());
+            Assert.Equal(StickerTypeEnum.DynamicFloating, Options.StickersType);
+        }
+
+        [Fact]
+        public void TheServerSliderSwitchesTheServerOnceAtEachDragPastItsEnd()
+        {
+            StartInHangar();
+            var slider = Make<Slider>();
+            slider.gameObject.AddComponent<ServerSelect>();
+            Activate(slider);
+            EngineLoop.RunFrame();
+            var test = Options.IsServerTest;
+
+            slider.value = 0.85f;
+            slider.value = 0.9f;
+            Assert.NotEqual(test, Options.IsServerTest);
+            Assert.Equal(2, Log.Count(l => l.Contains("--------- LoadDataState")));
+            slider.value = 0.5f;
+            slider.value = 0.9f;
+            Assert.Equal(test, Options.IsServerTest);
         }
 
         static IEnumerable<string> Offered(string dataName)
