@@ -742,17 +742,16 @@ namespace DalriVex.Tests
         }
 
         /// <summary>
-        /// A charge that hurts two bots standing together in one step is one hit: the player's row
-        /// counts no more hits than charges fired.
+        /// A charge stops at the first bot it hurts: of two bots standing together, each hit hurts
+        /// one (the gun's damage), and the player's row counts no more hits than charges fired.
         /// </summary>
         [Fact]
-        public void AChargeThatHurtsTwoBotsInOneStepIsOneHit()
+        public void AChargeStopsAtTheFirstOfTwoBotsAndIsOneHit()
         {
             BotToShootAt();
             Assert.True(RunGame(5f, () => Bots.Count(o => o.Alive) > 1));
             var pair = Bots.Where(o => o.Alive).Take(2).ToList();
             var paths = pair.Select(o => (Pathfinder)typeof(CombatBot).GetField("pathfinder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o)).ToList();
-            var hp = pair.Select(o => o.HitPoints).ToList();
 
             InGameInputControl.Instance.SetStick(StickerType.Shooting, Vector2.right, true);
             RunGame(0.5f, () =>
@@ -766,8 +765,8 @@ namespace DalriVex.Tests
             InGameInputControl.Instance.SetSticksToZero();
 
             var stat = Me.GetStats();
-            Assert.All(pair, o => Assert.True(o.HitPoints < hp[pair.IndexOf(o)]));
             Assert.True(stat.shootHits > 0);
+            Assert.Equal(stat.shootHits * Me.Weapons[WeaponSlotEnum.Primary].Props.Damage, Me.ActionsTrackerInst.GetActionsByWeapon()[ActionTypeEnum.HurtPeople].Values.Sum());
             Assert.True(stat.shootMiss >= 0);
         }
 

@@ -72,7 +72,11 @@ namespace DalriVex.FlatArmy2
 			bool stopBullet = false;
 			Vector3 stopPoint = Vector3.zero;
 			RaycastHit[] hits = Physics.RaycastAll(prewPos, bulletVelocity.normalized, bulletVelocity.magnitude, Helper.GetLayerMask (LayerEnum.Level, LayerEnum.Player, LayerEnum.Ragdoll, LayerEnum.Trash));
-			foreach (var hit in hits) {
+			// Nearest first; the bullet goes no further than where it stops.
+			foreach (var hit in hits.OrderBy(o => o.distance)) {
+				if (stopBullet) {
+					break;
+				}
 				// Level
 				if (Helper.IsOnLayer(hit.transform.gameObject, LayerEnum.Level)) {
 					if (!this.IsRicochet(hit, tmove)) {
