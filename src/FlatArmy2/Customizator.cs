@@ -247,9 +247,12 @@ namespace DalriVex.FlatArmy2
 
 			foreach (var w in weapons)
 			{
-				// Only the chosen slot's gun is shown, and grenades never are; a slot with no
-				// container here would throw.
-				w.Value.Instances.ForEach(o => o.SetActive(w.Key == slot && w.Key != WeaponSlotEnum.Grenade));
+				// Only the chosen slot's gun is shown, and grenades never are; a slot not yet
+				// equipped has no container.
+				if (w.Value != null)
+				{
+					w.Value.Instances.ForEach(o => o.SetActive(w.Key == slot && w.Key != WeaponSlotEnum.Grenade));
+				}
 			}
 		}
 
