@@ -106,7 +106,8 @@ namespace DalriVex.Tests
             foreach (var name in effects)
             {
                 var effect = Prefab(name);
-                effect.AddComponent<ParticleSystem>();
+                // The flesh hit's system sits on a child, as in a prefab of several systems.
+                (name == "defaultFleshHit" ? Child(effect, "blood") : effect).AddComponent<ParticleSystem>();
                 Set(pool, name, effect);
                 effectPrefabs.Add(effect);
             }
@@ -713,8 +714,8 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// The player fires its gun at a bot from 2 units, the other bots out of the way for a
-        /// while: its charges hit the bot (hit points fall by the gun's damage) until it dies, and
-        /// the kill is the player's.
+        /// while: its charges hit the bot (hit points fall by the gun's damage, the flesh hit shows)
+        /// until it dies, and the kill is the player's.
         /// </summary>
         [Fact]
         public void GunChargesHitABotUntilItDiesAndTheKillIsTheShooters()
@@ -736,6 +737,7 @@ namespace DalriVex.Tests
             InGameInputControl.Instance.SetSticksToZero();
 
             Assert.True(dead);
+            Assert.True(EffectPool.Instance.GetComponentsInChildren<ParticleSystem>().Single(o => o.name == "blood").particleCount > 0);
             Assert.Equal(damage, hp[0] - hp[1]);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
             Assert.Equal(deaths + 1, Stat<int>(bot, PropertyEnum.Deaths));

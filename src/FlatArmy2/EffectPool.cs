@@ -34,8 +34,8 @@ namespace DalriVex.FlatArmy2 {
             public EnviromentSound[] sounds;
             public Effect(GameObject gameObject) {
                 this.gameObject = gameObject;
-                // Only the root's ParticleSystem is used; child systems are not emitted.
-                this.particles = new [] { gameObject.GetComponent<ParticleSystem>() };
+                // Every ParticleSystem of the effect, the root's and its children's, is emitted.
+                this.particles = gameObject.GetComponentsInChildren<ParticleSystem>();
                 this.sounds = gameObject.GetComponentsInChildren<EnviromentSound>();
             }
         }
