@@ -342,6 +342,24 @@ namespace DalriVex.Tests
             Assert.Equal(Enumerable.Range(1, 4), stat.players.Select(o => o.place).OrderBy(o => o));
         }
 
+        /// <summary>
+        /// The end countdown lowers the other sounds; leaving the match during it puts them back.
+        /// </summary>
+        [Fact]
+        public void LeavingDuringTheEndCountdownPutsTheSoundsBack()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch).EndTime = ServerSettings.UtcNow.AddSeconds(5);
+            var timer = Make<GameTimer>();
+            Parts(timer, "counter", "counter2", "timer", "shadow");
+            Activate(timer);
+            RunGame(1f);
+            Assert.True(AudioListener.volume < 1);
+            Main.Send("messagebox_closed", null, "leave", 0);
+            RunGame(1f);
+            Assert.Equal(1, AudioListener.volume);
+        }
+
         [Fact]
         public void AnOnlineMatchRunsThroughThePhotonPeerToRewardState()
         {

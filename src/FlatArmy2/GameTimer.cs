@@ -96,6 +96,15 @@ namespace DalriVex.FlatArmy2 {
         }
 
         /// <summary>
+        /// The countdown's lowered listener volume does not outlast the timer, which goes with
+        /// its scene when the player leaves the match.
+        /// </summary>
+        protected override void OnDestroy() {
+            base.OnDestroy();
+            AudioListener.volume = 1;
+        }
+
+        /// <summary>
         /// Polled every 0.1 s rather than every frame.
         /// </summary>
         [TimersManager.Timer(.1f, false)]
@@ -107,6 +116,7 @@ namespace DalriVex.FlatArmy2 {
                 this.counter2.text = string.Empty;
                 this.shadow.SetActive(false);
                 this.secondsLeft = 0;
+                AudioListener.volume = 1;
                 return;
             }
 
