@@ -708,6 +708,8 @@ namespace DalriVex.Tests
             victim.TakeDamage(Me, Vector3.left, 10000, DamageTypeEnum.Melee);
 
             Assert.False(victim.Alive);
+            // The blow pushes the ragdoll along, not up and away as an explosion would.
+            Assert.Equal(0, victim.AttachedAvatar.GetComponent<Customizator>().RagdollInstance.GetComponentInChildren<Rigidbody>().velocity.y, 3);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
             Assert.Equal(1, Me.KillStreak);
             Assert.Equal(1, Me.Score);

@@ -189,7 +189,7 @@ namespace DalriVex.FlatArmy2
 
         public static bool IsExplosiveDamageType(DamageTypeEnum type)
         {
-            return type == DamageTypeEnum.HandGrenade || type == DamageTypeEnum.Launcher || type == DamageTypeEnum.Melee;
+            return type == DamageTypeEnum.HandGrenade || type == DamageTypeEnum.Launcher;
         }
 
         public static bool IsTeamGametype(GameTypeEnum type)
