@@ -636,6 +636,21 @@ namespace DalriVex.Tests
 
         #region Rules
 
+        /// <summary>
+        /// Past the second tutorial stage the mouse takes over: the touch canvases the scene holds
+        /// (here none) are hidden and the stick buttons turned off.
+        /// </summary>
+        [Fact]
+        public void MouseInputTurnsTheStickButtonsOff()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            CharacterData.Instance.TutorialStage = 3;
+            MouseInput.Init();
+            RunGame(0.1f);
+            Assert.False(Model.Get(StickerButtonControl.GetEnabledDataname(StickerType.Shooting), true));
+        }
+
         [Fact]
         public void DamageIsTakenWhereThePlayerIsOwnedWithHeadshotsAndShareOfMaxHealth()
         {

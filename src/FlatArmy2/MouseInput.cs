@@ -29,9 +29,9 @@ namespace DalriVex.FlatArmy2
                     GameObject.Find("_CombatCanvas").SetActive(false);
 
                 }
-                finally
+                catch (System.NullReferenceException)
                 {
-                    
+                    // A canvas the scene lacks or has already hidden is not found.
                 }
                 
             }
