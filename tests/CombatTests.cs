@@ -651,6 +651,19 @@ namespace DalriVex.Tests
             Assert.False(Model.Get(StickerButtonControl.GetEnabledDataname(StickerType.Shooting), true));
         }
 
+        /// <summary>
+        /// The acid cave's rain hurts those within its zone, which stands where the level does.
+        /// </summary>
+        [Fact]
+        public void TheAcidZoneStandsWithItsLevel()
+        {
+            var cave = Make<AcidCave>();
+            cave.damageZone = new Voidzone { center = new Vector3(0, 1), size = new Vector3(4, 2) };
+            cave.transform.position = new Vector3(10, 0);
+            Assert.True(cave.IsInVoidzone(new Vector3(11, 1)));
+            Assert.False(cave.IsInVoidzone(new Vector3(0, 1)));
+        }
+
         [Fact]
         public void DamageIsTakenWhereThePlayerIsOwnedWithHeadshotsAndShareOfMaxHealth()
         {

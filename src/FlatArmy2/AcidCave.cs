@@ -164,9 +164,8 @@ namespace DalriVex.FlatArmy2 {
         }
 
         public bool IsInVoidzone(Vector3 position) {
-            // damageZone.center is compared directly with world positions here, while the gizmo
-            // adds the level position.
-            var offset = position - this.damageZone.center;
+            // damageZone.center is relative to the level, as the gizmo draws it.
+            var offset = position - (this.transform.position + this.damageZone.center);
             return Mathf.Abs(offset.x) <= this.damageZone.size.x * 0.5f && Mathf.Abs(offset.y) <= this.damageZone.size.y * 0.5f;
         }
 
