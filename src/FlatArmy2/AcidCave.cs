@@ -105,6 +105,7 @@ namespace DalriVex.FlatArmy2 {
                 }
                 if (!this.activeRain) {
                     this.activeRain = true;
+                    this.damageTime = 0f;
                     SoundManager.PlayWorldSoundClip(this.button.gameObject, this.buzzer, .5f);
 
                     foreach (Animation alarm in alarms) {
