@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DalriVex.FlatArmy2;
 using DalriVex.FlatArmy2.Character;
+using DalriVex.FlatArmy2.Character.Inventory;
 using DalriVex.FlatArmy2.Stuff;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -209,6 +210,30 @@ namespace DalriVex.Tests
             weapon.ActiveTokens.Add(token.Id);
             ((IHangarWindow)other).Check();
             Assert.Equal((int)TutorStatesEnum.Tokens + 1, CharacterData.Instance.TutorialStage);
+        }
+
+        /// <summary>
+        /// With a token that the knife takes and the equipped gun does not, the tutorial leads to
+        /// the knife's token window.
+        /// </summary>
+        [Fact]
+        public void TheTokenTutorialLeadsToAWeaponThatTakesTheToken()
+        {
+            StartInHangar();
+            CharacterData.Instance.TutorialStage = (int)TutorStatesEnum.Tokens;
+            Activate(Make<HangarWindowManager>());
+            BuildTutorialPanel();
+            Links("back", "armory", "weapon_param_window_token", "armory_token_button_click");
+            var armory = CharacterData.Instance.ArmoryInfo;
+            var token = armory.GetEquippedWeapon(WeaponSlotEnum.Melee).AvailableToken.First(o => !armory.GetEquippedWeapon(WeaponSlotEnum.Primary).AvailableToken.Contains(o));
+            CharacterData.Instance.ChangeInventoryTokenAmount(new TokenInventoryItem(token.Id, 1));
+            var shown = new List<WeaponItem>();
+            Model.EventManager.AddEvent("update_weapon_info", o => shown.Add((WeaponItem)o.Args[0]));
+            Tutorial<TutorialToken>();
+            RunFor(0.2f);
+            Tap();
+            Tap();
+            Assert.Contains(token, shown.Single().AvailableToken);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace DalriVex.FlatArmy2
 {
     /// <summary>
     /// Token-fitting tutorial: walks the player from the main screen into the armory and the token
-    /// window of a primary weapon that has a token in stock.
+    /// window of a weapon that takes a token in stock, a primary where one does.
     /// </summary>
     class TutorialToken : TutorialBaseWindow, IHangarWindow
     {
@@ -142,8 +142,13 @@ namespace DalriVex.FlatArmy2
             Model.Set("panel", PanelEnum.Armory);
             weapon = CharacterData.Instance.ArmoryInfo.GetEquippedWeapon(WeaponSlotEnum.Primary);
             // Prefers a rare primary weapon with a usable token, equipping it so the token window
-            // has something to fit; otherwise the equipped primary is kept.
+            // has something to fit; otherwise the equipped primary is kept if it takes an owned
+            // token, else the first weapon that does (as CheckStartTutor found) is equipped.
             WeaponItem nweapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.Rarity == Rarity.Rare && o.StuffWeapon.Slot == WeaponSlotEnum.Primary && WeaponIsHaveFreeToken(o));
+            if (nweapon == null && !WeaponIsHaveFreeToken(weapon))
+            {
+                nweapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => WeaponIsHaveFreeToken(o));
+            }
 
             if (nweapon != null)
             {
