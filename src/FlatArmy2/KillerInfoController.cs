@@ -71,11 +71,13 @@ namespace DalriVex.FlatArmy2
 		{
 			bool inEndGameCounter = Main.Instance.Data.GetBool("endgame_counter_state");
 			
-			// No killer banner during the endgame counter; any running one is cut off.
+			// No killer banner during the endgame counter; any running one is cut off and its
+			// flag cleared.
 			if(inEndGameCounter)
 			{
 				path = null;
 				canvas.alpha = 0;
+				Main.Instance.Data.Set(KillerInfoController.Fields.KillerInfoState, false);
 				return;
 			}
 			

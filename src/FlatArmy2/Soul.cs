@@ -303,12 +303,15 @@ namespace DalriVex.FlatArmy2
                 var skill = Player.GetSpecialSkillData(SpecialSkillEnum.SilenceHit);
                 if (skill.Value1 > 0)
                 {
-                    // With SilenceHit active a second round is spent 0.1 s later and sent the same
-                    // way, reusing this shot's info.
+                    // With SilenceHit active a second round, if one is left, is spent 0.1 s later
+                    // and sent the same way, reusing this shot's info.
                     timerManager.AddTask(0.1f, () =>
                     {
-                        Player.ChangeClipCount(Player.CurrentAmmo - 1);
-                        shootToSend = sinfo;
+                        if (Player.CurrentAmmo > 0)
+                        {
+                            Player.ChangeClipCount(Player.CurrentAmmo - 1);
+                            shootToSend = sinfo;
+                        }
                     });
                 }
                 return;

@@ -418,7 +418,7 @@ namespace DalriVex.FlatArmy2
         {
             path = new ContinuesPath();
             PLogEvent("grenade_throw_done");
-            PInputControl(StickerType.Grenade, true, GuideDirectionEnum.None);
+            PInputControl(StickerType.Grenade, false, GuideDirectionEnum.None);
             PWaitForSeconds(1f);
 
             PSetMessage(110, GirlPos.Right);//конец обучения
