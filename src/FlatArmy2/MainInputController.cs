@@ -105,7 +105,7 @@ namespace DalriVex.FlatArmy2
 			// Auto-repeat starts once a direction has been held for more than 0.7 s and then fires
 			// at most every 0.2 s. Holding Right from t=0 gives repeats near t=0.7, 0.9, 1.1, and
 			// so on.
-			if (Time.time - lastChangeDirectionTime > repeatDirectionWaitTime && Time.time - lastSendRepeatableDirection > repeatDirectionCooldown)
+			if (currentDirection != DirectionButtonsEnum.None && Time.time - lastChangeDirectionTime > repeatDirectionWaitTime && Time.time - lastSendRepeatableDirection > repeatDirectionCooldown)
 			{
 				SendDirection(currentDirection);
 				lastSendRepeatableDirection = Time.time;

@@ -54,12 +54,12 @@ namespace DalriVex.FlatArmy2
             go.transform.position = position;
             GameObject.Destroy(go, clip.length + 2f);
 
-            PlaySoundClip(go, clip, true, volume);
+            PlaySoundClip(go, clip, true, volume, randomPitch);
         }
 
         public static void PlayWorldSoundClip(GameObject obj, AudioClip clip, float volume = 1f, bool randomPitch = false)
         {
-            PlaySoundClip(obj, clip, true, volume);
+            PlaySoundClip(obj, clip, true, volume, randomPitch);
         }
 
         public static void PlaySoundClip(GameObject obj, AudioClip clip, bool is3D, float volume = 1f, bool randomPitch = false)
