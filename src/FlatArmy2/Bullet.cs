@@ -85,6 +85,8 @@ namespace DalriVex.FlatArmy2
 						stopBullet = true;
 						stopPoint = hit.point;
 					}
+					// A charge that bounces turns back here, short of what lies beyond.
+					break;
 				}
 				// Player
 				else if (Helper.IsOnLayer(hit.transform.gameObject, LayerEnum.Player)) {
