@@ -245,14 +245,11 @@ namespace DalriVex.FlatArmy2
 		{
 			currentWeaponSlot = slot;
 
-			foreach (var w in weapons)
+			foreach (var w in weapons.Where(o => o.Value != null))
 			{
 				// Only the chosen slot's gun is shown, and grenades never are; a slot not yet
-				// equipped has no container.
-				if (w.Value != null)
-				{
-					w.Value.Instances.ForEach(o => o.SetActive(w.Key == slot && w.Key != WeaponSlotEnum.Grenade));
-				}
+				// equipped has no container and is passed over.
+				w.Value.Instances.ForEach(o => o.SetActive(w.Key == slot && w.Key != WeaponSlotEnum.Grenade));
 			}
 		}
 
