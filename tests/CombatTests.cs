@@ -106,7 +106,8 @@ namespace DalriVex.Tests
             foreach (var name in effects)
             {
                 var effect = Prefab(name);
-                effect.AddComponent<ParticleSystem>();
+                // The flesh hit's system sits on a child, as in a prefab of several systems.
+                (name == "defaultFleshHit" ? Child(effect, "blood") : effect).AddComponent<ParticleSystem>();
                 Set(pool, name, effect);
                 effectPrefabs.Add(effect);
             }
@@ -339,6 +340,24 @@ namespace DalriVex.Tests
             for (int i = 1; i < stat.players.Count; i++)
                 Assert.True(stat.players[i - 1].realScore >= stat.players[i].realScore);
             Assert.Equal(Enumerable.Range(1, 4), stat.players.Select(o => o.place).OrderBy(o => o));
+        }
+
+        /// <summary>
+        /// The end countdown lowers the other sounds; leaving the match during it puts them back.
+        /// </summary>
+        [Fact]
+        public void LeavingDuringTheEndCountdownPutsTheSoundsBack()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch).EndTime = ServerSettings.UtcNow.AddSeconds(5);
+            var timer = Make<GameTimer>();
+            Parts(timer, "counter", "counter2", "timer", "shadow");
+            Activate(timer);
+            RunGame(1f);
+            Assert.True(AudioListener.volume < 1);
+            Main.Send("messagebox_closed", null, "leave", 0);
+            RunGame(1f);
+            Assert.Equal(1, AudioListener.volume);
         }
 
         [Fact]
@@ -617,6 +636,34 @@ namespace DalriVex.Tests
 
         #region Rules
 
+        /// <summary>
+        /// Past the second tutorial stage the mouse takes over: the touch canvases the scene holds
+        /// (here none) are hidden and the stick buttons turned off.
+        /// </summary>
+        [Fact]
+        public void MouseInputTurnsTheStickButtonsOff()
+        {
+            StartInHangar();
+            Play(GameTypeEnum.Deathmatch);
+            CharacterData.Instance.TutorialStage = 3;
+            MouseInput.Init();
+            RunGame(0.1f);
+            Assert.False(Model.Get(StickerButtonControl.GetEnabledDataname(StickerType.Shooting), true));
+        }
+
+        /// <summary>
+        /// The acid cave's rain hurts those within its zone, which stands where the level does.
+        /// </summary>
+        [Fact]
+        public void TheAcidZoneStandsWithItsLevel()
+        {
+            var cave = Make<AcidCave>();
+            cave.damageZone = new Voidzone { center = new Vector3(0, 1), size = new Vector3(4, 2) };
+            cave.transform.position = new Vector3(10, 0);
+            Assert.True(cave.IsInVoidzone(new Vector3(11, 1)));
+            Assert.False(cave.IsInVoidzone(new Vector3(0, 1)));
+        }
+
         [Fact]
         public void DamageIsTakenWhereThePlayerIsOwnedWithHeadshotsAndShareOfMaxHealth()
         {
@@ -689,6 +736,8 @@ namespace DalriVex.Tests
             victim.TakeDamage(Me, Vector3.left, 10000, DamageTypeEnum.Melee);
 
             Assert.False(victim.Alive);
+            // The blow pushes the ragdoll along, not up and away as an explosion would.
+            Assert.Equal(0, victim.AttachedAvatar.GetComponent<Customizator>().RagdollInstance.GetComponentInChildren<Rigidbody>().velocity.y, 3);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
             Assert.Equal(1, Me.KillStreak);
             Assert.Equal(1, Me.Score);
@@ -713,8 +762,8 @@ namespace DalriVex.Tests
 
         /// <summary>
         /// The player fires its gun at a bot from 2 units, the other bots out of the way for a
-        /// while: its charges hit the bot (hit points fall by the gun's damage) until it dies, and
-        /// the kill is the player's.
+        /// while: its charges hit the bot (hit points fall by the gun's damage, the flesh hit shows)
+        /// until it dies, and the kill is the player's.
         /// </summary>
         [Fact]
         public void GunChargesHitABotUntilItDiesAndTheKillIsTheShooters()
@@ -736,23 +785,23 @@ namespace DalriVex.Tests
             InGameInputControl.Instance.SetSticksToZero();
 
             Assert.True(dead);
+            Assert.True(EffectPool.Instance.GetComponentsInChildren<ParticleSystem>().Single(o => o.name == "blood").particleCount > 0);
             Assert.Equal(damage, hp[0] - hp[1]);
             Assert.Equal(1, Stat<int>(Me, PropertyEnum.Kills));
             Assert.Equal(deaths + 1, Stat<int>(bot, PropertyEnum.Deaths));
         }
 
         /// <summary>
-        /// A charge that hurts two bots standing together in one step is one hit: the player's row
-        /// counts no more hits than charges fired.
+        /// A charge stops at the first bot it hurts: of two bots standing together, each hit hurts
+        /// one (the gun's damage), and the player's row counts no more hits than charges fired.
         /// </summary>
         [Fact]
-        public void AChargeThatHurtsTwoBotsInOneStepIsOneHit()
+        public void AChargeStopsAtTheFirstOfTwoBotsAndIsOneHit()
         {
             BotToShootAt();
             Assert.True(RunGame(5f, () => Bots.Count(o => o.Alive) > 1));
             var pair = Bots.Where(o => o.Alive).Take(2).ToList();
             var paths = pair.Select(o => (Pathfinder)typeof(CombatBot).GetField("pathfinder", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o)).ToList();
-            var hp = pair.Select(o => o.HitPoints).ToList();
 
             InGameInputControl.Instance.SetStick(StickerType.Shooting, Vector2.right, true);
             RunGame(0.5f, () =>
@@ -766,8 +815,8 @@ namespace DalriVex.Tests
             InGameInputControl.Instance.SetSticksToZero();
 
             var stat = Me.GetStats();
-            Assert.All(pair, o => Assert.True(o.HitPoints < hp[pair.IndexOf(o)]));
             Assert.True(stat.shootHits > 0);
+            Assert.Equal(stat.shootHits * Me.Weapons[WeaponSlotEnum.Primary].Props.Damage, Me.ActionsTrackerInst.GetActionsByWeapon()[ActionTypeEnum.HurtPeople].Values.Sum());
             Assert.True(stat.shootMiss >= 0);
         }
 
