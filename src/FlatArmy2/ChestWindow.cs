@@ -91,10 +91,11 @@ namespace DalriVex.FlatArmy2
                 isPremKeyRecived = true;
             }
 
-            // No key to spend: the video offer and the way out show at once.
+            // No key to spend (so no premium key either): the video offer and the way out show
+            // at once, as in OnClick once the last key is spent.
             if (keys.Count == 0)
             {
-                videoPanel.gameObject.SetActive(!isPremKeyRecived);
+                videoPanel.gameObject.SetActive(true);
                 Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), true);
                 Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != 3);
             }
