@@ -30,9 +30,9 @@ public class CanvasToggle : BaseBindableBehaviour
     {
         if (!this.setFlagInversion)
         {
-            bool flag = Model.GetBool(this.dataname, false);
-            // With inversion set, the canvas shows when the flag is false.
-            this.canvas.enabled = (this.inversion != flag);
+            bool modelValue = Model.GetBool(this.dataname, false);
+            // With inversion set, the canvas shows when the model value is false.
+            this.canvas.enabled = (this.inversion != modelValue);
         }
         else
         {
