@@ -19,18 +19,18 @@ public class SpecialBoxInfo : Dictionary<string, List<StuffSpecialBox>>
         for (var x = 0; x < grid.GetUpperBound(1); x++)
         {
             // A non-empty first row opens a new box key; blank cells add rows to the last key.
-            var keyTruby = grid[0, x].Trim();
-            if (!string.IsNullOrEmpty(keyTruby))
+            var cellKey = grid[0, x].Trim();
+            if (!string.IsNullOrEmpty(cellKey))
             {
-                key = keyTruby;
+                key = cellKey;
                 this[key] = new List<StuffSpecialBox>();
             }
             // Column 0 holds headers, so it only starts a key.
             if (x > 0)
             {
                 // Throws if the first data column has no key yet.
-                var seting = this[key];
-                seting.Add(new StuffSpecialBox
+                var boxes = this[key];
+                boxes.Add(new StuffSpecialBox
                 {
                     BoxNumber = int.Parse(grid[1, x]),
                     BoxRarity = Helper.StringToEnum<Rarity>(grid[2, x], Rarity.Common),
