@@ -27,7 +27,7 @@ namespace DalriVex
 
         private class TimerInfo
         {
-            public Timer timerInfo;
+            public Timer timer;
             public MethodInfo method;
             public float lastCall;
             public bool enabled;
@@ -62,14 +62,14 @@ namespace DalriVex
                 {
                     if (attr is Timer)
                     {
-                        var t = attr as Timer;
+                        var timer = attr as Timer;
                         // Repeating timers start at −delay so they fire on the first Service;
                         // one-time timers fire one delay after setup.
                         var info = new TimerInfo()
                         {
-                            timerInfo = t,
+                            timer = timer,
                             method = m,
-                            lastCall = t.oneTime ? Time.time : -t.delay,
+                            lastCall = timer.oneTime ? Time.time : -timer.delay,
                             enabled = true
                         };
                         timers.Add(info);
@@ -133,11 +133,11 @@ namespace DalriVex
             for (var i = 0; i < timers.Count; i++)
             {
                 var timerInfo = timers[i];
-                if (!timerInfo.enabled || Time.time - timerInfo.lastCall < timerInfo.timerInfo.delay)
+                if (!timerInfo.enabled || Time.time - timerInfo.lastCall < timerInfo.timer.delay)
                     continue;
                 timerInfo.lastCall = Time.time;
                 timerInfo.method.Invoke(target, null);
-                if (timerInfo.timerInfo.oneTime)
+                if (timerInfo.timer.oneTime)
                     timerInfo.enabled = false;
             }
             // Iterates a copy so actions may add or remove tasks while running; a task is removed
