@@ -54,7 +54,7 @@ public class EndGamePlayerCard : MonoBehaviour
         reportCallback?.Invoke(this);
     }
 
-    public void Set(EndGameStat gameStat, EndGamePlayerStat stat, System.Action<EndGamePlayerCard> reportCallback, bool removieButtonReport = false)
+    public void Set(EndGameStat gameStat, EndGamePlayerStat stat, System.Action<EndGamePlayerCard> reportCallback, bool removeButtonReport = false)
     {
         var isLocalPlayer = (gameStat.localPlayer == stat);
         avatarImg.sprite = stat.avatar;
@@ -112,11 +112,11 @@ public class EndGamePlayerCard : MonoBehaviour
         }
 
         if (reportButton != null) {
-            reportButton.gameObject.SetActive(!removieButtonReport);
+            reportButton.gameObject.SetActive(!removeButtonReport);
             // Report is never offered in offline mode or for the local player.
             if (Main.Instance.IsOfflineMode || isLocalPlayer)
             {
-                if(!removieButtonReport)
+                if(!removeButtonReport)
                     reportButton.gameObject.SetActive(false);
             }                
         }
