@@ -66,10 +66,10 @@ namespace DalriVex.FlatArmy
         /// Replaces both lists by reference. Equipped entries are kept, so an equipped item that is
         /// missing from the new lists later reports index -1.
         /// </summary>
-        public void SetItems(List<WeaponItem> g, List<ArmorItem> a)
+        public void SetItems(List<WeaponItem> weapons, List<ArmorItem> armors)
         {
-            this.guns = g;
-            this.armors = a;
+            this.guns = weapons;
+            this.armors = armors;
         }
 
         public void EquipBestItems()
@@ -82,16 +82,16 @@ namespace DalriVex.FlatArmy
             // An index that is out of range or negative becomes null through ElementAtOrDefault
             // and is dropped. These queries are deferred, so each Restore call enumerates them
             // again against the current lists.
-            var loaded_weap = equippedWeapons.Select(o => this.guns.ElementAtOrDefault(o)).Where(o => o != null);
-            var loaded_arm = equippedArmors.Select(o => this.armors.ElementAtOrDefault(o)).Where(o => o != null);
+            var loadedWeapons = equippedWeapons.Select(o => this.guns.ElementAtOrDefault(o)).Where(o => o != null);
+            var loadedArmors = equippedArmors.Select(o => this.armors.ElementAtOrDefault(o)).Where(o => o != null);
             // Armor slots are restored before weapon slots.
             foreach (var slot in Helper.GetEnumValues<ArmorSlotEnum>())
             {
-                RestoreArmor(slot, loaded_arm);
+                RestoreArmor(slot, loadedArmors);
             }
             foreach (var slot in Helper.GetActualWeaponSlots())
             {
-                RestoreWeapon(slot, loaded_weap);
+                RestoreWeapon(slot, loadedWeapons);
             }
         }
 
@@ -128,8 +128,7 @@ namespace DalriVex.FlatArmy
 
         public float GetTotalDurability()
         {
-            float durability = 0;
-            return durability;
+            return 0;
         }
 
         public bool IsEquipedItem(WeaponItem item)
