@@ -93,8 +93,8 @@ namespace DalriVex.FlatArmy {
 		{
 			get
 			{
-				DateTime utcDate = Created.ToLocalTime();
-				var startDate = new DateTime( utcDate.Year, utcDate.Month, utcDate.Day );
+				DateTime createdLocal = Created.ToLocalTime();
+				var startDate = new DateTime( createdLocal.Year, createdLocal.Month, createdLocal.Day );
 				var curDate = new DateTime( DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day );
 				return ( int ) ( curDate - startDate ).TotalDays;
 			}
@@ -190,8 +190,7 @@ namespace DalriVex.FlatArmy {
 
 		public static int GetExpCap(int lvl)
 		{
-			var value = ((lvl - 1) * lvl * 200 + (lvl) * 400) / 1000 * 1000;
-			return value;
+			return ((lvl - 1) * lvl * 200 + (lvl) * 400) / 1000 * 1000;
 		}
 
 		public int CurExpCap
@@ -249,14 +248,14 @@ namespace DalriVex.FlatArmy {
 
 		private float CalcElo(float localPlayerElo, float currentPlayerElo, float localPlayerAdvantage)
 		{
-			float num = 1f / (1f + Mathf.Pow(10f, (localPlayerElo - currentPlayerElo) / 400f));
+			float expectedScore = 1f / (1f + Mathf.Pow(10f, (localPlayerElo - currentPlayerElo) / 400f));
 			if (localPlayerAdvantage < 0f)
 			{
-				return 0f - num;
+				return 0f - expectedScore;
 			}
 			if (localPlayerAdvantage > 0f)
 			{
-				return 1f - num;
+				return 1f - expectedScore;
 			}
 			return 0f;
 		}
@@ -271,18 +270,18 @@ namespace DalriVex.FlatArmy {
 							select i;
 			if (itemsList.Count() > 1)
 			{
-				var inv_item = new InventoryItem();
-				inv_item.ItemType = item.ItemType;
-				inv_item.ItemSubtype = item.ItemSubtype;
-				inv_item.Rarity = item.Rarity;
-				inv_item.Amount = itemsList.Sum(i => (int)i.Amount) + (int)item.Amount;
+				var mergedItem = new InventoryItem();
+				mergedItem.ItemType = item.ItemType;
+				mergedItem.ItemSubtype = item.ItemSubtype;
+				mergedItem.Rarity = item.Rarity;
+				mergedItem.Amount = itemsList.Sum(i => (int)i.Amount) + (int)item.Amount;
 				InventoryItems.RemoveAll(i => i.ItemType == item.ItemType && i.ItemSubtype == item.ItemSubtype && i.Rarity == item.Rarity);
-				InventoryItems.Add(inv_item);
+				InventoryItems.Add(mergedItem);
 			}
 			else if (itemsList.Count() == 1)
 			{
-				var inv_item = itemsList.FirstOrDefault();
-				inv_item.Amount = (int)inv_item.Amount + item.Amount.Value;
+				var existingItem = itemsList.FirstOrDefault();
+				existingItem.Amount = (int)existingItem.Amount + item.Amount.Value;
 			}
 			else
 			{
@@ -301,10 +300,10 @@ namespace DalriVex.FlatArmy {
 		{
 		}
 
-		public void SetRegistrationsData(string nickname, string sid)
+		public void SetRegistrationsData(string nickname, string supportId)
 		{
 			this.Nickname = nickname;
-			this.SupportId = sid;
+			this.SupportId = supportId;
 
 			this.TutorialNeedRegistration = false;
 			this.Created = DateTime.UtcNow;
@@ -553,12 +552,12 @@ namespace DalriVex.FlatArmy {
 					break;
 			}
 
-			foreach (var group_by_rarity in InventoryItems.GroupBy(o => o.Rarity))
+			foreach (var rarityGroup in InventoryItems.GroupBy(o => o.Rarity))
 			{
-				foreach (var inventoryItem in group_by_rarity)
+				foreach (var inventoryItem in rarityGroup)
 				{
 					var item = DalriVex.FlatArmy2.InventoryItem
-						.GenerateRandom((DalriVex.FlatArmy2.Rarity)group_by_rarity.Key);
+						.GenerateRandom((DalriVex.FlatArmy2.Rarity)rarityGroup.Key);
 					nextVersion.ChangeInventoryItemsAmount(item);
 				}
 			}
@@ -593,8 +592,8 @@ namespace DalriVex.FlatArmy {
 
 			foreach (DalriVex.FlatArmy2.ArmorSlotEnum slot in Helper.GetEnumValues<DalriVex.FlatArmy2.ArmorSlotEnum>())
 			{
-				var ar = nextVersion.ArmoryInfo.Armors.Where(a => a.StuffArmor.Slot == slot).FirstOrDefault();
-				if (ar == null)
+				var slotArmor = nextVersion.ArmoryInfo.Armors.Where(a => a.StuffArmor.Slot == slot).FirstOrDefault();
+				if (slotArmor == null)
 				{
 					var armor = DalriVex.FlatArmy2.Stuff.StuffHolder.StuffArmor.Where(o => 
 						o.Slot == slot && 
@@ -606,11 +605,11 @@ namespace DalriVex.FlatArmy {
 				}
 			}
 
-			var template_slots = DalriVex.FlatArmy2.Helper.GetActualWeaponSlots();
+			var weaponSlots = DalriVex.FlatArmy2.Helper.GetActualWeaponSlots();
 
-			for (int i = 0; i < template_slots.Length; i++)
+			for (int i = 0; i < weaponSlots.Length; i++)
 			{
-				DalriVex.FlatArmy2.WeaponSlotEnum slot = template_slots[i];
+				DalriVex.FlatArmy2.WeaponSlotEnum slot = weaponSlots[i];
 				var weapon = nextVersion.ArmoryInfo.Weapons.Where(g => g.StuffWeapon.Slot == slot).FirstOrDefault();
 				if (weapon == null)
 				{
@@ -646,8 +645,8 @@ namespace DalriVex.FlatArmy {
 			nextVersion.ArmoryInfo.EquipSomeItems();
 
 			{
-				int start_gold = Mathf.Clamp((int)Currency[CurrencyEnum.Gold], 0, 4000);
-				nextVersion.ChangeCurrency(DalriVex.FlatArmy2.CurrencyEnum.Gold, start_gold);
+				int startGold = Mathf.Clamp((int)Currency[CurrencyEnum.Gold], 0, 4000);
+				nextVersion.ChangeCurrency(DalriVex.FlatArmy2.CurrencyEnum.Gold, startGold);
 			}
 
 			// Стартовая инфа
@@ -701,7 +700,7 @@ namespace DalriVex.FlatArmy {
 			var mem = new MemoryStream();
 
 			try {
-				bf.Serialize(mem, this as CharacterData);
+				bf.Serialize(mem, this);
 				mem.Position = 0;
 				byte[] result = Zip(mem.ToArray());
 				Debug.Log("[CharacterData] Serializations len: " + result.Length);
