@@ -95,10 +95,10 @@ namespace DalriVex.FlatArmyBA.Character
             {
                 // Both dates are cut to local midnight, so a save created at 23:59 counts as day 1
                 // one minute later.
-                DateTime crTime = Created.ToLocalTime();
-                var cr = new DateTime(crTime.Year, crTime.Month, crTime.Day);
-                var incomingDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
-                return (int)(incomingDate - cr).TotalDays;
+                DateTime createdLocal = Created.ToLocalTime();
+                var startDate = new DateTime(createdLocal.Year, createdLocal.Month, createdLocal.Day);
+                var curDate = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                return (int)(curDate - startDate).TotalDays;
             }
         }
 
