@@ -75,10 +75,10 @@ namespace DalriVex.FlatArmy
         /// </summary>
         public static string ToStringFull(this object obj)
         {
-            var properies = obj.GetType().GetProperties();
+            var properties = obj.GetType().GetProperties();
             var fields = obj.GetType().GetFields();
             var result = new System.Text.StringBuilder();
-            foreach (PropertyInfo property in properies)
+            foreach (PropertyInfo property in properties)
             {
                 var value = property.GetValue(obj, null) ?? "(null)";
                 result.AppendLine(property.Name + ": " + value.ToString());
@@ -209,8 +209,7 @@ namespace DalriVex.FlatArmy
 
         public static DamageTypeEnum[] GetWeaponTypes()
         {
-            var types = new[] { DamageTypeEnum.Melee, DamageTypeEnum.Launcher, DamageTypeEnum.Rifle, DamageTypeEnum.Shotgun, DamageTypeEnum.Sniper };
-            return types;
+            return new[] { DamageTypeEnum.Melee, DamageTypeEnum.Launcher, DamageTypeEnum.Rifle, DamageTypeEnum.Shotgun, DamageTypeEnum.Sniper };
         }
 
         public static WeaponSlotEnum[] GetActualWeaponSlots()
@@ -417,15 +416,13 @@ namespace DalriVex.FlatArmy
         {
             var range = to - from;
             // NextDouble lies in [0, 1), so the result never reaches to.
-            var num = from + ((float)rand.NextDouble() * range);
-            return num;
+            return from + ((float)rand.NextDouble() * range);
         }
 
         public static DateTime ParseUTCDate(string raw)
         {
             // AdjustToUniversal converts text that carries an offset to UTC.
-            var result = DateTime.Parse(raw, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
-            return result;
+            return DateTime.Parse(raw, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
         }
 
         public static void Debug(object obj, Color color)
@@ -444,19 +441,19 @@ namespace DalriVex.FlatArmy
             int r = (int)(color.r * 255);
             int g = (int)(color.g * 255);
             int b = (int)(color.b * 255);
-            string red = GetHex((int)(Mathf.Floor(r / 16f)));
-            string red2 = GetHex((int)(Mathf.Round(r % 16f)));
-            string green = GetHex((int)(Mathf.Floor(g / 16f)));
-            string green2 = GetHex((int)(Mathf.Round(g % 16f)));
-            string blue = GetHex((int)(Mathf.Floor(b / 16f)));
-            string blue2 = GetHex((int)(Mathf.Round(b % 16f)));
-            return red + red2 + green + green2 + blue + blue2;
+            string redHigh = GetHex((int)(Mathf.Floor(r / 16f)));
+            string redLow = GetHex((int)(Mathf.Round(r % 16f)));
+            string greenHigh = GetHex((int)(Mathf.Floor(g / 16f)));
+            string greenLow = GetHex((int)(Mathf.Round(g % 16f)));
+            string blueHigh = GetHex((int)(Mathf.Floor(b / 16f)));
+            string blueLow = GetHex((int)(Mathf.Round(b % 16f)));
+            return redHigh + redLow + greenHigh + greenLow + blueHigh + blueLow;
         }
 
-        private static string GetHex(int d)
+        private static string GetHex(int digit)
         {
-            string hString = "0123456789ABCDEF";
-            return string.Empty + hString[d];
+            string hexDigits = "0123456789ABCDEF";
+            return string.Empty + hexDigits[digit];
         }
 
         /// <summary>
