@@ -77,8 +77,7 @@ namespace DalriVex.FlatArmy
                 // The ProtocolVersion constant below always comes last.
                 parts.Add(ProtocolVersion.ToString());
 
-                var s = string.Join(".", parts.ToArray());
-                return s;
+                return string.Join(".", parts.ToArray());
             }
         }
 

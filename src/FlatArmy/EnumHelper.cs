@@ -19,8 +19,7 @@ namespace DalriVex.FlatArmy
 			// helps: "foo" for a member Foo throws here.
 			if (!Enum.IsDefined(typeof(TEnum), value))throw new ArgumentException(string.Format("<TEnum> doesn`t contain value='{0}'", value));
 
-			var result = (TEnum)Enum.Parse(typeof(TEnum), value, true);
-			return result;
+			return (TEnum)Enum.Parse(typeof(TEnum), value, true);
 		}
 
 		public static TEnum Parse(Int32 value)
@@ -30,8 +29,7 @@ namespace DalriVex.FlatArmy
 			// IsDefined with an Int32 throws unless the enum's underlying type is int.
 			if (!Enum.IsDefined(typeof(TEnum), value))throw new ArgumentException(string.Format("<TEnum> doesn`t contain value='{0}'", value));
 
-			var result = (TEnum)Enum.Parse(typeof(TEnum), value.ToString(), true);
-			return result;
+			return (TEnum)Enum.Parse(typeof(TEnum), value.ToString(), true);
 		}
 
 		public static List<TEnum> GetList()
@@ -58,8 +56,7 @@ namespace DalriVex.FlatArmy
 		{
 			// Except also drops duplicate values and returns a fresh list, leaving the cache
 			// untouched.
-			var result = EnumHelper<TEnum>.GetList().Except(except).ToList();
-			return result;
+			return EnumHelper<TEnum>.GetList().Except(except).ToList();
 		}
 
 	}
