@@ -70,9 +70,8 @@ namespace DalriVex.FlatArmy
                 // DPS 0.5 and StuffId 27: 32767 << 10 = 33553408, then | 27 gives 33553435. Ids of
                 // 1024 and up spill into the DPS bits. A DPS above about 32 shifts bits past the
                 // sign bit. StuffId -10 sets every high bit, so the result is always -10.
-                int i = (int)(this.DPS * 65535) << 10;
-                int j = this.StuffId;
-                return i | j;
+                int dpsBits = (int)(this.DPS * 65535) << 10;
+                return dpsBits | this.StuffId;
             }
         }
 
@@ -122,8 +121,7 @@ namespace DalriVex.FlatArmy
         {
             get
             {
-                var stuffId = this.StuffId;
-                switch (stuffId)
+                switch (this.StuffId)
 				{
 				case 1:
 					return "melee1";
