@@ -39,9 +39,9 @@ namespace DalriVex.FlatArmy
             this.stuffId = stuffId;
         }
 
-        public static PerkTypeEnum GetPerkTypeById(int Id)
+        public static PerkTypeEnum GetPerkTypeById(int id)
         {
-            return (PerkTypeEnum)(1L << Id);
+            return (PerkTypeEnum)(1L << id);
         }
 
         public static string SerializePerksPhoton(List<PerkInfo> infos)
@@ -62,9 +62,9 @@ namespace DalriVex.FlatArmy
             var parts = data.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
             try
             {
-                foreach (var s1 in parts)
+                foreach (var part in parts)
                 {
-                    var subParts = s1.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                    var subParts = part.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
 
                     var id = int.Parse(subParts[0]);
                     var level = int.Parse(subParts[1]);
