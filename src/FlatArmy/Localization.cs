@@ -32,16 +32,16 @@ namespace DalriVex.FlatArmy
         public void SwitchToLocale(string language)
         {
             // Load must come first; otherwise locales is null and this loop throws.
-            foreach (XmlNode value in locales.ChildNodes)
+            foreach (XmlNode entry in locales.ChildNodes)
             {
-                string key = value.GetAttrStr("key");
-                string lang = value.GetAttrStr("language");
+                string key = entry.GetAttrStr("key");
+                string lang = entry.GetAttrStr("language");
 
                 if (language == lang)
                 {
                     // A later entry with the same key and language overwrites an earlier one; a
                     // literal \n in the XML becomes a real line break.
-                    localizationDict[key] = value.InnerText.Replace("\\n", "\r\n");
+                    localizationDict[key] = entry.InnerText.Replace("\\n", "\r\n");
                 }
             }
         }
