@@ -72,18 +72,18 @@ public class BaseSaveObject
 
     if (value is BaseSaveObject)
     {
-      var obj = value as BaseSaveObject;
+      var saveObject = value as BaseSaveObject;
 
-      return obj.GetJsonData();
+      return saveObject.GetJsonData();
     }
 
     // Only the Elo value is saved, as a bare number; loading builds a new RatingInfo from that
     // number alone.
     if (value is RatingInfo)
     {
-      var obj = value as RatingInfo;
+      var rating = value as RatingInfo;
 
-      return PrimitiveToJson(obj.Elo.Value, typeof(float));
+      return PrimitiveToJson(rating.Elo.Value, typeof(float));
     }
 
     if (valueType.IsPrimitive)
@@ -161,16 +161,16 @@ public class BaseSaveObject
       // key string by JsonGetValue.
       if (typesGenerics[0].IsPrimitive || typesGenerics[0] == typeof(string) || typesGenerics[0].IsEnum)
       {
-        var valueAsPair = value as IDictionary;
+        var dictionary = value as IDictionary;
         List<object> keys = new List<object>();
 
-        foreach (var key in valueAsPair.Keys)
+        foreach (var key in dictionary.Keys)
         {
           keys.Add(key);
         }
 
         List<object> values = new List<object>();
-        foreach (var v in valueAsPair.Values)
+        foreach (var v in dictionary.Values)
         {
           values.Add(v);
         }
@@ -178,7 +178,7 @@ public class BaseSaveObject
         JSONObject result = new JSONObject();
 
         // Keys and values are taken as two separate lists and matched by their index.
-        for (var i = 0; i < valueAsPair.Count; i++)
+        for (var i = 0; i < dictionary.Count; i++)
         {
           result[keys[i].ToString()] = JsonSaveValue(typesGenerics[1], values[i]);
         }
@@ -276,9 +276,9 @@ public class BaseSaveObject
     if (valueType.IsSubclassOf(typeof(BaseSaveObject)))
     {
       // Needs a public parameterless constructor.
-      var obj = (BaseSaveObject)Activator.CreateInstance(valueType);
-      obj.LoadFromJson(value);
-      return obj;
+      var saveObject = (BaseSaveObject)Activator.CreateInstance(valueType);
+      saveObject.LoadFromJson(value);
+      return saveObject;
     }
 
     if (valueType.IsArray)
@@ -309,10 +309,10 @@ public class BaseSaveObject
     }
     else if (valueType.GetInterfaces().Contains(typeof(IDictionary)))
     {
-      var valueAsPair = value.AsObject;
+      var jsonObject = value.AsObject;
       IDictionary result = (IDictionary)Activator.CreateInstance(valueType);
 
-      foreach (KeyValuePair<string, JSONNode> item in valueAsPair)
+      foreach (KeyValuePair<string, JSONNode> item in jsonObject)
       {
         try
         {
