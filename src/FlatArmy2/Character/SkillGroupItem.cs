@@ -96,9 +96,7 @@ namespace DalriVex.FlatArmy2.Character
 
         public override DalriVex.Center.SimpleJSON.JSONObject GetJsonData()
         {
-            var baseJson = base.GetJsonData();
-
-            return baseJson;
+            return base.GetJsonData();
         }
 
         public void Configure(Func<int> playerLevel)
