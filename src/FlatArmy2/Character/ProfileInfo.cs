@@ -50,7 +50,7 @@ namespace DalriVex.FlatArmy2.Character
             {
                 // Example: 3 hits and 1 miss give 3/4, shown as "75.0%"; the clamp holds the ratio
                 // within 0 to 1.
-                accuracy = Mathf.Clamp01((float)shootHits / (float)(shootMiss + shootHits)).ToString("0.0%");
+                accuracy = Mathf.Clamp01((float)shootHits / (shootMiss + shootHits)).ToString("0.0%");
             }
         }
 
