@@ -79,7 +79,7 @@ namespace DalriVex.FlatArmy2.Character
             public int Premium { get; set;}
             public int BeforeLevel { get; private set; }
             public float BeforeProgress { get; private set; }
-            public int AfterLevel { get { return (int)CharacterData.Instance.Info.Level; } }
+            public int AfterLevel { get { return CharacterData.Instance.Info.Level; } }
             public float AfterProgress { get { return (float)CharacterData.Instance.ExpInfo.ExpProgress; } }
             public bool IsMaxLevel { get; set; }
 
@@ -98,8 +98,8 @@ namespace DalriVex.FlatArmy2.Character
             public float Value { get; set; }
             public bool IsRating { get; set; }
             RatingInfo beforeRating;
-            public float BeforeElo { get { return (float)beforeRating.Elo; } }
-            public int BeforeLevel { get { return (int)beforeRating.Division; } }
+            public float BeforeElo { get { return beforeRating.Elo; } }
+            public int BeforeLevel { get { return beforeRating.Division; } }
             /// <summary>
             /// The fraction of its own step's interval, e.g. Elo 700 in 600..750 is about 0.67.
             /// </summary>
@@ -107,7 +107,7 @@ namespace DalriVex.FlatArmy2.Character
             public Sprite BeforeLeftIcon { get; private set; }
             public Sprite BeforeRightIcon { get; private set; }
             public float AfterElo { get { return CharacterData.Instance.Info.Rating.Elo.Value; } }
-            public int AfterLevel { get { return (int)CharacterData.Instance.Info.Rating.Division; } }
+            public int AfterLevel { get { return CharacterData.Instance.Info.Rating.Division; } }
             public float AfterProgress { get { return CharacterData.Instance.Info.Rating.CurrentInterval.GetPercent(this.AfterElo); } }
             public Sprite AfterLeftIcon
             {
