@@ -113,12 +113,12 @@ namespace DalriVex.FlatArmy2.Character
             {
                 get
                 {
-                    var it = CharacterData.Instance.Info.Rating;
-                    if (it == null)
+                    var rating = CharacterData.Instance.Info.Rating;
+                    if (rating == null)
                     {
                         return null;
                     }
-                    return it.Icon;
+                    return rating.Icon;
                 }
             }
             /// <summary>
@@ -128,12 +128,12 @@ namespace DalriVex.FlatArmy2.Character
             {
                 get
                 {
-                    var it = CharacterData.Instance.Info.Rating.Next;
-                    if (it == null)
+                    var next = CharacterData.Instance.Info.Rating.Next;
+                    if (next == null)
                     {
                         return null;
                     }
-                    return it.Icon;
+                    return next.Icon;
                 }
             }
 
