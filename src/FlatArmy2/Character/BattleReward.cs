@@ -43,7 +43,7 @@ namespace DalriVex.FlatArmy2.Character
 		public IDisplayItem GetRewardFromTable()
 		{
 			// The tutorial row is picked by how many chests the player has opened so far.
-			var data = StuffHolder.TutorRewardFromBatle.FirstOrDefault((StuffTutorRewardFromBatle o)=> o.ChestNubmer == (int)CharacterData.Instance.OpenChestCount);
+			var data = StuffHolder.TutorRewardFromBatle.FirstOrDefault((StuffTutorRewardFromBatle o)=> o.ChestNubmer == CharacterData.Instance.OpenChestCount);
 			var type = Helper.StringToEnum(data.TypeReward, ChestRewardEnum.Tags);
 			IDisplayItem chest = null;
 			if(type == ChestRewardEnum.Token)
