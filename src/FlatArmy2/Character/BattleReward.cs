@@ -66,7 +66,7 @@ namespace DalriVex.FlatArmy2.Character
 		}
 		public IDisplayItem GetReward(bool isPrem)
 		{
-			List<ChestInfo> list = new List<ChestInfo>(){chestInfo[isPrem ? ChestContainEnum.PremTag : ChestContainEnum.Tag]};
+			List<ChestInfo> dueChests = new List<ChestInfo>(){chestInfo[isPrem ? ChestContainEnum.PremTag : ChestContainEnum.Tag]};
 			foreach(var key in Helper.GetEnumValues<ChestContainEnum>())
 			{
 				if(chestInfo[key].IsPremium == isPrem)
@@ -82,15 +82,15 @@ namespace DalriVex.FlatArmy2.Character
 					ChestDict[key]--;
 					if(ChestDict[key] <= 0)
 					{
-						list.Add(chestInfo[key]);
+						dueChests.Add(chestInfo[key]);
 					}
 				}
 			}
 
 			// Only the group with the largest CountInLevel is drawn from, so the rarest due chest
-			// type wins over more frequent ones; the Tag chest seeded into the list keeps First
+			// type wins over more frequent ones; the Tag chest seeded into dueChests keeps First
 			// from running on an empty sequence.
-			var chestType = Helper.GetRandomValue(list.GroupBy(o => o.CountInLevel).OrderByDescending(o => o.Key).First());
+			var chestType = Helper.GetRandomValue(dueChests.GroupBy(o => o.CountInLevel).OrderByDescending(o => o.Key).First());
 			// The drawn type restarts its countdown at its level count, while other due types keep
 			// their zero or negative counter and stay due on the next call.
 			ChestDict[chestType.TypeChest] = chestType.CountInLevel;
