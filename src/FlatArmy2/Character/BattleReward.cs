@@ -156,14 +156,14 @@ namespace DalriVex.FlatArmy2.Character
 				{
 					// The int overload excludes the upper bound, so common parts get subtype 0, 1
 					// or 2.
-					int num = UnityEngine.Random.Range(0,3);
+					int subtype = UnityEngine.Random.Range(0,3);
 					if(Rarity == Rarity.Rare || Rarity == Rarity.Uncommon)
 					{
 						// Dividing a 0..1 roll by 0.3 gives subtype 0, 1 or 2 with about 30% each
 						// and 3 only near a roll of 0.9 or more, e.g. 0.95 / 0.3 = 3.
-						num = (int)(UnityEngine.Random.Range(0f,1f) / 0.3f);
+						subtype = (int)(UnityEngine.Random.Range(0f,1f) / 0.3f);
 					}
-					chest = new InventoryItem(){ Rarity = Rarity, ItemSubtype = num,Amount = 1};
+					chest = new InventoryItem(){ Rarity = Rarity, ItemSubtype = subtype,Amount = 1};
 				}else if(TypeReward == ChestRewardEnum.Gold)
 				{
 					chest = new CurrencyItem(CurrencyEnum.Gold,GetGoldCount);
