@@ -67,14 +67,14 @@ namespace DalriVex.FlatArmy2.Character
     /// </summary>
     public List<ActionRecord> GetFlattenRecords()
     {
-      var list = new List<ActionRecord>();
+      var records = new List<ActionRecord>();
 
       // A flat list with one record per pair of action type and damage group.
       foreach (var item in GetActionsByWeaponType())
       {
         foreach (var subItem in item.Value)
         {
-          list.Add(new ActionRecord()
+          records.Add(new ActionRecord()
           {
             Type = item.Key,
             Group = subItem.Key,
@@ -83,7 +83,7 @@ namespace DalriVex.FlatArmy2.Character
         }
       }
 
-      return list;
+      return records;
     }
 
     /// <summary>
