@@ -229,9 +229,9 @@ namespace DalriVex.FlatArmy2.Character
             {
                 return;
             }
-            var list = Main.Instance.Data.Get<List<IRewardItem>>(field) ?? new List<IRewardItem>();
-            list.Add(item);
-            Main.Instance.Data.Set(field, list);
+            var queued = Main.Instance.Data.Get<List<IRewardItem>>(field) ?? new List<IRewardItem>();
+            queued.Add(item);
+            Main.Instance.Data.Set(field, queued);
         }
     }
 }
