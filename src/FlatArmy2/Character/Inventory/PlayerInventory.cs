@@ -132,8 +132,7 @@ namespace DalriVex.FlatArmy2.Character.Inventory
                 {
                     // Returns a replacement for the freed slot, taking the lowest stuff id, or null
                     // if no armor of that slot remains.
-                    var equipment = Armors.OrderBy(o => o.StuffId).FirstOrDefault(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
-                    return equipment;
+                    return Armors.OrderBy(o => o.StuffId).FirstOrDefault(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
                 }
             }
 
