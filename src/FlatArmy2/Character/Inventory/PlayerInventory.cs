@@ -162,14 +162,12 @@ namespace DalriVex.FlatArmy2.Character.Inventory
         {
             foreach (var slot in Helper.GetEnumValues<ArmorSlotEnum>())
             {
-                var equip = Armors.Where(a => a.StuffArmor.Slot == slot).FirstOrDefault();
-                equippedArmors[slot] = equip;
+                equippedArmors[slot] = Armors.Where(a => a.StuffArmor.Slot == slot).FirstOrDefault();
             }
 
             foreach (var slot in Helper.GetActualWeaponSlots())
             {
-                var equip = Weapons.Where(g => g.StuffWeapon.Slot == slot).FirstOrDefault();
-                equippedWeapons[slot] = equip;
+                equippedWeapons[slot] = Weapons.Where(g => g.StuffWeapon.Slot == slot).FirstOrDefault();
             }
         }
 
