@@ -94,8 +94,8 @@ namespace DalriVex.FlatArmy2.Character.Inventory
         {
             get
             {
-                var flag = StuffWeapon.DamageType.ToDamageTypeFlagEnum();
-                return StuffHolder.StuffTokens.Where(o => o.CanEquipToWeapon(flag));
+                var damageTypeFlag = StuffWeapon.DamageType.ToDamageTypeFlagEnum();
+                return StuffHolder.StuffTokens.Where(o => o.CanEquipToWeapon(damageTypeFlag));
             }
         }
 
