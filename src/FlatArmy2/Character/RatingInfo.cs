@@ -86,8 +86,7 @@ namespace DalriVex.FlatArmy2.Character
                     return null;
                 }
 
-                var next = FromIndex(Index - 1);
-                return next;
+                return FromIndex(Index - 1);
             }
         }
         /// <summary>
