@@ -92,10 +92,10 @@ namespace DalriVex.FlatArmy2.Character
                 // Falls through to the generic skill icon when no weapon matches the id.
                 if (Stuff.Type == EquipPropsEnum.GiveWeapon)
                 {
-                    var tmp = StuffHolder.StuffWeapons.FirstOrDefault(o => o.StuffId == Stuff.Value1);
-                    if (tmp != null)
+                    var weapon = StuffHolder.StuffWeapons.FirstOrDefault(o => o.StuffId == Stuff.Value1);
+                    if (weapon != null)
                     {
-                        return Helper.GetWeaponIcon(tmp.Key);
+                        return Helper.GetWeaponIcon(weapon.Key);
                     }
                 }
                 
