@@ -104,10 +104,10 @@ namespace DalriVex.FlatArmy2.Stuff
                 // every line.
                 for (int j = 0; j < grid.GetUpperBound(1); j++)
                 {
-                    var tmpk = grid[0, j].Trim();
-                    if (!string.IsNullOrEmpty(tmpk))
+                    var groupCell = grid[0, j].Trim();
+                    if (!string.IsNullOrEmpty(groupCell))
                     {
-                        group = tmpk;
+                        group = groupCell;
                         this[group] = new StatGroup();
                     }
 
@@ -119,9 +119,9 @@ namespace DalriVex.FlatArmy2.Stuff
                     }
                 }
 
-                foreach (ActionTypeEnum r in Helper.GetEnumValues<ActionTypeEnum>())
+                foreach (ActionTypeEnum actionType in Helper.GetEnumValues<ActionTypeEnum>())
                 {
-                    ExpRewardsPlayer[r] = GetInt("CharacterExp", r.ToString(), 0);
+                    ExpRewardsPlayer[actionType] = GetInt("CharacterExp", actionType.ToString(), 0);
                 }
 
                 // With no default, a missing "FreeChestInterval" key throws. The value is in
