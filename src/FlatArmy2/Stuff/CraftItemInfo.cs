@@ -43,11 +43,11 @@ public class CraftItemInfo : BaseStuffItem
     /// <summary>
     /// Any rarity other than Common or Uncommon falls through to the rare cost.
     /// </summary>
-    public int CostFromRarity(Rarity raruty)
+    public int CostFromRarity(Rarity rarity)
     {
-        if (raruty == Rarity.Common)
+        if (rarity == Rarity.Common)
             return CostCommon;
-        if (raruty == Rarity.Uncommon)
+        if (rarity == Rarity.Uncommon)
             return CostUncommon;
 
         return CostRare;
@@ -56,11 +56,11 @@ public class CraftItemInfo : BaseStuffItem
     /// <summary>
     /// Any rarity other than Common or Uncommon falls through to the rare part count.
     /// </summary>
-    public int PartsCountFromRarity(Rarity raruty)
+    public int PartsCountFromRarity(Rarity rarity)
     {
-        if (raruty == Rarity.Common)
+        if (rarity == Rarity.Common)
             return PartsCommon;
-        if (raruty == Rarity.Uncommon)
+        if (rarity == Rarity.Uncommon)
             return PartsUncommon;
 
         return PartsRare;
