@@ -81,7 +81,7 @@ namespace DalriVex.FlatArmy2.Stuff
         protected static List<T> LoadData<T>(string text) where T : BaseStuffItem, new()
         {
             string[,] grid = CsvReader.SplitCsvGrid(text);
-            List<T> list = new List<T>();
+            List<T> items = new List<T>();
 
             var dictList = ReadToDict(grid);
 
@@ -89,10 +89,10 @@ namespace DalriVex.FlatArmy2.Stuff
             {
                 T item = new T();
                 item.ReadDictionary(dict);
-                list.Add(item);
+                items.Add(item);
             }
 
-            return list;
+            return items;
         }
 
         protected static List<Dictionary<string, string>> ReadToDict(string[,] grid)
