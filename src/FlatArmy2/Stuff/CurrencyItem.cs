@@ -136,7 +136,7 @@ namespace DalriVex.FlatArmy2.Stuff
 		/// </summary>
 		public static int ConvertGoldToTags(float gold, bool round = false)
 		{
-			float tags = gold * (float)StuffHolder.Stats.GetFloat("Currency", "Tags_for_gold");
+			float tags = gold * StuffHolder.Stats.GetFloat("Currency", "Tags_for_gold");
 			if (round)
 			{
 				tags = (int)(tags / 10) * 10;
@@ -148,7 +148,7 @@ namespace DalriVex.FlatArmy2.Stuff
 		{
 			// Inverse of ConvertGoldToTags, with the same floor-to-ten option; a zero rate would
 			// divide by zero.
-			float gold = tags / (float)StuffHolder.Stats.GetFloat("Currency", "Tags_for_gold");
+			float gold = tags / StuffHolder.Stats.GetFloat("Currency", "Tags_for_gold");
 			if (round)
 			{
 				gold = (int)(gold / 10) * 10;
