@@ -120,10 +120,10 @@ namespace DalriVex.FlatArmy2.Stuff
 		public void Load()
 		{
 			XmlDocument doc = new XmlDocument();
-			var res = Resources.Load("Waypoints/" + Key, typeof(TextAsset)) as TextAsset;
-			if (res == null)
+			var asset = Resources.Load("Waypoints/" + Key, typeof(TextAsset)) as TextAsset;
+			if (asset == null)
 				return;
-			doc.LoadXml(res.text);
+			doc.LoadXml(asset.text);
 			// Two passes: every node is created first so that edges can reference nodes appearing
 			// later in the file.
 			this.WayPoints = new List<MapNode>();
