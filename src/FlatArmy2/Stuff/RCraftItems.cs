@@ -15,36 +15,36 @@ namespace DalriVex.FlatArmy2.Stuff
             Helper.GetEnumValues<Rarity>().ToList().ForEach(o => StuffHolder.UpgradeWeaponInfo.Add(o, new List<ExpInterval>()));
 
 
-            var interval = new Dictionary<Rarity, int>();
-            Helper.GetEnumValues<Rarity>().ToList().ForEach(o => interval.Add(o, 0));
+            var runningTotal = new Dictionary<Rarity, int>();
+            Helper.GetEnumValues<Rarity>().ToList().ForEach(o => runningTotal.Add(o, 0));
 
 
             // Each craft row appends one interval per rarity, chaining a running total per rarity.
             // For example, exp_common 100 then 150 gives [0,100] then [100,250].
             foreach (var info in StuffHolder.CraftItemInfoList)
             {
-                foreach (var s in Helper.GetEnumValues<Rarity>())
+                foreach (var rarity in Helper.GetEnumValues<Rarity>())
                 {
-                    var res = new ExpInterval();
+                    var expInterval = new ExpInterval();
 
                     // Exp values are truncated to int. Rarities other than these three keep the
                     // default Delta.
-                    if (s == Rarity.Common)
-                        res.Delta = (int)info.ExpCommon;
-                    if (s == Rarity.Uncommon)
-                        res.Delta = (int)info.ExpUncommon;
-                    if (s == Rarity.Rare)
-                        res.Delta = (int)info.ExpRare;
+                    if (rarity == Rarity.Common)
+                        expInterval.Delta = (int)info.ExpCommon;
+                    if (rarity == Rarity.Uncommon)
+                        expInterval.Delta = (int)info.ExpUncommon;
+                    if (rarity == Rarity.Rare)
+                        expInterval.Delta = (int)info.ExpRare;
 
 
 
-                    res.Start = interval[s];
+                    expInterval.Start = runningTotal[rarity];
 
-                    interval[s] += res.Delta;
+                    runningTotal[rarity] += expInterval.Delta;
 
-                    res.End = interval[s];
+                    expInterval.End = runningTotal[rarity];
 
-                    StuffHolder.UpgradeWeaponInfo[s].Add(res);
+                    StuffHolder.UpgradeWeaponInfo[rarity].Add(expInterval);
                 }
 
             }
