@@ -11,7 +11,7 @@ namespace DalriVex.FlatArmy2.Stuff
         /// Display order. OrderBy is stable, and unlisted types get IndexOf -1, so they sort before
         /// all listed ones.
         /// </summary>
-        List<GameTypeEnum> list = new List<GameTypeEnum>(){GameTypeEnum.Deathmatch,
+        List<GameTypeEnum> displayOrder = new List<GameTypeEnum>(){GameTypeEnum.Deathmatch,
                                                            GameTypeEnum.RatingDeathmatch,
                                                            GameTypeEnum.TeamDeathmatch,
                                                            GameTypeEnum.Collect,
@@ -24,7 +24,7 @@ namespace DalriVex.FlatArmy2.Stuff
             // Every loaded game type is marked as giving experience, regardless of the file.
             items.ForEach(o => o.GivesExp = true);
 
-            StuffHolder.GameTypes = items.OrderBy(o => list.IndexOf(o.Type)).ToList();
+            StuffHolder.GameTypes = items.OrderBy(o => displayOrder.IndexOf(o.Type)).ToList();
         }
     }
 }
