@@ -101,7 +101,7 @@ namespace DalriVex.FlatArmy2.Stuff
 		{
 			get
 			{
-				return this.icon; ;
+				return this.icon;
 			}
 		}
 
