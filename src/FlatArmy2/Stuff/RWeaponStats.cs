@@ -57,7 +57,7 @@ namespace DalriVex.FlatArmy2.Stuff
 
             // The frag grenade is always appended by code with fixed stats and StuffId -10, so it
             // is present even when the table lacks it.
-            var fragg = new StuffWeapon()
+            var fragGrenade = new StuffWeapon()
             {
                 StuffId = -10,
                 Key = "frag_grenade",
@@ -69,10 +69,10 @@ namespace DalriVex.FlatArmy2.Stuff
                 Custom = 1.5f,
                 SkipQuest = true
             };
-            fragg.Properties[EquipPropsEnum.AttackSpeed] = 1.0f;
-            fragg.Properties[EquipPropsEnum.MoveSpeed] = 1.0f;
+            fragGrenade.Properties[EquipPropsEnum.AttackSpeed] = 1.0f;
+            fragGrenade.Properties[EquipPropsEnum.MoveSpeed] = 1.0f;
             // Adding it before the missing-key check keeps "frag_grenade" out of the warning.
-            rows.Add(fragg);
+            rows.Add(fragGrenade);
 			// Keys in the list that no table row supplied; this is logged as a warning only, and
 			// loading continues.
 			var missed = weaponKeys.Except(rows.Select(o => o.Key)).ToList();
