@@ -208,8 +208,7 @@ namespace DalriVex.FlatArmy2.Stuff
         {
             get
             {
-                var ret = TimePressing;
-                if (ret.TotalSeconds > 0.5)//time presssing
+                if (TimePressing.TotalSeconds > 0.5)//time presssing
                     return TimePressing - ShowDuration;
 
                 if (RotationGroup > 0)
@@ -280,9 +279,7 @@ namespace DalriVex.FlatArmy2.Stuff
                 // Seconds left in the current slot. With a 24 h period and 30 h elapsed: 86400 -
                 // 108000 % 86400 = 64800, i.e. 18 h.
                 int second = (int)(EconomyTimer.TotalSeconds - RotationGlobalTimer.TotalSeconds % EconomyTimer.TotalSeconds);
-                var res = new TimeSpan(0, 0, second);
-
-                return res;
+                return new TimeSpan(0, 0, second);
             }
         }
 
@@ -291,8 +288,7 @@ namespace DalriVex.FlatArmy2.Stuff
             // Slot number since year start; with 3 groups, slot 4 belongs to index 1.
             int currentRotation = (int)(RotationGlobalTimer.TotalSeconds / EconomyTimer.TotalSeconds);
             // SetupRotation must be called first, or the modulo by zero count throws.
-            var ret = currentRotation % rotationGroupCount == rotationIndex;
-            return ret;
+            return currentRotation % rotationGroupCount == rotationIndex;
         }
         #endregion
 
