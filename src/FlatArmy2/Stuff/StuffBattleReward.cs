@@ -19,19 +19,19 @@ namespace DalriVex.FlatArmy2.Stuff
         [DataName("common_token")]
         public int CommonToken
         {
-            set { ChestsLevelCount[0] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.CommonToken] = value; }
         }
 
         [DataName("uncommon_token")]
         public int UncommonToken
         {
-            set { ChestsLevelCount[1] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.UncommonToken] = value; }
         }
 
         [DataName("rare_token")]
         public int RareToken
         {
-            set { ChestsLevelCount[2] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.RareToken] = value; }
         }
         #endregion
 
@@ -39,37 +39,37 @@ namespace DalriVex.FlatArmy2.Stuff
         [DataName("common_parts")]
         public int CommonParts
         {
-            set { ChestsLevelCount[3] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.CommonParts] = value; }
         }
 
         [DataName("uncommon_parts")]
         public int UncommonParts
         {
-            set { ChestsLevelCount[4] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.UncommonParts] = value; }
         }
 
         [DataName("rare_parts")]
         public int RareParts
         {
-            set { ChestsLevelCount[5] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.RareParts] = value; }
         }
 
         [DataName("AD_rare_parts")]
         public int PremRareParts
         {
-            set { ChestsLevelCount[6] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.PremRareParts] = value; }
         }
 
         [DataName("AD_rare_token")]
         public int PremRareToken
         {
-            set { ChestsLevelCount[7] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.PremRareToken] = value; }
         }
 
         [DataName("AD_uncommon_parts")]
         public int PremUncommonParts
         {
-            set { ChestsLevelCount[8] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.PremUncommonParts] = value; }
         }
         #endregion
         #region Gold
@@ -78,13 +78,13 @@ namespace DalriVex.FlatArmy2.Stuff
         {
             // Plain gold uses 10 while the AD variant uses 9, so the order differs from the other
             // pairs.
-            set { ChestsLevelCount[10] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.Gold] = value; }
         }
 
         [DataName("AD_gold")]
         public int PremGold
         {
-            set { ChestsLevelCount[9] = value; }
+            set { ChestsLevelCount[(int)ChestContainEnum.PremGold] = value; }
         }
         #endregion
 
