@@ -203,14 +203,14 @@ namespace DalriVex.FlatArmy2.Stuff
 		static void CalcRotationIndexes() {
 			int calcRotationIndex = 0;
 			IEnumerable<ShopItem> specShopItems = Sales.Where (o => o.RotationGroup > 0);
-			IEnumerable<ShopItem> ShopItems = specShopItems.Where (o => o.RotationGroup != ROTATIONSWEAPONGROUP && o.Enabled);
-			IEnumerable<IGrouping<int, ShopItem>> gropuedByRotation = ShopItems.GroupBy (o => o.RotationGroup);
+			IEnumerable<ShopItem> shopItems = specShopItems.Where (o => o.RotationGroup != ROTATIONSWEAPONGROUP && o.Enabled);
+			IEnumerable<IGrouping<int, ShopItem>> gropuedByRotation = shopItems.GroupBy (o => o.RotationGroup);
 
 			foreach (IGrouping<int,ShopItem> group in gropuedByRotation) {
 				calcRotationIndex = 0;
-				int totalGroups = group.Count ();
+				int groupSize = group.Count ();
 				foreach (var item in group) {
-					item.SetupRotation (calcRotationIndex++, totalGroups);
+					item.SetupRotation (calcRotationIndex++, groupSize);
 				}
 
 
