@@ -50,9 +50,7 @@ namespace DalriVex.FlatArmy2.Stuff
 
 			// Comma-separated prerequisite ids; an empty cell gives no prerequisites, and a
 			// non-number throws in int.Parse.
-			var prereqArray = valuesDict["skill prereq id"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-
-			ReqSkills = prereqArray.Select(int.Parse).ToList();
+			ReqSkills = valuesDict["skill prereq id"].Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
 
 		}
 
