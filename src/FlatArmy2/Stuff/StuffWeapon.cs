@@ -153,9 +153,9 @@ namespace DalriVex.FlatArmy2.Stuff
 		{
 			public Props()
 			{
-				foreach (var i in Helper.GetEnumValues<EquipPropsEnum>())
+				foreach (var type in Helper.GetEnumValues<EquipPropsEnum>())
 				{
-					switch (i)
+					switch (type)
 					{
 						case EquipPropsEnum.MoveSpeed:
 						case EquipPropsEnum.CriticalChance:
@@ -166,7 +166,7 @@ namespace DalriVex.FlatArmy2.Stuff
 						case EquipPropsEnum.Custom:
 						case EquipPropsEnum.MaxHealth:	
 						case EquipPropsEnum.BulletType:
-							this[i] = 0.0f;
+							this[type] = 0.0f;
 							break;
 						case EquipPropsEnum.AttackSpeed:
 						case EquipPropsEnum.BulletSpeed:
@@ -177,10 +177,10 @@ namespace DalriVex.FlatArmy2.Stuff
 						case EquipPropsEnum.MoreShells:
 						case EquipPropsEnum.ClipSize:
 						case EquipPropsEnum.ReloadSpeed:
-							this[i] = 1.0f;
+							this[type] = 1.0f;
 							break;
 						default:
-							Debug.LogError("Unknown type " + i);
+							Debug.LogError("Unknown type " + type);
 							break;
 					}
 				}
