@@ -204,8 +204,8 @@ namespace DalriVex.FlatArmy2.Stuff
 			/// </summary>
 			public float ClipSize		{ get { return (int)this[EquipPropsEnum.ClipSize]; }}
 			public float MovementSpeed	{ get { return this[EquipPropsEnum.MoveSpeed];	}}
-			public float ExplosionZone	{ get { return (float)this[EquipPropsEnum.ExplosionZone]; }}
-			public float AttackRange	{ get { return (float)this[EquipPropsEnum.AttackRange];	}}
+			public float ExplosionZone	{ get { return this[EquipPropsEnum.ExplosionZone]; }}
+			public float AttackRange	{ get { return this[EquipPropsEnum.AttackRange];	}}
 			public int MoreShells		{ get { return (int)this[EquipPropsEnum.MoreShells];	 }}
 			public float CrouchAccuracy	{ get { return this[EquipPropsEnum.CrouchAccuracy];}}
 			public float CriticalChance	{ get { return this[EquipPropsEnum.CriticalChance];}}
