@@ -115,16 +115,16 @@ namespace DalriVex.FlatArmy2.Stuff
 		/// </summary>
 		public string GetDescription(WeaponItem weapon)
 		{
-			var old = new List<StuffWeaponToken> { this };
+			var thisToken = new List<StuffWeaponToken> { this };
 			var noTokens = new List<StuffWeaponToken>();
 
-			var value = weapon.GetWeaponValue(PrimaryEffect.type, old) - weapon.GetWeaponValue(PrimaryEffect.type, noTokens);
+			var value = weapon.GetWeaponValue(PrimaryEffect.type, thisToken) - weapon.GetWeaponValue(PrimaryEffect.type, noTokens);
 			var valueDesc = new DalriVex.FlatArmy2.Interface.WeaponPropBuilder(PrimaryEffect.type, weapon)
 				.ApplyValue(value).IgnoreSign().ApplyMeasure().ApplyColor().ApplyDesc().ToString();
 			
 			if (SecondaryEffect != null)
 			{
-				var value2 = weapon.GetWeaponValue(SecondaryEffect.type, old) - weapon.GetWeaponValue(SecondaryEffect.type, noTokens);
+				var value2 = weapon.GetWeaponValue(SecondaryEffect.type, thisToken) - weapon.GetWeaponValue(SecondaryEffect.type, noTokens);
 				valueDesc += '\n' + new DalriVex.FlatArmy2.Interface.WeaponPropBuilder(SecondaryEffect.type, weapon)
 					.ApplyValue(value2).IgnoreSign().ApplyMeasure().ApplyColor().ApplyDesc().ToString();
 			}
