@@ -43,7 +43,7 @@ namespace DalriVex.FlatArmy2.Character
 		public IDisplayItem GetRewardFromTable()
 		{
 			// The tutorial row is picked by how many chests the player has opened so far.
-			var data = StuffHolder.TutorRewardFromBatle.FirstOrDefault((StuffTutorRewardFromBatle o)=> o.ChestNubmer == (int)CharacterData.Instance.OpenChestCount);
+			var data = StuffHolder.TutorRewardFromBatle.FirstOrDefault((StuffTutorRewardFromBatle o)=> o.ChestNubmer == CharacterData.Instance.OpenChestCount);
 			var type = Helper.StringToEnum(data.TypeReward, ChestRewardEnum.Tags);
 			IDisplayItem chest = null;
 			if(type == ChestRewardEnum.Token)
@@ -66,7 +66,7 @@ namespace DalriVex.FlatArmy2.Character
 		}
 		public IDisplayItem GetReward(bool isPrem)
 		{
-			List<ChestInfo> list = new List<ChestInfo>(){chestInfo[isPrem ? ChestContainEnum.PremTag : ChestContainEnum.Tag]};
+			List<ChestInfo> dueChests = new List<ChestInfo>(){chestInfo[isPrem ? ChestContainEnum.PremTag : ChestContainEnum.Tag]};
 			foreach(var key in Helper.GetEnumValues<ChestContainEnum>())
 			{
 				if(chestInfo[key].IsPremium == isPrem)
@@ -82,15 +82,15 @@ namespace DalriVex.FlatArmy2.Character
 					ChestDict[key]--;
 					if(ChestDict[key] <= 0)
 					{
-						list.Add(chestInfo[key]);
+						dueChests.Add(chestInfo[key]);
 					}
 				}
 			}
 
 			// Only the group with the largest CountInLevel is drawn from, so the rarest due chest
-			// type wins over more frequent ones; the Tag chest seeded into the list keeps First
+			// type wins over more frequent ones; the Tag chest seeded into dueChests keeps First
 			// from running on an empty sequence.
-			var chestType = Helper.GetRandomValue(list.GroupBy(o => o.CountInLevel).OrderByDescending(o => o.Key).First());
+			var chestType = Helper.GetRandomValue(dueChests.GroupBy(o => o.CountInLevel).OrderByDescending(o => o.Key).First());
 			// The drawn type restarts its countdown at its level count, while other due types keep
 			// their zero or negative counter and stay due on the next call.
 			ChestDict[chestType.TypeChest] = chestType.CountInLevel;
@@ -156,14 +156,14 @@ namespace DalriVex.FlatArmy2.Character
 				{
 					// The int overload excludes the upper bound, so common parts get subtype 0, 1
 					// or 2.
-					int num = UnityEngine.Random.Range(0,3);
+					int subtype = UnityEngine.Random.Range(0,3);
 					if(Rarity == Rarity.Rare || Rarity == Rarity.Uncommon)
 					{
 						// Dividing a 0..1 roll by 0.3 gives subtype 0, 1 or 2 with about 30% each
 						// and 3 only near a roll of 0.9 or more, e.g. 0.95 / 0.3 = 3.
-						num = (int)(UnityEngine.Random.Range(0f,1f) / 0.3f);
+						subtype = (int)(UnityEngine.Random.Range(0f,1f) / 0.3f);
 					}
-					chest = new InventoryItem(){ Rarity = Rarity, ItemSubtype = num,Amount = 1};
+					chest = new InventoryItem(){ Rarity = Rarity, ItemSubtype = subtype,Amount = 1};
 				}else if(TypeReward == ChestRewardEnum.Gold)
 				{
 					chest = new CurrencyItem(CurrencyEnum.Gold,GetGoldCount);

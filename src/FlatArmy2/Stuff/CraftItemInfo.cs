@@ -43,11 +43,11 @@ public class CraftItemInfo : BaseStuffItem
     /// <summary>
     /// Any rarity other than Common or Uncommon falls through to the rare cost.
     /// </summary>
-    public int CostFromRarity(Rarity raruty)
+    public int CostFromRarity(Rarity rarity)
     {
-        if (raruty == Rarity.Common)
+        if (rarity == Rarity.Common)
             return CostCommon;
-        if (raruty == Rarity.Uncommon)
+        if (rarity == Rarity.Uncommon)
             return CostUncommon;
 
         return CostRare;
@@ -56,11 +56,11 @@ public class CraftItemInfo : BaseStuffItem
     /// <summary>
     /// Any rarity other than Common or Uncommon falls through to the rare part count.
     /// </summary>
-    public int PartsCountFromRarity(Rarity raruty)
+    public int PartsCountFromRarity(Rarity rarity)
     {
-        if (raruty == Rarity.Common)
+        if (rarity == Rarity.Common)
             return PartsCommon;
-        if (raruty == Rarity.Uncommon)
+        if (rarity == Rarity.Uncommon)
             return PartsUncommon;
 
         return PartsRare;
@@ -81,7 +81,7 @@ namespace DalriVex.FlatArmy2.Stuff
         protected static List<T> LoadData<T>(string text) where T : BaseStuffItem, new()
         {
             string[,] grid = CsvReader.SplitCsvGrid(text);
-            List<T> list = new List<T>();
+            List<T> items = new List<T>();
 
             var dictList = ReadToDict(grid);
 
@@ -89,10 +89,10 @@ namespace DalriVex.FlatArmy2.Stuff
             {
                 T item = new T();
                 item.ReadDictionary(dict);
-                list.Add(item);
+                items.Add(item);
             }
 
-            return list;
+            return items;
         }
 
         protected static List<Dictionary<string, string>> ReadToDict(string[,] grid)

@@ -153,9 +153,9 @@ namespace DalriVex.FlatArmy2.Stuff
 		{
 			public Props()
 			{
-				foreach (var i in Helper.GetEnumValues<EquipPropsEnum>())
+				foreach (var type in Helper.GetEnumValues<EquipPropsEnum>())
 				{
-					switch (i)
+					switch (type)
 					{
 						case EquipPropsEnum.MoveSpeed:
 						case EquipPropsEnum.CriticalChance:
@@ -166,7 +166,7 @@ namespace DalriVex.FlatArmy2.Stuff
 						case EquipPropsEnum.Custom:
 						case EquipPropsEnum.MaxHealth:	
 						case EquipPropsEnum.BulletType:
-							this[i] = 0.0f;
+							this[type] = 0.0f;
 							break;
 						case EquipPropsEnum.AttackSpeed:
 						case EquipPropsEnum.BulletSpeed:
@@ -177,10 +177,10 @@ namespace DalriVex.FlatArmy2.Stuff
 						case EquipPropsEnum.MoreShells:
 						case EquipPropsEnum.ClipSize:
 						case EquipPropsEnum.ReloadSpeed:
-							this[i] = 1.0f;
+							this[type] = 1.0f;
 							break;
 						default:
-							Debug.LogError("Unknown type " + i);
+							Debug.LogError("Unknown type " + type);
 							break;
 					}
 				}
@@ -204,8 +204,8 @@ namespace DalriVex.FlatArmy2.Stuff
 			/// </summary>
 			public float ClipSize		{ get { return (int)this[EquipPropsEnum.ClipSize]; }}
 			public float MovementSpeed	{ get { return this[EquipPropsEnum.MoveSpeed];	}}
-			public float ExplosionZone	{ get { return (float)this[EquipPropsEnum.ExplosionZone]; }}
-			public float AttackRange	{ get { return (float)this[EquipPropsEnum.AttackRange];	}}
+			public float ExplosionZone	{ get { return this[EquipPropsEnum.ExplosionZone]; }}
+			public float AttackRange	{ get { return this[EquipPropsEnum.AttackRange];	}}
 			public int MoreShells		{ get { return (int)this[EquipPropsEnum.MoreShells];	 }}
 			public float CrouchAccuracy	{ get { return this[EquipPropsEnum.CrouchAccuracy];}}
 			public float CriticalChance	{ get { return this[EquipPropsEnum.CriticalChance];}}

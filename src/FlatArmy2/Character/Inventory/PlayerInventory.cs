@@ -132,8 +132,7 @@ namespace DalriVex.FlatArmy2.Character.Inventory
                 {
                     // Returns a replacement for the freed slot, taking the lowest stuff id, or null
                     // if no armor of that slot remains.
-                    var equipment = Armors.OrderBy(o => o.StuffId).FirstOrDefault(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
-                    return equipment;
+                    return Armors.OrderBy(o => o.StuffId).FirstOrDefault(o => o.StuffArmor.Slot == armor.StuffArmor.Slot);
                 }
             }
 
@@ -163,14 +162,12 @@ namespace DalriVex.FlatArmy2.Character.Inventory
         {
             foreach (var slot in Helper.GetEnumValues<ArmorSlotEnum>())
             {
-                var equip = Armors.Where(a => a.StuffArmor.Slot == slot).FirstOrDefault();
-                equippedArmors[slot] = equip;
+                equippedArmors[slot] = Armors.Where(a => a.StuffArmor.Slot == slot).FirstOrDefault();
             }
 
             foreach (var slot in Helper.GetActualWeaponSlots())
             {
-                var equip = Weapons.Where(g => g.StuffWeapon.Slot == slot).FirstOrDefault();
-                equippedWeapons[slot] = equip;
+                equippedWeapons[slot] = Weapons.Where(g => g.StuffWeapon.Slot == slot).FirstOrDefault();
             }
         }
 
