@@ -164,13 +164,13 @@ namespace DalriVex.FlatArmy2
             }
         }
 
-        private void OnInputAction(StickerType t, Vector2 dir)
+        private void OnInputAction(StickerType type, Vector2 dir)
         {
-            if (t == StickerType.Shooting)
+            if (type == StickerType.Shooting)
             {
                 ShootAction(dir);
             }
-            if (t == StickerType.Grenade)
+            if (type == StickerType.Grenade)
             {
                 GrenadeThrow(dir);
             }
@@ -180,16 +180,14 @@ namespace DalriVex.FlatArmy2
         {
             var weapon = Player.Weapons[WeaponSlotEnum.Primary];
 
-            var accab = weapon.Props.Accuracy;
-
-            return Mathf.Clamp01(accab);
+            return Mathf.Clamp01(weapon.Props.Accuracy);
         }
 
         private float GetRecoilAngle()
         {
             PlayerWeaponInstance primaryWeapon = Player.Weapons[WeaponSlotEnum.Primary];
 
-            var accab = GetActualAccuracy();
+            var accuracy = GetActualAccuracy();
 
             var mul = 1f;
             if (Player.AttachedAvatar.IsSitting)
@@ -206,15 +204,15 @@ namespace DalriVex.FlatArmy2
                 case DamageTypeEnum.Rifle:
                     // Rifle spread grows with recoilProgress, so the first shot after cooling is
                     // exact and sustained fire reaches the full lerped angle.
-                    var rifScale = Mathf.Lerp(rifleAngleMax, rifleAngleMin, accab);
+                    var rifScale = Mathf.Lerp(rifleAngleMax, rifleAngleMin, accuracy);
                     baseSpreadAngle = recoilProgress * rifScale * mul;
                     break;
                 case DamageTypeEnum.Shotgun:
-                    baseSpreadAngle = Mathf.Lerp(shotgunAngleMax, shotgunAngleMin, accab);
+                    baseSpreadAngle = Mathf.Lerp(shotgunAngleMax, shotgunAngleMin, accuracy);
                     break;
                 case DamageTypeEnum.Sniper:
                 case DamageTypeEnum.Launcher:
-                    var snpScale = Mathf.Lerp(sniperAngleMax, sniperAngleMin, accab);
+                    var snpScale = Mathf.Lerp(sniperAngleMax, sniperAngleMin, accuracy);
                     baseSpreadAngle = snpScale * mul;
                     break;
             }
@@ -374,9 +372,9 @@ namespace DalriVex.FlatArmy2
                 return;
             }
 
-            var currentAmmo = (int)weapon.Props.ClipSize;
+            var clipSize = (int)weapon.Props.ClipSize;
             // A full clip skips reloading; ClipSize is a float truncated to int.
-            if (Player.CurrentAmmo >= currentAmmo)
+            if (Player.CurrentAmmo >= clipSize)
             {
                 return;
             }
