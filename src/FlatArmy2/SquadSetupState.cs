@@ -220,12 +220,12 @@ namespace DalriVex.FlatArmy2
                 // Senders and objects are parallel arrays: senders[i] sent objects[i].
                 for (int i = 0; i < objects.Length; i++)
                 {
-                    var obj = objects[i];
+                    var payload = objects[i];
                     // Squad lists are accepted only from the master, so another member's broadcast
                     // cannot overwrite the list.
-                    if (obj is SquadGameInfo && !IsMaster && senders[i] == gameInfo.Master)
+                    if (payload is SquadGameInfo && !IsMaster && senders[i] == gameInfo.Master)
                     {
-                        gameInfo = obj as SquadGameInfo;
+                        gameInfo = payload as SquadGameInfo;
                         Data.Set(GameInfo, gameInfo);
                         Debug.LogWarning("OnMessageRecived gameInfo: " + gameInfo.RoomName + " gameInfo: " + gameInfo.ToString());
 
@@ -241,14 +241,14 @@ namespace DalriVex.FlatArmy2
                         PlayButtonState(selfInfo.Status == SquadPlayerStatusEnum.Online);
                     }
 
-                    if (obj is SquadPlayerInfo)
+                    if (payload is SquadPlayerInfo)
                     {
-                        UpdatePlayer(obj as SquadPlayerInfo);
+                        UpdatePlayer(payload as SquadPlayerInfo);
                     }
 
-                    if (obj is PrivateMessage)
+                    if (payload is PrivateMessage)
                     {
-                        var msg = obj as PrivateMessage;
+                        var msg = payload as PrivateMessage;
                         AddChatLine(senders[i], (string)msg.Message, Color.white);
                     }
                 }
