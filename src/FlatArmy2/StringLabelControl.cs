@@ -71,12 +71,12 @@ namespace DalriVex.FlatArmy2
 
         protected virtual void OnValueChange()
         {
-            var obj = Model.Get(this.dataName);
+            var value = Model.Get(this.dataName);
             var txt = string.Empty;
             // A missing value shows as an empty string instead of throwing.
-            if (obj != null)
+            if (value != null)
             {
-                txt = obj.ToString();
+                txt = value.ToString();
             }
 
             if (this.capslock)
