@@ -39,7 +39,7 @@ namespace DalriVex.FlatArmy2
             return base.Enter(prevState, args);
         }
 
-        void OnSceneLoaded(Scene arg0, LoadSceneMode arg1)
+        void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             var settings = new RoomSettings()
             {
