@@ -113,11 +113,11 @@ namespace DalriVex.FlatArmy2
 			skillCard.Selection.OnClickEventSelf(PointerEventData.InputButton.Left);
 		}
 
-		void GlowSkill(string name, bool flag)
+		void GlowSkill(string name, bool glow)
 		{
 			var rect = Model.Get<RectTransform>(LinkerRect.GetDataName(name));
 			var skillCard = rect.gameObject.GetComponent<Interface.SkillCard>();
-			skillCard.SpecialSelection.gameObject.SetActive(flag);
+			skillCard.SpecialSelection.gameObject.SetActive(glow);
 		}
 
 		void SelectApply()
