@@ -63,11 +63,11 @@ namespace DalriVex.FlatArmy2
 				{
 					// Grants one Rare item for each subtype 0 to 3 that the player does not
 					// already own, so the craft step has materials.
-					for (int rarityType = 0; rarityType < 4; rarityType++)
+					for (int subtype = 0; subtype < 4; subtype++)
 					{
 						InventoryItem itemInfo = new InventoryItem();
 						itemInfo.Rarity = Rarity.Rare;
-						itemInfo.ItemSubtype = rarityType;
+						itemInfo.ItemSubtype = subtype;
 						itemInfo.Amount = 1;
 						if (CharacterData.Instance.GetInventoryItemsAmount(itemInfo) <= 0)
 						{
