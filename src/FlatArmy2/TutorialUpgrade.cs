@@ -89,10 +89,10 @@ namespace DalriVex.FlatArmy2
             Model.Set("main_menu", false);
             var weapon = CharacterData.Instance.ArmoryInfo.GetEquippedWeapon(WeaponSlotEnum.Primary);
             // Any rare weapon is preferred over the equipped primary, whatever its slot.
-            WeaponItem nweapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.Rarity == Rarity.Rare);
-            if (nweapon != null)
+            WeaponItem rareWeapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.Rarity == Rarity.Rare);
+            if (rareWeapon != null)
             {
-                weapon = nweapon;
+                weapon = rareWeapon;
                 CharacterData.Instance.ArmoryInfo.EquipWeapon(weapon);
             }
 
