@@ -84,7 +84,7 @@ namespace DalriVex.FlatArmy2
         /// Respawns at the waypoint with the given Id with a common bullet weapon plus the given
         /// item; First throws if no waypoint has that Id.
         /// </summary>
-        public virtual void ManualRespawn(int waypointId, int weaponItem = 35) {
+        public virtual void ManualRespawn(int waypointId, int weaponStuffId = 35) {
             // Resets the cooldown clock so AllowWithCooldown waits a full cooldown after spawning.
             lastShootingTime = Time.time;
 
@@ -92,14 +92,14 @@ namespace DalriVex.FlatArmy2
                 ExitGames.Client.Photon.Hashtable data = new ExitGames.Client.Photon.Hashtable();
                 ExitGames.Client.Photon.Hashtable respawnData = new ExitGames.Client.Photon.Hashtable();
 
-                WeaponItem[] items = new[] { WeaponItem.Create(Rarity.Common, DamageTypeEnum.Bullet), new WeaponItem(weaponItem) };
+                WeaponItem[] items = new[] { WeaponItem.Create(Rarity.Common, DamageTypeEnum.Bullet), new WeaponItem(weaponStuffId) };
 
-                foreach (WeaponItem weaponItemObj in items) {
-                    data.Add(PropertyEnum.Weapon(weaponItemObj.StuffWeapon.Slot), weaponItemObj);
-                    data.Add(PropertyEnum.WeaponProps(weaponItemObj.StuffWeapon.Slot), weaponItemObj.GetWeaponPropsFull());
+                foreach (WeaponItem item in items) {
+                    data.Add(PropertyEnum.Weapon(item.StuffWeapon.Slot), item);
+                    data.Add(PropertyEnum.WeaponProps(item.StuffWeapon.Slot), item.GetWeaponPropsFull());
 
-                    respawnData.Add(PropertyEnum.Weapon(weaponItemObj.StuffWeapon.Slot), weaponItemObj);
-                    respawnData.Add(PropertyEnum.WeaponProps(weaponItemObj.StuffWeapon.Slot), weaponItemObj.GetWeaponPropsFull());
+                    respawnData.Add(PropertyEnum.Weapon(item.StuffWeapon.Slot), item);
+                    respawnData.Add(PropertyEnum.WeaponProps(item.StuffWeapon.Slot), item.GetWeaponPropsFull());
                 }
 
                 SetCustomProperties(data);
@@ -123,15 +123,15 @@ namespace DalriVex.FlatArmy2
         /// Always fires at the local player, whatever the current target is.
         /// </summary>
         public virtual void ManualShoot(bool isMelee = false) {
-            Vector2 vector = Main.Instance.PhotonClient.LocalPlayer.Position - Position;
-            Vector2 vectorUnit = vector.normalized;
+            Vector2 toPlayer = Main.Instance.PhotonClient.LocalPlayer.Position - Position;
+            Vector2 direction = toPlayer.normalized;
 
-            LastShootingVector = vectorUnit;
+            LastShootingVector = direction;
 
             ShootInfo info = new ShootInfo();
 
             info.Position = GunBarrelPosition;
-            info.Direction = vectorUnit;
+            info.Direction = direction;
             info.WeaponSlot = isMelee ? WeaponSlotEnum.Melee : WeaponSlotEnum.Primary;
             info.DamageMod = 1;
             info.Subject = this;
@@ -182,9 +182,9 @@ namespace DalriVex.FlatArmy2
                 }
 
                 case ShootingAbility.AllowWithCooldown: {
-                    float time = Time.time - lastShootingTime;
+                    float sinceLastShot = Time.time - lastShootingTime;
 
-                    if (time > shootingCooldown) {
+                    if (sinceLastShot > shootingCooldown) {
                         ++countOfShoots;
 
                         lastShootingTime = Time.time;
@@ -240,7 +240,7 @@ namespace DalriVex.FlatArmy2
             // A zero vector means no goal; on arrival within 0.3 units movement is switched off,
             // which also clears the goal.
             if (desiredPosition != Vector2.zero) {
-                if (((Vector2)Position - desiredPosition).magnitude < 0.3) {
+                if ((Position - desiredPosition).magnitude < 0.3) {
                     IsAbleToMove = false;
                 }
             }  
