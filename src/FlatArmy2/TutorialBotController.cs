@@ -29,11 +29,9 @@ namespace DalriVex.FlatArmy2
             Hashtable data;
 
             {
-                Hashtable d = new Hashtable() {
+                data = new Hashtable() {
                     {"LVL", CharacterData.Instance.Info.Level.Value},
                 };
-
-                data = d;
             }
 
             // Armor is scaled to the room Elo and the local player's level.
