@@ -472,8 +472,7 @@ namespace DalriVex.FlatArmy2
 {
     // Free practice lasts forty seconds from when this step runs.
     var secondsLeft = 40;
-    var newTime = ServerSettings.UtcNow.AddSeconds(secondsLeft);
-    Main.Instance.PhotonClient.CurrentRoom.EndTime = newTime;
+    Main.Instance.PhotonClient.CurrentRoom.EndTime = ServerSettings.UtcNow.AddSeconds(secondsLeft);
 });
             //Add the rest of the amount of real time, when the player will be free training
         }
@@ -603,10 +602,10 @@ namespace DalriVex.FlatArmy2
             if (type == StickerType.None)
             {
                 //update visible all
-                foreach (var t in Enum.GetValues(typeof(StickerType)).Cast<StickerType>())
+                foreach (var stickerType in Enum.GetValues(typeof(StickerType)).Cast<StickerType>())
                 {
-                    Main.Instance.Data.Set(StickerButtonControl.GetVisibleDataname(t), state);
-                    Main.Instance.Data.Set(StickerButtonControl.GetGuideDataname(t), dir);
+                    Main.Instance.Data.Set(StickerButtonControl.GetVisibleDataname(stickerType), state);
+                    Main.Instance.Data.Set(StickerButtonControl.GetGuideDataname(stickerType), dir);
                 }
             }
             else
@@ -628,10 +627,10 @@ namespace DalriVex.FlatArmy2
 
         #endregion
 
-        private void SetSpawnWayPoint(int spawntWayPointId)
+        private void SetSpawnWayPoint(int spawnWayPointId)
         {
             // An unknown id leaves respawnPoints empty.
-            respawnPoints = LevelMapInfo.WayPoints.Where(wp => wp.Id == spawntWayPointId).Select(wp => wp.Position).ToArray();
+            respawnPoints = LevelMapInfo.WayPoints.Where(wp => wp.Id == spawnWayPointId).Select(wp => wp.Position).ToArray();
         }
 
         private void ResetSpawnWayPoints()
