@@ -94,16 +94,16 @@ namespace DalriVex.FlatArmy2
             {
                 // A weapon that already has active tokens means the player knows the feature, so
                 // the tutorial is skipped instead of shown.
-                WeaponItem weapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.ActiveTokens.Count() > 0);
+                WeaponItem weaponWithTokens = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.ActiveTokens.Count() > 0);
 
-                if (weapon == null)
+                if (weaponWithTokens == null)
                 {
                     // Shown only if some weapon can take a token the player owns; otherwise
                     // nothing is set and a later check may try again.
                     if (CharacterData.Instance.GetTokenItems.Count > 0)
                     {                       
-                        WeaponItem w = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => WeaponIsHaveFreeToken(o));
-                        if (w != null)
+                        WeaponItem weaponForToken = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => WeaponIsHaveFreeToken(o));
+                        if (weaponForToken != null)
                         {
                             
                             needShow = true;
@@ -144,15 +144,15 @@ namespace DalriVex.FlatArmy2
             // Prefers a rare primary weapon with a usable token, equipping it so the token window
             // has something to fit; otherwise the equipped primary is kept if it takes an owned
             // token, else the first weapon that does (as CheckStartTutor found) is equipped.
-            WeaponItem nweapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.Rarity == Rarity.Rare && o.StuffWeapon.Slot == WeaponSlotEnum.Primary && WeaponIsHaveFreeToken(o));
-            if (nweapon == null && !WeaponIsHaveFreeToken(weapon))
+            WeaponItem newWeapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => o.Rarity == Rarity.Rare && o.StuffWeapon.Slot == WeaponSlotEnum.Primary && WeaponIsHaveFreeToken(o));
+            if (newWeapon == null && !WeaponIsHaveFreeToken(weapon))
             {
-                nweapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => WeaponIsHaveFreeToken(o));
+                newWeapon = CharacterData.Instance.ArmoryInfo.Weapons.FirstOrDefault(o => WeaponIsHaveFreeToken(o));
             }
 
-            if (nweapon != null)
+            if (newWeapon != null)
             {
-                weapon = nweapon;
+                weapon = newWeapon;
                 CharacterData.Instance.ArmoryInfo.EquipWeapon(weapon);
             }
             Main.Send("selected_group_armory", weapon);
@@ -198,11 +198,11 @@ namespace DalriVex.FlatArmy2
             // Simulates a left click on the first available token so the tutorial ends with a
             // token fitted; it assumes that target exists.
             SelectionTarget select = Main.Instance.Data.Get<RectTransform>(LinkerRect.GetDataName("token_avaliable_0")).gameObject.GetComponent<SelectionTarget>();
-            PointerEventData d = new PointerEventData(null)
+            PointerEventData click = new PointerEventData(null)
             {
                 button = PointerEventData.InputButton.Left
             };
-            select.OnPointerClick(d);
+            select.OnPointerClick(click);
             NextStepTutorial();
         }
     }
