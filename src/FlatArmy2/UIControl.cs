@@ -2,7 +2,6 @@ using DalriVex.FSM;
 
 namespace DalriVex.FlatArmy2
 {
-    using System;
     using UnityEngine;
 
     /// <summary>
@@ -68,7 +67,7 @@ namespace DalriVex.FlatArmy2
 
         void OnFieldChanged()
         {
-            var state = Convert.ToBoolean(Model.Get<bool>(dataName, this.defaultState));
+            var state = Model.Get<bool>(dataName, this.defaultState);
             // Any fade still in progress is dropped, so a quick toggle starts from the current
             // alpha.
             this.path.Clear();
