@@ -95,43 +95,43 @@ namespace DalriVex.FlatArmy2
         internal static void GetFriends(List<FbFriend> friends, Action<List<PhotonAccountInfo>> callback)
         {
             // отправляем только ИД
-            var arr = new JSONArray();
-            friends.ForEach(o => arr.Add(o.Id));
-            var dd = new JSONObject();
-            dd["ids"] = arr;
+            var ids = new JSONArray();
+            friends.ForEach(o => ids.Add(o.Id));
+            var data = new JSONObject();
+            data["ids"] = ids;
 
             // получаем обратно evo и никнеймы
             SGBackend.Send<JSONNode>(
                 "/api/get_facebook_players",
-                dd,
+                data,
                 result =>
                     {
-                        List<PhotonAccountInfo> rd = new List<PhotonAccountInfo>();
+                        List<PhotonAccountInfo> found = new List<PhotonAccountInfo>();
                         try
                         {
                             // Any reply without ok, or a parse error, still calls back with an
                             // empty or partial list.
                             if (result != null && result["result"] == "ok")
                             {
-                                foreach (var f in result["data"]["result"].Children)
+                                foreach (var player in result["data"]["result"].Children)
                                 {
                                     var info = new PhotonAccountInfo()
                                                    {
                                                        // вывод данных
-                                                       Facebook_Id = f["facebook_id"],
-                                                       pid = f["pid"],
-                                                       Level = f["level"].AsInt,
-                                                       Nickname = f["nickname"]
+                                                       Facebook_Id = player["facebook_id"],
+                                                       pid = player["pid"],
+                                                       Level = player["level"].AsInt,
+                                                       Nickname = player["nickname"]
                                                    };
 
-                                    info.Rating.Elo = f["elo"].AsFloat;
+                                    info.Rating.Elo = player["elo"].AsFloat;
                                     // Players whose Facebook id was not in the request are logged
                                     // and dropped; matched ones take the Facebook name.
-                                    var fb = friends.FirstOrDefault(o => o.Id == info.Facebook_Id);
-                                    if (fb != null)
+                                    var friend = friends.FirstOrDefault(o => o.Id == info.Facebook_Id);
+                                    if (friend != null)
                                     {
-                                        info.FacebookName = fb.Name;
-                                        rd.Add(info);
+                                        info.FacebookName = friend.Name;
+                                        found.Add(info);
                                     }
                                     else
                                     {
@@ -140,14 +140,14 @@ namespace DalriVex.FlatArmy2
                                 }
                             }
                         }
-                        catch (Exception ezz)
+                        catch (Exception e)
                         {
-                            Debug.LogException(ezz);
+                            Debug.LogException(e);
                         }
 
                         // The callback runs exactly once per reply, outside the try, so a callback
                         // exception is not caught here.
-                        callback(rd);
+                        callback(found);
                     },
                 CharacterData.Instance.AuthKey);
         }
