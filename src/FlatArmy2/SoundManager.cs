@@ -24,9 +24,9 @@ namespace DalriVex.FlatArmy2
             PlaySoundClip(Camera.main.gameObject, clip, false, volume);
         }
 
-        public static void PlayWorldSoundByName(GameObject obj, string clipName, float volume = 1f)
+        public static void PlayWorldSoundByName(GameObject target, string clipName, float volume = 1f)
         {
-            PlaySoundClip(obj, Loader.GetSound(clipName), true, volume);
+            PlaySoundClip(target, Loader.GetSound(clipName), true, volume);
         }
 
         public static void PlayEffectSound(EnviromentSound sound, Vector2 position)
@@ -57,31 +57,31 @@ namespace DalriVex.FlatArmy2
             PlaySoundClip(go, clip, true, volume, randomPitch);
         }
 
-        public static void PlayWorldSoundClip(GameObject obj, AudioClip clip, float volume = 1f, bool randomPitch = false)
+        public static void PlayWorldSoundClip(GameObject target, AudioClip clip, float volume = 1f, bool randomPitch = false)
         {
-            PlaySoundClip(obj, clip, true, volume, randomPitch);
+            PlaySoundClip(target, clip, true, volume, randomPitch);
         }
 
-        public static void PlaySoundClip(GameObject obj, AudioClip clip, bool is3D, float volume = 1f, bool randomPitch = false)
+        public static void PlaySoundClip(GameObject target, AudioClip clip, bool is3D, float volume = 1f, bool randomPitch = false)
         {
 			// Random pitch falls in 0.9 to 1.2, so repeated effects sound slightly different;
 			// otherwise pitch is 1.
-			PlaySoundClipFullOptions(obj, clip, is3D, volume, !randomPitch ? 1 : UnityEngine.Random.Range(0.9f, 1.2f));
+			PlaySoundClipFullOptions(target, clip, is3D, volume, !randomPitch ? 1 : UnityEngine.Random.Range(0.9f, 1.2f));
         }
 
-		private static void PlaySoundClipFullOptions(GameObject obj, AudioClip clip, bool is3D, float volume, float pitch)
+		private static void PlaySoundClipFullOptions(GameObject target, AudioClip clip, bool is3D, float volume, float pitch)
         {
             // Nothing plays when sound effects are off or the object is inactive, because an
             // inactive AudioSource cannot play.
-            if (!Options.SoundEffects || !obj.activeInHierarchy)
+            if (!Options.SoundEffects || !target.activeInHierarchy)
                 return;
 
-            AudioSource source = obj.GetComponent<AudioSource>();
+            AudioSource source = target.GetComponent<AudioSource>();
             if (source == null)
             {
                 // The source is created once and reused; rolloff settings are applied only on
                 // creation, so a source already on the object keeps its own.
-                source = obj.AddComponent<AudioSource>();
+                source = target.AddComponent<AudioSource>();
 
                 source.rolloffMode = AudioRolloffMode.Linear;
                 source.minDistance = 5f;
