@@ -41,13 +41,13 @@ namespace DalriVex.FlatArmy2
             {
                 // A null model value throws here, as does a format index beyond the array, e.g.
                 // "{2}" with two keys.
-                var text = string.Format(this.format, this.dataValues.Select(o => Model.Get(o).ToString()).ToArray());
+                var formatted = string.Format(this.format, this.dataValues.Select(o => Model.Get(o).ToString()).ToArray());
                 if (this.capslock)
                 {
-                    text = text.ToUpper();
+                    formatted = formatted.ToUpper();
                 }
 
-                this.text.text = text;
+                this.text.text = formatted;
             }
             catch
             {
