@@ -282,8 +282,8 @@ namespace DalriVex.FlatArmy2
 
                     // The play button is enabled only when every listed player, the master
                     // included, is ready.
-                    var updSquadStatus = gameInfo.Players.All(o => o.Status == SquadPlayerStatusEnum.Ready);
-                    PlayButtonState(updSquadStatus);
+                    var allReady = gameInfo.Players.All(o => o.Status == SquadPlayerStatusEnum.Ready);
+                    PlayButtonState(allReady);
 
                     AddChatSystemLine(oldinfo.Nickname, L._("player_change_status" + (int)oldinfo.Status), Color.yellow);
                     Main.Instance.Chat.SendChannelMessage(gameInfo.ChannelName, gameInfo);
