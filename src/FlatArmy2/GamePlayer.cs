@@ -69,14 +69,14 @@ namespace DalriVex.FlatArmy2
 		public virtual int Score
 		{
 			get {
-				int scr = GetCustomProperty<int>("S", 0);
+				int score = GetCustomProperty<int>("S", 0);
 
-				if (prewScore != scr) {
-					prewScore = scr;
+				if (prewScore != score) {
+					prewScore = score;
 					LastChangeScoreTime = Time.time;
 				}
 
-				return scr;
+				return score;
 			}
 		}
 
@@ -175,13 +175,13 @@ namespace DalriVex.FlatArmy2
 		/// 0.5 s. The slot must hold a weapon, or Weapons[slot] is null.
 		/// </summary>
 		public virtual float GetActualCooldown(WeaponSlotEnum slot) {
-			float cdm = Weapons[slot].Props.Cooldown;
+			float cooldown = Weapons[slot].Props.Cooldown;
 
 			if (LibExtentions.HasFlag(BodyEffects, BodyEffectEnum.Berserk)) {
-				return cdm / BerserkPower;
+				return cooldown / BerserkPower;
 			}
 
-			return cdm;
+			return cooldown;
 		}
 		
 		/// <summary>
@@ -282,8 +282,7 @@ namespace DalriVex.FlatArmy2
 		{
 			foreach (var slot in Helper.GetActualWeaponSlots()) {
 				if (weapons == null) {
-					var wpn = UpdateWeaponSlot(slot);
-					Weapons [slot] = wpn;
+					Weapons [slot] = UpdateWeaponSlot(slot);
 				}
 				else {
 					Weapons [slot] = UpdateWeaponSlotFromHT(slot, weapons);
@@ -300,11 +299,11 @@ namespace DalriVex.FlatArmy2
 			var props = GetCustomProperty<StuffWeapon.Props> (PropertyEnum.WeaponProps(slot), null);
 
 			if (item != null && AttachedAvatar != null) {
-				var pw = new PlayerWeaponInstance ();
-				pw.Item = item;
-				pw.Info = AttachedAvatar.EquipGun(item);
-				pw.Props = props;
-				return pw;
+				var weaponInstance = new PlayerWeaponInstance ();
+				weaponInstance.Item = item;
+				weaponInstance.Info = AttachedAvatar.EquipGun(item);
+				weaponInstance.Props = props;
+				return weaponInstance;
 			}
 			return null;
 		}
@@ -315,16 +314,16 @@ namespace DalriVex.FlatArmy2
 		/// </summary>
 		private PlayerWeaponInstance UpdateWeaponSlotFromHT(WeaponSlotEnum slot, Hashtable props)
 		{
-			object itemObjTmp = null;
-			if( props.TryGetValue(PropertyEnum.Weapon(slot), out itemObjTmp) && itemObjTmp != null )
+			object itemObject = null;
+			if( props.TryGetValue(PropertyEnum.Weapon(slot), out itemObject) && itemObject != null )
 			{
-				WeaponItem item = itemObjTmp as WeaponItem;
+				WeaponItem item = itemObject as WeaponItem;
 				
-				var pw = new PlayerWeaponInstance ();
-				pw.Item = item;
-				pw.Info = AttachedAvatar.EquipGun(item);
-				pw.Props = (StuffWeapon.Props)props[PropertyEnum.WeaponProps(slot)];
-				return pw;
+				var weaponInstance = new PlayerWeaponInstance ();
+				weaponInstance.Item = item;
+				weaponInstance.Info = AttachedAvatar.EquipGun(item);
+				weaponInstance.Props = (StuffWeapon.Props)props[PropertyEnum.WeaponProps(slot)];
+				return weaponInstance;
 			}
 			return null;
 		}
@@ -357,8 +356,8 @@ namespace DalriVex.FlatArmy2
 		protected void CheckAndAddPoisonEffect (BasePlayer damager, DamageTypeEnum damageType)
 		{
 			if (damager is GamePlayer) {
-				var def = damager as GamePlayer;
-				var skill = def.GetSpecialSkillData(SpecialSkillEnum.Poisoning, damageType);
+				var attacker = damager as GamePlayer;
+				var skill = attacker.GetSpecialSkillData(SpecialSkillEnum.Poisoning, damageType);
 				
 				if (skill.Value1 > 0) {
 					AddBodyEffect(BodyEffectEnum.Poison, skill.Value1);
@@ -382,7 +381,7 @@ namespace DalriVex.FlatArmy2
 			if (damager is LocalPlayer) {
 				this.AttachedAvatar.BlinkDamage();
 				
-				var plyr = damager as LocalPlayer;
+				var localDamager = damager as LocalPlayer;
 				BodyPartEnum bodyPart = BodyPartEnum.Unknown;
 
 				if (damageType == DamageTypeEnum.Rifle || damageType == DamageTypeEnum.Shotgun || damageType ==  DamageTypeEnum.Sniper) {
@@ -400,9 +399,9 @@ namespace DalriVex.FlatArmy2
 				}
 				else if (damage > 0.0f && bodyPart == BodyPartEnum.Head ) {
 					damage *= StuffHolder.Stats.HeadshotMultiplier;
-					plyr.AddWeaponAction (ActionTypeEnum.Headshot, StuffWeaponId, 1f);
+					localDamager.AddWeaponAction (ActionTypeEnum.Headshot, StuffWeaponId, 1f);
 				}
-				plyr.AddWeaponAction (ActionTypeEnum.HurtPeople, StuffWeaponId, damage);
+				localDamager.AddWeaponAction (ActionTypeEnum.HurtPeople, StuffWeaponId, damage);
 			}
 		}
 		
@@ -498,9 +497,9 @@ namespace DalriVex.FlatArmy2
 		
 		protected void SetCustomProperty (string key, object value)
 		{
-			Hashtable custP = new Hashtable ();
-			custP [key] = value;
-			SetCustomProperties (custP, null, false);
+			Hashtable properties = new Hashtable ();
+			properties [key] = value;
+			SetCustomProperties (properties, null, false);
 		}
 		
 		public override void OnRespawn(Vector2 pos, Hashtable weapons)
@@ -562,9 +561,7 @@ namespace DalriVex.FlatArmy2
 			{
 				Vector3 oldPosition = AttachedAvatar.transform.localPosition;
 
-				float xx = PositionSmooth.x;
-				float yy = PositionSmooth.y;
-				float dy = (oldPosition - new Vector3(xx, yy, AttachedAvatar.transform.localPosition.z)).normalized.y;
+				float dy = (oldPosition - new Vector3(PositionSmooth.x, PositionSmooth.y, AttachedAvatar.transform.localPosition.z)).normalized.y;
 				
 				if (AttachedAvatar.IsGrounded)
 					dy = 0;
