@@ -97,16 +97,16 @@ namespace DalriVex.FlatArmy2
 			}
 		}
 
-		private AvatarBase attavatar;
+		private AvatarBase attachedAvatar;
 		private int maxHealth;
 		internal DamageBody Shadow { get; set; }
 		public AvatarBase AttachedAvatar
 		{
 			get {
-				return attavatar;
+				return attachedAvatar;
 			}
 			protected set {
-				attavatar = value;
+				attachedAvatar = value;
 			}
 		}
 		
