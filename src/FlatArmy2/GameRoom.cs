@@ -119,15 +119,15 @@ namespace DalriVex.FlatArmy2
 			    }
 			    // Only remote and local players with custom properties count, and a player without
 			    // "LVL" counts as level 1. For levels 3, 4 and 6 the average 4.33 rounds to 4.
-			    var rez = Players
+			    var levels = Players
 				    .Where(p => p.Value != null && (p.Value is RemotePlayer || p.Value is LocalPlayer))
 				    .Where(p => p.Value.CustomProperties != null)
 				    .Select(p => p.Value.CustomProperties["LVL"] != null ? (int) p.Value.CustomProperties["LVL"] : 1);
-			    if (rez.Count() == 0)
+			    if (levels.Count() == 0)
 			    {
 				    return 1;
 			    }
-			    return Mathf.RoundToInt((float) rez.Average());
+			    return Mathf.RoundToInt((float) levels.Average());
 		    }
 	    }
 
@@ -236,20 +236,20 @@ namespace DalriVex.FlatArmy2
             // This is the index of the current interval of remaining time. Since the time counts
             // down, the index falls as time passes. With 95 s left and interval 30 the index is 3,
             // and it becomes 2 below 90 s.
-            var elapsedTimeInt = (int)ElapsedTime / interval;
+            var intervalIndex = (int)ElapsedTime / interval;
             if (!bonusesIndexes.ContainsKey(key))
             {
                 // The first call only records the current index, so nothing spawns at match start.
-                bonusesIndexes.Add(key, elapsedTimeInt);
+                bonusesIndexes.Add(key, intervalIndex);
             }
             // A spawn is due once the index drops below the stored one. If no free node exists,
             // the index is not updated, so the spawn is retried on later ticks.
-            if (bonusesIndexes[key] > elapsedTimeInt)
+            if (bonusesIndexes[key] > intervalIndex)
             {
                 var pos = GetBonusSpawnNode();
                 if (pos != null)
                 {
-                    bonusesIndexes[key] = elapsedTimeInt;
+                    bonusesIndexes[key] = intervalIndex;
                     // Every client tracks timing, but only the master sends the spawn. Clients
                     // place the pickup in OnBonusSpawn when the message arrives.
                     if (LoadBalancingClient.LocalPlayer.IsMasterClient)
@@ -331,16 +331,16 @@ namespace DalriVex.FlatArmy2
             };
 
 			// Tutorial bots are left out of the standings only in tutorial games.
-			foreach (var pl in Players.Values.Where(p => !(p is TutorialBot) || GameType != GameTypeEnum.Tutorial).Where(o => o is GamePlayer).Cast<GamePlayer>())
+			foreach (var player in Players.Values.Where(p => !(p is TutorialBot) || GameType != GameTypeEnum.Tutorial).Where(o => o is GamePlayer).Cast<GamePlayer>())
 			{
-				var pStat = pl.GetStats();
+				var playerStat = player.GetStats();
 				// True for a player the room expected: the squad's nicknames (JoinSquadRoomState).
-				pStat.isPlayWithFriend = ExpectedUsers != null && ExpectedUsers.Contains(pl.NickName);
+				playerStat.isPlayWithFriend = ExpectedUsers != null && ExpectedUsers.Contains(player.NickName);
 				
-				stat.players.Add(pStat);
-				if (pl.IsLocal)
+				stat.players.Add(playerStat);
+				if (player.IsLocal)
 				{
-					stat.localPlayer = pStat;
+					stat.localPlayer = playerStat;
 				}
 			}
 
@@ -382,8 +382,8 @@ namespace DalriVex.FlatArmy2
 
             // The prefab path uses the enum's numeric value, so the resource names must match
             // those numbers.
-            var iconRes = Resources.Load<GameObject>(string.Format("InGameBonuses/{0}", (int) (byte) type));
-            var bonusGo = Object.Instantiate(iconRes);
+            var bonusPrefab = Resources.Load<GameObject>(string.Format("InGameBonuses/{0}", (int) (byte) type));
+            var bonusGo = Object.Instantiate(bonusPrefab);
             bonusGo.transform.SetParent(levelGameObject.transform);
             // The pickup is raised 0.2 units above the waypoint.
             bonusGo.transform.localPosition = position + Vector2.up*0.2f;
@@ -395,8 +395,8 @@ namespace DalriVex.FlatArmy2
 		    if (GameStatus != GameStatusEnum.Started)
 		        return;
 
-		    var iconRes = Resources.Load<GameObject>(string.Format("InGameBonuses/{0}", (int) (byte) type));
-		    var bonusGo = Object.Instantiate(iconRes);
+		    var bonusPrefab = Resources.Load<GameObject>(string.Format("InGameBonuses/{0}", (int) (byte) type));
+		    var bonusGo = Object.Instantiate(bonusPrefab);
 		    bonusGo.transform.SetParent(levelGameObject.transform);
 		    bonusGo.transform.localPosition = position + Vector2.up*0.2f;
 		    // Special pickups are not added to Bonuses, so they do not block spawn nodes.
