@@ -12,10 +12,10 @@ namespace DalriVex.FlatArmy2
 {
     public static class Helper
     {
-        private static string BuildPropsFromTableHeader(string header, string delimeted)
+        private static string BuildPropsFromTableHeader(string header, string delimiter)
         {
             var result = string.Empty;
-            var parts = header.Split(new string[] { delimeted }, StringSplitOptions.RemoveEmptyEntries);
+            var parts = header.Split(new string[] { delimiter }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var part in parts)
             {
                 result += string.Format("        [DataName(\"{0}\")]\n        public float {1} {{ get; set; }}\n\n", part, ToPascalCase(part));
@@ -49,36 +49,36 @@ namespace DalriVex.FlatArmy2
         public static string GetNiceLookNumbers(long value)
         {
             value = RoundLargeNumbers(value);
-            var buider = new StringBuilder();
+            var builder = new StringBuilder();
 
             // Ten billion and above gets one decimal, one to ten billion gets two, keeping about
             // three significant digits.
             if (value >= 10000000000L )
             {
-                buider.AppendFormat("{0:0.0}{1}", value / 1000000000d, "B");
+                builder.AppendFormat("{0:0.0}{1}", value / 1000000000d, "B");
             }
             else if (value >= 1000000000)
             {
-                buider.AppendFormat("{0:0.00}{1}", value / 1000000000d, "B");
+                builder.AppendFormat("{0:0.00}{1}", value / 1000000000d, "B");
             }
             else if (value >= 10000000)
             {
-                buider.AppendFormat("{0:0.0}{1}", value / 1000000d, "M");
+                builder.AppendFormat("{0:0.0}{1}", value / 1000000d, "M");
             }
             else if (value >= 1000000)
             {
-                buider.AppendFormat("{0:0.00}{1}", value / 1000000d, "M");
+                builder.AppendFormat("{0:0.00}{1}", value / 1000000d, "M");
             }
             else if (value >= 10000)
             {
-                buider.AppendFormat("{0:0.0}{1}", value / 1000d, "K");
+                builder.AppendFormat("{0:0.0}{1}", value / 1000d, "K");
             }
             else
             {
-                buider.Append(value);
+                builder.Append(value);
             }
 
-            return buider.ToString();
+            return builder.ToString();
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace DalriVex.FlatArmy2
         /// Upper-cases only the first letter before parsing, so "rifle" matches Rifle; any failure,
         /// including empty text, returns the default.
         /// </summary>
-        public static T StringToEnum<T>(string text, T defaut)
+        public static T StringToEnum<T>(string text, T defaultValue)
         {
             try
             {
@@ -363,7 +363,7 @@ namespace DalriVex.FlatArmy2
             }
             catch (Exception)
             {
-                return defaut;
+                return defaultValue;
             }
         }
 
@@ -389,8 +389,7 @@ namespace DalriVex.FlatArmy2
 
         public static CurrencyEnum[] GetCurrencies()
         {
-            var result = new CurrencyEnum[] { CurrencyEnum.Gold, CurrencyEnum.Tags };
-            return result;
+            return new CurrencyEnum[] { CurrencyEnum.Gold, CurrencyEnum.Tags };
         }
 
         public static DamageTypeEnum[] GetWeaponTypes(bool skipMelee = false)
@@ -417,8 +416,7 @@ namespace DalriVex.FlatArmy2
 
         public static GameTypeEnum[] GetGameTypes()
         {
-            var result = new GameTypeEnum[] { GameTypeEnum.Deathmatch, GameTypeEnum.Collect, GameTypeEnum.TeamDeathmatch, GameTypeEnum.Conquest };
-            return result;
+            return new GameTypeEnum[] { GameTypeEnum.Deathmatch, GameTypeEnum.Collect, GameTypeEnum.TeamDeathmatch, GameTypeEnum.Conquest };
         }
 
         /// <summary>
@@ -560,8 +558,8 @@ namespace DalriVex.FlatArmy2
         {
             float orthoSize = cameraMain.orthographicSize * 2;
             target.UpdateLocalScale(new Vector3(orthoSize * (pos.width / Screen.height), orthoSize * pos.height / Screen.height, orthoSize * pos.height / Screen.height));
-            var wp = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
-            target.UpdateLocalPosition(new Vector3(wp.x, wp.y, z));
+            var worldPoint = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
+            target.UpdateLocalPosition(new Vector3(worldPoint.x, worldPoint.y, z));
         }
 
         public static void ScreenToLocal(this Transform target, Vector2 pos, float size, float z = -0.99f)
@@ -573,8 +571,8 @@ namespace DalriVex.FlatArmy2
         {
             float orthoSize = cameraMain.orthographicSize * 2;
             target.UpdateLocalScale(new Vector3(orthoSize * (pos.width / Screen.height), orthoSize * pos.height / Screen.height, orthoSize * pos.height / Screen.height));
-            var wp = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
-            target.UpdatePosition(new Vector3(wp.x, wp.y, z));
+            var worldPoint = cameraMain.ScreenToWorldPoint(new Vector3(pos.x, pos.y));
+            target.UpdatePosition(new Vector3(worldPoint.x, worldPoint.y, z));
         }
 
         public static void UpdateEnabled(this Renderer rend, bool value)
@@ -644,8 +642,7 @@ namespace DalriVex.FlatArmy2
         public static float Range(this System.Random rand, float from, float to)
         {
             float range = to - from;
-            var rnd = from + (float)rand.NextDouble() * range;
-            return rnd;
+            return from + (float)rand.NextDouble() * range;
         }
 
         /// <summary>
@@ -653,8 +650,7 @@ namespace DalriVex.FlatArmy2
         /// </summary>
         public static DateTime ParseUTCDate(string raw)
         {
-            var date = DateTime.Parse(raw, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
-            return date;
+            return DateTime.Parse(raw, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal);
         }
 
         public static void Debug(object obj, Color color)
