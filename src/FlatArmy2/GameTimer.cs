@@ -41,11 +41,11 @@ namespace DalriVex.FlatArmy2 {
 
             // The end sound lives on its own object tagged "StayInEnd" so it is not tied to this
             // component's object.
-            GameObject gameObject = new GameObject("winSound") {
+            GameObject soundObject = new GameObject("winSound") {
                 tag = "StayInEnd"
             };
 
-            this.audioSource = gameObject.AddComponent<AudioSource>();
+            this.audioSource = soundObject.AddComponent<AudioSource>();
             // A custom rolloff with min distance 1000 keeps the end sound at full level wherever
             // the listener is.
             this.audioSource.rolloffMode = AudioRolloffMode.Custom;
@@ -123,7 +123,7 @@ namespace DalriVex.FlatArmy2 {
             // ElapsedTime is read as the time remaining: values above MatchDuration or below zero
             // clear the display.
             this.secondsLeft = currentRoom.ElapsedTime;
-            int tmpTime = Mathf.FloorToInt(this.secondsLeft);
+            int wholeSeconds = Mathf.FloorToInt(this.secondsLeft);
             if (this.secondsLeft > Stuff.StuffHolder.Stats.MatchDuration) {
                 this.timer.text = string.Empty;
                 this.counter.text = string.Empty;
@@ -154,8 +154,8 @@ namespace DalriVex.FlatArmy2 {
 
                 // currentCounterValue starts at 10, so the first shown value (9) already counts as
                 // a change and ticks.
-                if (this.currentCounterValue != tmpTime) {
-                    this.currentCounterValue = tmpTime;
+                if (this.currentCounterValue != wholeSeconds) {
+                    this.currentCounterValue = wholeSeconds;
                     if (Options.SoundEffects) {
                         this.audioSource.PlayOneShot(this.tickSound);
                     }
@@ -164,9 +164,9 @@ namespace DalriVex.FlatArmy2 {
                     // each second.
                     this.counter2.transform.localScale = this.counter.transform.localScale;
                 }
-                string str = tmpTime.ToString();
-                this.counter.text = str;
-                this.counter2.text = str;
+                string counterText = wholeSeconds.ToString();
+                this.counter.text = counterText;
+                this.counter2.text = counterText;
             }
             else {
                 this.timer.text = this.timeLeftString;
