@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-using Stuff = DalriVex.FlatArmy2.Stuff.StuffHolder;
-
 namespace DalriVex.FlatArmy2 {
     /// <summary>
     /// Drives the end-of-match countdown: shows mm:ss while more than ten seconds remain, then a
