@@ -37,17 +37,17 @@ namespace DalriVex.FlatArmy2
             tracker.Clear();
 
             // The y spacing is negated because rows go downward from a top-left anchor.
-            var spacing = new Vector2(this.spacing.x, -this.spacing.y);
+            var start = new Vector2(this.spacing.x, -this.spacing.y);
             // The usable area leaves one spacing margin on each side.
             var maxsize = new Vector2(Parent.rect.width - this.spacing.x * 2, Parent.rect.height - this.spacing.y * 2);
 
             switch (this.options)
             {
                 case Constraint.Flexible:
-                    FlexibleGrid(spacing, maxsize);
+                    FlexibleGrid(start, maxsize);
                     break;
                 case Constraint.FixedColumnCount:
-                    FixedColumnGrid(spacing, maxsize);
+                    FixedColumnGrid(start, maxsize);
                     break;
                 // A fixed row count lays nothing out, though tracking has already been cleared.
                 case Constraint.FixedRowCount:
