@@ -75,8 +75,8 @@ namespace DalriVex.FlatArmy2
                 // In Conquest every card shows its team's total score, not the player's own score.
                 if (Main.Instance.PhotonClient.CurrentRoom != null && Main.Instance.PhotonClient.CurrentRoom is ConquestRoom)
                 {
-                    var ScoreTeam = (Main.Instance.PhotonClient.CurrentRoom as ConquestRoom).ScoreTeam;
-                    PlayerKda.text = ScoreTeam[AttachedPlayer.Team].ToString("0");
+                    var scoreTeam = (Main.Instance.PhotonClient.CurrentRoom as ConquestRoom).ScoreTeam;
+                    PlayerKda.text = scoreTeam[AttachedPlayer.Team].ToString("0");
                 }
                 else
                 {

@@ -102,12 +102,12 @@ namespace DalriVex.FlatArmy2
                         .OrderByDescending(o => o.cards.Sum(p => p.AttachedPlayer.Score));
 
 
-                    var icurrentIndex = 0;
+                    var cardIndex = 0;
                     foreach (var item in teams)
                     {
                         foreach (var c in item.cards)
                         {
-                            c.NewIndex = icurrentIndex;
+                            c.NewIndex = cardIndex;
                             
 
                             // The local player is always yellow; team 0 is drawn white and gets
@@ -129,10 +129,10 @@ namespace DalriVex.FlatArmy2
                                 c.SetColor(colorEnemy);
                             }
 
-                            icurrentIndex++;
+                            cardIndex++;
                         }
                         // This extra step leaves one empty slot between teams.
-                        icurrentIndex++;
+                        cardIndex++;
                     }
                 }
                 else
@@ -167,7 +167,7 @@ namespace DalriVex.FlatArmy2
             }
         }
 
-        private void PhotonClient_OnPlayerLeave(BasePlayer obj)
+        private void PhotonClient_OnPlayerLeave(BasePlayer player)
         {
             // Join and leave events are queued on the path, so the card rebuild runs in Update and
             // never in the middle of a width animation.
@@ -178,7 +178,7 @@ namespace DalriVex.FlatArmy2
             });
         }
 
-        private void PhotonClient_OnPlayerJoined(BasePlayer obj)
+        private void PhotonClient_OnPlayerJoined(BasePlayer player)
         {
             LeaderBoardStatusPath.Add(() =>
             {
@@ -294,9 +294,9 @@ namespace DalriVex.FlatArmy2
                 }
 
                 var newWidth = Mathf.Lerp(widthMin, widthMax, c);
-                foreach (var c1 in Cards)
+                foreach (var card in Cards)
                 {
-                    c1.SetWidth(newWidth);
+                    card.SetWidth(newWidth);
                 }
 
                 if (k < 1) return Statuses.Wait;
