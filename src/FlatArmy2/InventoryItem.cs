@@ -152,8 +152,8 @@ namespace DalriVex.FlatArmy2
 		/// </summary>
 		public static InventoryItem Generate(Rarity rarity)
 		{
-			var c = (int)CharacterData.Instance.Info.Level / 6f;
-			if (UnityEngine.Random.value > c)
+			var chance = (int)CharacterData.Instance.Info.Level / 6f;
+			if (UnityEngine.Random.value > chance)
 				return GenerateRequired(rarity);
 			else
 				return GenerateRandom(rarity);
@@ -191,8 +191,8 @@ namespace DalriVex.FlatArmy2
 				item.Amount = CharacterData.Instance.GetInventoryItemsAmount(item);
 				list.Add(item);
 			}
-			var l1 = list.GroupBy(o => (int)o.Amount).OrderBy(g => g.Key).FirstOrDefault();
-			var result = Helper.GetRandomValue(l1);
+			var leastOwned = list.GroupBy(o => (int)o.Amount).OrderBy(g => g.Key).FirstOrDefault();
+			var result = Helper.GetRandomValue(leastOwned);
 			// Amount was borrowed to hold the owned count for grouping and is reset to 1 for the
 			// reward.
 			result.Amount = 1;
@@ -214,8 +214,8 @@ namespace DalriVex.FlatArmy2
 				{
 					Amount = 1
 				};
-				var a = CharacterData.Instance.GetInventoryItemsAmount(item);
-				if (a == 0)
+				var amount = CharacterData.Instance.GetInventoryItemsAmount(item);
+				if (amount == 0)
 				{
 					list.Add(item);
 				}
