@@ -69,24 +69,24 @@ namespace DalriVex.FlatArmy2
                 }
 
                 var index = Model.GetInt(IndexDataname(dataName), 0);
-                var ind = Mathf.Clamp(index, 0, this.values.Count - 1);
+                var clampedIndex = Mathf.Clamp(index, 0, this.values.Count - 1);
                 // An out-of-range index is corrected in the model and then returns. The write is
                 // expected to fire this handler again with the clamped value.
-                if (index != ind)
+                if (index != clampedIndex)
                 {
-                    Model.Set(IndexDataname(dataName), ind);
+                    Model.Set(IndexDataname(dataName), clampedIndex);
                     return;
                 }
 
-                Model.Set(dataName, this.values[ind]);
+                Model.Set(dataName, this.values[clampedIndex]);
                 if (this.valueText != null)
                 {
-                    this.valueText.text = this.values.ElementAtOrDefault(ind).DisplayText;
+                    this.valueText.text = this.values.ElementAtOrDefault(clampedIndex).DisplayText;
                 }
 
                 // The buttons are disabled at the ends, e.g. index 0 of 3 disables left only.
-                this.rightButton.interactable = ind < this.values.Count - 1;
-                this.leftButton.interactable = ind > 0;
+                this.rightButton.interactable = clampedIndex < this.values.Count - 1;
+                this.leftButton.interactable = clampedIndex > 0;
                 if (diasbleMask)
                 {
                     // The mask shows only when neither direction is possible, as with a single
