@@ -54,8 +54,8 @@ namespace DalriVex.FlatArmy2 {
         }
 
         void Start() {
-            foreach (Effect particlesScript in this.effectInstancesList.Values) {
-                foreach (ParticleSystem particle in particlesScript.particles) {
+            foreach (Effect effect in this.effectInstancesList.Values) {
+                foreach (ParticleSystem particle in effect.particles) {
                     // Emitting and clearing one particle at start warms each system up before the
                     // first real hit.
                     particle.Emit(1);
