@@ -18,8 +18,8 @@ namespace DalriVex.FlatArmy2
             }
             else
             {
-                var obj = Model.Get(this.dataName);
-                txt = L._(this.localeKey, obj);
+                var value = Model.Get(this.dataName);
+                txt = L._(this.localeKey, value);
             }
 
             if (this.capslock)
