@@ -27,32 +27,32 @@ namespace DalriVex.FlatArmy2
 
         void UpdateEndGameStats ()
         {
-            EndGameStat es = Model.Get("update_end_game_stats",null) as EndGameStat;
-            if (es == null) return;
-            if (es.gameType != GameTypeEnum.TeamDeathmatch && es.gameType != GameTypeEnum.Conquest) return;
+            EndGameStat stats = Model.Get("update_end_game_stats",null) as EndGameStat;
+            if (stats == null) return;
+            if (stats.gameType != GameTypeEnum.TeamDeathmatch && stats.gameType != GameTypeEnum.Conquest) return;
             gameObject.SetActive(true);
 
-            int local_team = es.localPlayer.team;
+            int local_team = stats.localPlayer.team;
             // Teams are numbered 1 and 2. Any local team other than 1 is paired against 1.
-            int other_team = (es.localPlayer.team == 1 ? 2 : 1);
+            int other_team = (stats.localPlayer.team == 1 ? 2 : 1);
 
             // The local team is always blue. It sits on the left when it matches the first listed
             // player's team. An empty player list throws.
-            if(es.localPlayer.team == es.players.First().team)
+            if(stats.localPlayer.team == stats.players.First().team)
             {
                 // teamScore is indexed by team number.
-                LeftText.text = es.teamScore[local_team].ToString();
+                LeftText.text = stats.teamScore[local_team].ToString();
                 LeftImage.color = blue;
 
-                RightText.text = es.teamScore[other_team].ToString();
+                RightText.text = stats.teamScore[other_team].ToString();
                 RightImage.color = red;
             }
             else
             {
-                LeftText.text = es.teamScore[other_team].ToString();
+                LeftText.text = stats.teamScore[other_team].ToString();
                 LeftImage.color = red;
 
-                RightText.text = es.teamScore[local_team].ToString();
+                RightText.text = stats.teamScore[local_team].ToString();
                 RightImage.color = blue;
             }
         }
