@@ -26,9 +26,7 @@ namespace DalriVex.FlatArmy2
                 throw new ArgumentException(string.Format("<TEnum> doesn`t contain value='{0}'", value));
             }
 
-            var result = (TEnum)Enum.Parse(typeof(TEnum), value, true);
-
-            return result;
+            return (TEnum)Enum.Parse(typeof(TEnum), value, true);
         }
 
         public static TEnum Parse(int value)
@@ -46,9 +44,7 @@ namespace DalriVex.FlatArmy2
                 throw new ArgumentException(string.Format("<TEnum> doesn`t contain value='{0}'", value));
             }
 
-            var result = (TEnum)Enum.Parse(typeof(TEnum), value.ToString(), true);
-
-            return result;
+            return (TEnum)Enum.Parse(typeof(TEnum), value.ToString(), true);
         }
 
 
@@ -78,9 +74,7 @@ namespace DalriVex.FlatArmy2
         /// </summary>
         public static List<TEnum> GetList(params TEnum[] except)
         {
-            var enums = GetList().Except(except).ToList();
-
-            return enums;
+            return GetList().Except(except).ToList();
         }
     }
 }

@@ -15,9 +15,7 @@ namespace DalriVex.FlatArmy2
 		{
 			var data = childs.Where(o => o.gameObject.activeSelf).Select(o => o.GetComponent<ILayoutElement>()).ToList();
 
-			var height = data.Sum(o => o.preferredHeight) + group.padding.top + group.padding.bottom + group.spacing * (data.Count - 1);
-
-			return height;
+			return data.Sum(o => o.preferredHeight) + group.padding.top + group.padding.bottom + group.spacing * (data.Count - 1);
 		}
 
 		/// <summary>
