@@ -171,11 +171,11 @@ namespace DalriVex.FlatArmy2
                 {                    
                     foreach (var item in (data["friends"] as Dictionary<string, object>)["data"] as List<object>)
                     {
-                        Dictionary<string, object> one = (Dictionary<string, object>)item;
-                        if (one.ContainsKey("id") && one.ContainsKey("name"))
+                        Dictionary<string, object> friend = (Dictionary<string, object>)item;
+                        if (friend.ContainsKey("id") && friend.ContainsKey("name"))
                         {
-                            Debug.Log(string.Format("friend: `{0}` : `{1}`", one["id"], one["name"]));
-                            friendsInfo.Add(new FbFriend{ Id = (string)one["id"], Name = (string)one["name"] });
+                            Debug.Log(string.Format("friend: `{0}` : `{1}`", friend["id"], friend["name"]));
+                            friendsInfo.Add(new FbFriend{ Id = (string)friend["id"], Name = (string)friend["name"] });
                         }
                     }
                 }
@@ -222,9 +222,9 @@ namespace DalriVex.FlatArmy2
             }
         }
 
-        private static void OnGetFriendsCallback(List<PhotonAccountInfo> frindsAccounts)
+        private static void OnGetFriendsCallback(List<PhotonAccountInfo> friendsAccounts)
         {                
-            Main.Instance.Chat.UpdateFacebookFriends(frindsAccounts);            
+            Main.Instance.Chat.UpdateFacebookFriends(friendsAccounts);            
         }
 
         private static void OnHideUnity(bool isGameShown)
