@@ -52,7 +52,7 @@ namespace DalriVex.FlatArmy2
 		/// Closing a window re-checks all of them and opens the next one that is due, so queued
 		/// pop-ups show one after another.
 		/// </summary>
-		private void OnWindowClosed (IHangarWindow obj)
+		private void OnWindowClosed (IHangarWindow window)
 		{
 			UpdateWindowState ();
 		}
