@@ -22,30 +22,30 @@ namespace DalriVex.FlatArmy2
 		/// The copy goes under the same parent. Its local position is reset to zero and its scale
 		/// to one.
 		/// </summary>
-		public static T Clone<T>(this T origin, bool setAcitve = true) where T : Component
+		public static T Clone<T>(this T origin, bool setActive = true) where T : Component
 		{
 			var result = Object.Instantiate(origin, origin.transform.parent);
 			result.transform.localPosition = Vector3.zero;
 			result.transform.localScale = Vector3.one;
-			result.gameObject.SetActive(setAcitve);
+			result.gameObject.SetActive(setActive);
 			return result;
 		}
 
-		public static T CloneChild<T>(this T origin, Transform parent, bool setAcitve = true) where T : Component
+		public static T CloneChild<T>(this T origin, Transform parent, bool setActive = true) where T : Component
 		{
 			var result = Object.Instantiate(origin, parent);
 			result.transform.localPosition = Vector3.zero;
 			result.transform.localScale = Vector3.one;
-			result.gameObject.SetActive(setAcitve);
+			result.gameObject.SetActive(setActive);
 			return result;
 		}
 
-		public static GameObject ClonePrefab(this GameObject prefab, bool setAcitve = true)
+		public static GameObject ClonePrefab(this GameObject prefab, bool setActive = true)
 		{
 			var result = Object.Instantiate(prefab, prefab.transform.parent);
 			result.transform.localPosition = Vector3.zero;
 			result.transform.localScale = Vector3.one;
-			result.SetActive(setAcitve);
+			result.SetActive(setActive);
 			return result;
 		}
 
