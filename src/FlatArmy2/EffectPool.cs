@@ -46,7 +46,7 @@ namespace DalriVex.FlatArmy2 {
         /// Keyed by the prefab's instance ID, so lookups must pass the same prefab asset listed in
         /// prefabs.
         /// </summary>
-        Dictionary<int, Effect> effectInstancesList;
+        Dictionary<int, Effect> effectInstances;
 
         void Awake() {
             Instance = this;
@@ -54,7 +54,7 @@ namespace DalriVex.FlatArmy2 {
         }
 
         void Start() {
-            foreach (Effect effect in this.effectInstancesList.Values) {
+            foreach (Effect effect in this.effectInstances.Values) {
                 foreach (ParticleSystem particle in effect.particles) {
                     // Emitting and clearing one particle at start warms each system up before the
                     // first real hit.
@@ -65,7 +65,7 @@ namespace DalriVex.FlatArmy2 {
         }
 
         void LoadPrefabs() {
-            this.effectInstancesList = new Dictionary<int, Effect>();
+            this.effectInstances = new Dictionary<int, Effect>();
             foreach (GameObject prefab in this.prefabs) {
                 int instanceId = prefab.GetInstanceID();
                 Effect fxSource = new Effect(Instantiate(prefab));
@@ -75,7 +75,7 @@ namespace DalriVex.FlatArmy2 {
                 fxSource.gameObject.transform.position = Vector3.one * 10000f;
                 fxSource.gameObject.SetActive(true);
                 try {
-                    this.effectInstancesList.Add(instanceId, fxSource);
+                    this.effectInstances.Add(instanceId, fxSource);
                 } catch (ArgumentException) {
                     Debug.LogErrorFormat("Already instance found ({0})", instanceId);
                 }
@@ -85,7 +85,7 @@ namespace DalriVex.FlatArmy2 {
         public Effect GetEffect(GameObject prefab) {
             int instanceId = prefab.GetInstanceID();
             Effect effect;
-            if (!this.effectInstancesList.TryGetValue(instanceId, out effect)) {
+            if (!this.effectInstances.TryGetValue(instanceId, out effect)) {
                 // Unknown prefabs throw instead of returning null.
                 throw new ArgumentException(String.Format("Instance of prefab {0} ({1}) not found", instanceId, prefab.name));
             }
