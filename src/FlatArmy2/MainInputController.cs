@@ -83,11 +83,11 @@ namespace DalriVex.FlatArmy2
 			OnActionButtonPressed -= ActButtonPressed;
 		}
 
-		void ActButtonPressed(ActionButtonsEnum obj)
+		void ActButtonPressed(ActionButtonsEnum button)
 		{
 			// Back is sent only when no message box is open, so Cancel closes the message box
 			// instead of leaving the screen.
-			if (obj == ActionButtonsEnum.Cancel && string.IsNullOrEmpty(Model.Get<string>("current_messagebox_id")))
+			if (button == ActionButtonsEnum.Cancel && string.IsNullOrEmpty(Model.Get<string>("current_messagebox_id")))
 			{
 				Main.Send("back", this);
 			}
