@@ -70,10 +70,10 @@ namespace DalriVex.FlatArmy2
         private CustomQueue<MessageContent> queue = new CustomQueue<MessageContent>();
         void Start()
         {
-            var inter = Instantiate(ResourceHolder.Instance.MessageBoxPrefab);
-            inter.name = "message_box";
-            inter.transform.SetParentClear(transform);
-            info = inter.GetComponentInChildren<MessageInfo>();
+            var window = Instantiate(ResourceHolder.Instance.MessageBoxPrefab);
+            window.name = "message_box";
+            window.transform.SetParentClear(transform);
+            info = window.GetComponentInChildren<MessageInfo>();
             info.canvas.enabled = false;
             info.group.interactable = false;
 
@@ -95,9 +95,9 @@ namespace DalriVex.FlatArmy2
         /// <summary>
         /// Lets a hardware or analog action press the visible button mapped to it.
         /// </summary>
-        private void OnActionButtonPressed(ActionButtonsEnum obj)
+        private void OnActionButtonPressed(ActionButtonsEnum button)
         {
-            var sel = currentButtons.FirstOrDefault(o => o.ActionButton == obj);
+            var sel = currentButtons.FirstOrDefault(o => o.ActionButton == button);
 
             if (sel != null)
             {
@@ -132,27 +132,27 @@ namespace DalriVex.FlatArmy2
 
         void Show(ZEventArgs args)
         {
-            var zz = args.Args[0] as MessageContent;
+            var content = args.Args[0] as MessageContent;
             // A queued message with the same id is replaced, and the new copy goes to the back of
             // the queue. If that id is already on screen, its content and buttons are updated in
             // place.
-            var contain = queue.FirstOrDefault(o => o.Id == zz.Id);
+            var queued = queue.FirstOrDefault(o => o.Id == content.Id);
 
-            if (contain != null)
+            if (queued != null)
             {
-                queue.Remove(contain);
+                queue.Remove(queued);
             }
             else
             {
-                if (currentContent != null && currentContent.Id == zz.Id)
+                if (currentContent != null && currentContent.Id == content.Id)
                 {
-                    currentContent = zz;
+                    currentContent = content;
                     SetupWindow();
                     return;
                 }
             }
 
-            queue.Enqueue(zz);
+            queue.Enqueue(content);
         }
 
         private string GetCurrentMessageBoxId()
