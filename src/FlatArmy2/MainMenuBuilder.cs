@@ -204,9 +204,9 @@ namespace DalriVex.FlatArmy2
 		/// Tutorial mode: only the button named by the key stays interactable and glows; all the
 		/// others are disabled.
 		/// </summary>
-		void OnShowModalButton (DalriVex.FSM.ZEventArgs a)
+		void OnShowModalButton (DalriVex.FSM.ZEventArgs args)
 		{
-			string key = (string)a.Args [0];
+			string key = (string)args.Args [0];
 			foreach (var item in allButtons) {
 				bool equals = item.Key == key;
 				item.Value.SetInteractable (equals);
