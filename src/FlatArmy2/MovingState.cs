@@ -93,9 +93,9 @@ namespace DalriVex.FlatArmy2
 					
 				// The flag detection radius is Advantage clamped to 0.3..1, times 5, giving 1.5 to
 				// 5 units.
-				var rand = Mathf.Clamp(bot.Advantage, 0.3f, 1f)*5f;
+				var flagRadius = Mathf.Clamp(bot.Advantage, 0.3f, 1f)*maxDistanseToFlag;
 
-				if (flag != null && Vector3.Distance(bot.PositionSmooth, flag.transform.position) < rand)
+				if (flag != null && Vector3.Distance(bot.PositionSmooth, flag.transform.position) < flagRadius)
 					{
 						Parent.ChangeState("ConquestState", flag);
 					}
@@ -141,9 +141,9 @@ namespace DalriVex.FlatArmy2
 
 			// The bonus pickup radius is Advantage clamped to 0.3..1, times 10, giving 3 to 10
 			// units.
-			var rand = Mathf.Clamp(bot.Advantage, 0.3f, 1f) * maxDistanseToBonus;
+			var bonusRadius = Mathf.Clamp(bot.Advantage, 0.3f, 1f) * maxDistanseToBonus;
 			
-			if (bonus != null && Vector3.Distance(bonus.transform.position, bot.Position) <= rand)
+			if (bonus != null && Vector3.Distance(bonus.transform.position, bot.Position) <= bonusRadius)
 				{
 				Parent.ChangeState("BonusState", bonus);
 					return;
