@@ -68,9 +68,9 @@ namespace DalriVex.FlatArmy2 {
 		/// Static so MainNotificationView can combine it with the skill-point check.
 		/// </summary>
 		public static bool GetState() {
-			var b1 = CharacterData.Instance.ArmoryInfo.Weapons.Any(o => o.IsShowNotification);
-			var b2 = CharacterData.Instance.ArmoryInfo.Armors.Any(o => o.IsShowNotification);
-			return b1 || b2;
+			var hasWeaponNotification = CharacterData.Instance.ArmoryInfo.Weapons.Any(o => o.IsShowNotification);
+			var hasArmorNotification = CharacterData.Instance.ArmoryInfo.Armors.Any(o => o.IsShowNotification);
+			return hasWeaponNotification || hasArmorNotification;
 		}
 	}
 
