@@ -65,8 +65,8 @@ namespace DalriVex.FlatArmy2
 			// The local player is given actor ID 1.
 			ChangeLocalID(1);
 			
-			// Event 255 is raised as from the local player with no payload.
-			OnEventCustom(255, LocalPlayer, null);
+			// The join event is raised as from the local player with no payload.
+			OnEventCustom(EventCode.Join, LocalPlayer, null);
 		}
 	}
 }
