@@ -268,11 +268,11 @@ namespace DalriVex.FlatArmy2
                 {
                     ServerInfo info = new ServerInfo();
                     info.region = PhotonClient.AvailableRegions[i];
-                    var addr = PhotonClient.AvailableRegionsServers[i];
+                    var address = PhotonClient.AvailableRegionsServers[i];
                     // The server entry is "host:port"; only the host is resolved, and only its
                     // first address is pinged.
-                    var addrLag = addr.Split(':')[0];
-                    info.ip = Dns.GetHostEntry(addrLag).AddressList[0].ToString();
+                    var host = address.Split(':')[0];
+                    info.ip = Dns.GetHostEntry(host).AddressList[0].ToString();
                     info.ping = new Ping(info.ip);
                     // infos is not cleared on entry: WaitForPingDone, or the error below, has
                     // cleared it on the previous run.
@@ -433,7 +433,7 @@ namespace DalriVex.FlatArmy2
             if (GameTypeInfo.IsRating(GameType))
                 roomOptions.CustomRoomProperties.Add("Elo", (float)CharacterData.Instance.Info.Rating.Elo);
             else
-                roomOptions.CustomRoomProperties.Add("Level", (int)CharacterData.Instance.CombatLevelPvP);
+                roomOptions.CustomRoomProperties.Add("Level", CharacterData.Instance.CombatLevelPvP);
 
             // int.MaxValue as the end time keeps the room unexpired until a real end time is set.
             roomOptions.CustomRoomProperties.Add("EndTime", (long)int.MaxValue);
