@@ -136,18 +136,16 @@ namespace DalriVex.FlatArmy2
             Vector2 attackVector = (target.Position - Position).normalized * 3f;
             Vector2 attackPosition = target.Position + attackVector;
 
-            MapNode attackNode = GetNearestNode(attackPosition);
-
-            return attackNode;
+            return GetNearestNode(attackPosition);
         }
 
         private IEnumerable<PathNode> GetAdjacentPathNodes(PathNode node) {
             List<PathNode> nodes = new List<PathNode>();
 
-            foreach (MapNode graph in node.node.Edges) {
+            foreach (MapNode neighbour in node.node.Edges) {
                 PathNode subNode = new PathNode();
 
-                subNode.node = graph;
+                subNode.node = neighbour;
                 subNode.parent = node;
 
                 nodes.Add(subNode);
@@ -405,21 +403,21 @@ namespace DalriVex.FlatArmy2
         /// drops move at different rates than flat runs.
         /// </summary>
         private void Move(MapNode startNode, MapNode endNode) {
-            Vector2 vector = endNode.Position - startNode.Position;
-            Vector2 vectorNormalized = vector.normalized;
+            Vector2 edge = endNode.Position - startNode.Position;
+            Vector2 edgeDirection = edge.normalized;
 
-            LastMovingVector = vectorNormalized;
+            LastMovingVector = edgeDirection;
 
             float gravity = 7f * Time.deltaTime;
             float shift = Speed * Time.deltaTime;
 
             Vector2 direction = new Vector2() {
-                x = vectorNormalized.x * shift,
-                y = vectorNormalized.y * gravity
+                x = edgeDirection.x * shift,
+                y = edgeDirection.y * gravity
             };
 
             // Progress is a 0..1 fraction of this edge; a zero-length edge divides by zero here.
-            progress = Mathf.Clamp01(progress + direction.magnitude / vector.magnitude);
+            progress = Mathf.Clamp01(progress + direction.magnitude / edge.magnitude);
             Position = Vector3.Lerp(startNode.Position, endNode.Position, progress);
         }
     }
