@@ -309,9 +309,9 @@ namespace DalriVex.FlatArmy2
             float curSpeed = avgSpeed.Average();
             if (curSpeed > validSpeed)
             {
-                float s = curSpeed/validSpeed;
-                Debug.LogWarningFormat("{0} speed {1} exceeded. Cheat score: {2} + {3}", NickName, curSpeed, cheatScore, s);
-                cheatScore += s;
+                float ratio = curSpeed/validSpeed;
+                Debug.LogWarningFormat("{0} speed {1} exceeded. Cheat score: {2} + {3}", NickName, curSpeed, cheatScore, ratio);
+                cheatScore += ratio;
             }
             avgSpeed.Clear();
         }
@@ -352,17 +352,17 @@ namespace DalriVex.FlatArmy2
     class DamageBody : MonoBehaviour
     {
         public BasePlayer Player { get; set; }
-        private Collider clldr;
+        private Collider cachedCollider;
 
         public Collider Collider
         {
             get
             {
-                if (clldr == null)
+                if (cachedCollider == null)
                 {
-                    clldr = GetComponent<Collider>();
+                    cachedCollider = GetComponent<Collider>();
                 }
-                return clldr;
+                return cachedCollider;
             }
         }
     }
