@@ -20,10 +20,8 @@ namespace DalriVex.FlatArmy2
         {            
             // The stat is a multiplier, so 1.25 becomes +25%; the cast truncates, so a float just
             // below that, 1.2499, shows +24%.
-            int percents = (int)(((float)StuffHolder.Stats.GetFloat("Premium", "Premium  Bonus") - 1) * 100);
-            string value = $"+{percents}%";
-
-            valueTags.text = value;
+            int percents = (int)((StuffHolder.Stats.GetFloat("Premium", "Premium  Bonus") - 1) * 100);
+            valueTags.text = $"+{percents}%";
         }
     }
 }
