@@ -49,9 +49,9 @@ namespace DalriVex.FlatArmy2
 
         private void Start()
         {
-            foreach (var jc in boneBreak)
+            foreach (var part in boneBreak)
             {
-                jc.OnJointBreakEvent += OnJointBreakEvent;
+                part.OnJointBreakEvent += OnJointBreakEvent;
             }
         }
 
@@ -74,19 +74,19 @@ namespace DalriVex.FlatArmy2
 
             // Every rigidbody under the new gun, including nested ones, becomes a bone; Joint and
             // Collider may be absent and are then stored as null.
-            var gunBoneTransform = newGun.GetComponentsInChildren<Rigidbody>();
+            var gunRigidbodies = newGun.GetComponentsInChildren<Rigidbody>();
 
-            foreach (var rigid in gunBoneTransform)
+            foreach (var gunRigidbody in gunRigidbodies)
             {
-                var b = new BoneInfo();
+                var bone = new BoneInfo();
 
-                b.Transform = rigid.transform;
-                b.Name = rigid.transform.name;
-                b.Rigidbody = rigid;
-                b.Joint = rigid.GetComponent<Joint>();
-                b.Collider = rigid.GetComponent<Collider>();
+                bone.Transform = gunRigidbody.transform;
+                bone.Name = gunRigidbody.transform.name;
+                bone.Rigidbody = gunRigidbody;
+                bone.Joint = gunRigidbody.GetComponent<Joint>();
+                bone.Collider = gunRigidbody.GetComponent<Collider>();
 
-                gunsBones.Add(b);
+                gunsBones.Add(bone);
             }
         }
 
