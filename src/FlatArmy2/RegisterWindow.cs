@@ -83,14 +83,14 @@ namespace DalriVex.FlatArmy2
             // SelectAccountComplete.
             var currentDeviceId = BaseWebClient.GetDeviceId();
 
-            SGBackend.ChangeDeviceId(selecteInfo.Credentials.Base64String, text =>
+            SGBackend.ChangeDeviceId(selecteInfo.Credentials.Base64String, reply =>
             {
                 try
                 {
                     // Only an explicit "ok" result completes the switch; a parse failure or any
                     // other result falls through to the failure message.
-                    var j = JSONNode.Parse(text.ToString());
-                    if (j["result"] == "ok")
+                    var json = JSONNode.Parse(reply.ToString());
+                    if (json["result"] == "ok")
                     {
                         SelectAccountComplete(selecteInfo, currentDeviceId);
                         return;
