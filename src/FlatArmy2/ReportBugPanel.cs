@@ -65,9 +65,9 @@ namespace DalriVex.FlatArmy2
 
         bool VerifyEmailAddress(string address)
         {
-            var domainScript = address.LastIndexOf(".");
+            var lastDotIndex = address.LastIndexOf(".");
             var commercialAt = address.IndexOf("@");
-            return domainScript > 0 && commercialAt > 0 && commercialAt < domainScript;
+            return lastDotIndex > 0 && commercialAt > 0 && commercialAt < lastDotIndex;
         }
     }
 }
