@@ -92,9 +92,9 @@ namespace DalriVex.FlatArmy2
         private Canvas canvas;
 
         /// <summary>
-        /// The wait form secont to close.
+        /// The wait in seconds before closing.
         /// </summary>
-        private float waitFormSecontToClose = 1.0f;
+        private float waitSecondsToClose = 1.0f;
         #endregion
 
         #region методы юнити
@@ -104,7 +104,7 @@ namespace DalriVex.FlatArmy2
         /// </summary>
         private void Start()
         {
-            this.waitFormSecontToClose = 1.0f;
+            this.waitSecondsToClose = 1.0f;
             this.canvas = this.GetComponent<Canvas>();
             this.canvas.enabled = false;
 
@@ -209,36 +209,36 @@ namespace DalriVex.FlatArmy2
 
             // The first argument may be a single item or a collection of items; anything else adds
             // nothing.
-            var vletm = args.Args[0];
-            if (vletm is IDisplayItem)
+            var received = args.Args[0];
+            if (received is IDisplayItem)
             {
-                contents.Add(vletm as IDisplayItem);
+                contents.Add(received as IDisplayItem);
             }
 
-            if (vletm is IEnumerable<IDisplayItem>)
+            if (received is IEnumerable<IDisplayItem>)
             {
-                contents.AddRange(vletm as IEnumerable<IDisplayItem>);
+                contents.AddRange(received as IEnumerable<IDisplayItem>);
             }
 
-            bool beautyIsProceeds = false;
+            bool forceBeauty = false;
 
             // A bool second argument forces every item into the showy queue; a float sets the
             // pause before closing instead. The pause value persists for later calls that pass
             // none.
             if (args.Args.Length > 1 && args.Args[1] is bool)
             {
-                beautyIsProceeds = (bool)args.Args[1];
+                forceBeauty = (bool)args.Args[1];
             }
 
             if (args.Args.Length > 1 && args.Args[1] is float)
             {
-                this.waitFormSecontToClose = (float)args.Args[1];
+                this.waitSecondsToClose = (float)args.Args[1];
             }
 
             foreach (var displayItem in contents)
             {
                 // Weapons, armour and premium custom items always use the showy animation.
-                if (this.IsBeautyItem(displayItem) || beautyIsProceeds)
+                if (this.IsBeautyItem(displayItem) || forceBeauty)
                 {
                     
                     this.beautyQueue.Enqueue(displayItem);
@@ -328,7 +328,7 @@ namespace DalriVex.FlatArmy2
             }
 
             // приостановка
-            this.path.Add(p => this.Wait(p, this.waitFormSecontToClose));
+            this.path.Add(p => this.Wait(p, this.waitSecondsToClose));
 
             this.path.Add(() =>
                 {
@@ -427,9 +427,8 @@ namespace DalriVex.FlatArmy2
             var currencyItem = current as CurrencyItem;
             if (currencyItem != null)
             {
-                var currencyItemCast = currencyItem;
-                this.commonInfo.Text.text = currencyItemCast.Amount.ToString();
-                this.commonInfo.itemInfo.Icon.sprite = currencyItemCast.Icon;
+                this.commonInfo.Text.text = currencyItem.Amount.ToString();
+                this.commonInfo.itemInfo.Icon.sprite = currencyItem.Icon;
                 this.commonInfo.TextBrick.SetActive(true);
             }
             else
