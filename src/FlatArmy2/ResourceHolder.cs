@@ -68,7 +68,7 @@ namespace DalriVex.FlatArmy2
 			{
 				case EquipPropsEnum.Dmg:
 				case EquipPropsEnum.AttackSpeed:
-					if (damageType == 0)
+					if (damageType == DamageTypeEnum.Unknown)
 						iconBinding += damageType;
 					break;
 			}
