@@ -5,7 +5,6 @@ using DalriVex;
 using DalriVex.FlatArmy2.Character.Inventory;
 
 
-using HashtableExtensions = ExitGames.Client.Photon.Hashtable;
 using DalriVex.FlatArmy2.Stuff;
 
 namespace DalriVex.FlatArmy2
