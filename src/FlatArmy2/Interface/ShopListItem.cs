@@ -147,23 +147,23 @@ namespace DalriVex.FlatArmy2.Interface
             titleText.text = shopItem.DisplayName;
             AddAction("open_shop_item_window", this);
 
-            Sprite ww;
+            Sprite glow;
             // These two box keys always get the "Special" glow instead of one chosen by rarity.
             if (shopItem.Key == "parts_box" || shopItem.Key == "tokens_box")
             {
-                ww = Helper.GetGlowe("Special");
+                glow = Helper.GetGlowe("Special");
             }
             else
             {
-                ww = Helper.GetGlowe(shopItem.RarityText);
+                glow = Helper.GetGlowe(shopItem.RarityText);
             }
 
             // A rarity with no glow sprite hides the glow image instead of keeping the previous
             // tile's sprite.
-            glowe.gameObject.SetActive(ww != null);
-            if (ww != null)
+            glowe.gameObject.SetActive(glow != null);
+            if (glow != null)
             {
-                glowe.sprite = ww;
+                glowe.sprite = glow;
             }
 
             titleContainer.SetActive(true);
