@@ -95,10 +95,10 @@ namespace DalriVex.FlatArmy2.Interface
             {
               // Args[1] is expected to hold the PrivateMessage; a missing or wrong value ends up
               // in the catch.
-              PrivateMessage message = eventInfo.Args[1] as PrivateMessage;
-              if (message.Type == PrivateMessage.TypeEnum.InviteToSquad)
+              PrivateMessage privateMessage = eventInfo.Args[1] as PrivateMessage;
+              if (privateMessage.Type == PrivateMessage.TypeEnum.InviteToSquad)
               {
-                             SquadGameInfo info = message.Message as SquadGameInfo;
+                             SquadGameInfo info = privateMessage.Message as SquadGameInfo;
                              MessageContent content = MessageContent.GetWindowYesNo(
                                  "invite_question", 
                                  L._("invite_question", info.Master), 
