@@ -281,41 +281,41 @@ namespace DalriVex.FlatArmy2.Interface
             // flicker.
             Dictionary<PhotonAccountInfo, FriendInfo> newRows = new Dictionary<PhotonAccountInfo, FriendInfo>();
 
-            foreach (var row in Main.Instance.Chat.Friends)
+            foreach (var friend in Main.Instance.Chat.Friends)
             {
                 FriendInfo line;
 
-                if (currentRows.ContainsKey(row))
+                if (currentRows.ContainsKey(friend))
                 {
-                    line = currentRows[row];
+                    line = currentRows[friend];
                 }
                 else
                 {
                     line = friendPrefab.Clone(true);
                 }
 
-                line.Setup(row);
+                line.Setup(friend);
 
-                if(row.Status == ChatUserStatusEnum.Online)
+                if(friend.Status == ChatUserStatusEnum.Online)
                 {
                     // The current friend is copied into its own local for the invite callback.
-                    PhotonAccountInfo curentNick = row;
+                    PhotonAccountInfo invitedFriend = friend;
                     line.SetupButton(L._("invite"), () =>
                     {
                         SquadPlayerInfo inv = new SquadPlayerInfo();
-                        inv.Nickname = curentNick.Nickname;
-                        inv.Level = (int)curentNick.Level;
+                        inv.Nickname = invitedFriend.Nickname;
+                        inv.Level = (int)invitedFriend.Level;
                         // Invitees start as Offline until their own updates arrive.
                         inv.Status = SquadPlayerStatusEnum.Offline;
                         inv.Team = currentInviteTeam;
 
-                        Debug.LogWarning("invite " + curentNick.Nickname);
+                        Debug.LogWarning("invite " + invitedFriend.Nickname);
                         InviteToSquad(inv);
                         Model.Set("squad_setup_friends", false); 
                     });
                 }
 
-                newRows[row] = line;
+                newRows[friend] = line;
             }
 
             // Destroys rows for friends no longer in the list before the map is replaced.
