@@ -337,23 +337,23 @@ namespace DalriVex.FlatArmy2.Interface
         {
             int index = 0;
             // Order: higher status value first, then smallest level gap to the local player.
-            foreach (var o in currentRows.OrderByDescending(o => (int)o.Key.Status).ThenBy(o => Mathf.Abs((int)o.Key.Level - (int)CharacterData.Instance.Info.Level)))
+            foreach (var row in currentRows.OrderByDescending(o => (int)o.Key.Status).ThenBy(o => Mathf.Abs((int)o.Key.Level - (int)CharacterData.Instance.Info.Level)))
             {
                 // Counting from 1 gives the first row the lighter shade, alternating after that.
                 index++;
 
                 if (index % 2 == 0)
                 {
-                    o.Value.BgImage.color = new Color(0.1f, 0.1f, 0.1f, 0.6f);
+                    row.Value.BgImage.color = new Color(0.1f, 0.1f, 0.1f, 0.6f);
                 }
                 else
                 {
-                    o.Value.BgImage.color = new Color(0.2f, 0.2f, 0.2f, 0.6f);
+                    row.Value.BgImage.color = new Color(0.2f, 0.2f, 0.2f, 0.6f);
                 }
 
                 // Each row moves to the top in turn, so the last row visited ends up first; the
                 // on-screen order is the reverse of this loop.
-                o.Value.transform.SetAsFirstSibling();            
+                row.Value.transform.SetAsFirstSibling();            
             }
         }
     
