@@ -279,7 +279,7 @@ namespace DalriVex.FlatArmy2.Interface
             selectionRoot.Childs[0].Childs[3].OnButtonAction = (btn, i) => OptionsButtonsAction(btn, () => Options.SoundEffects, o => Options.SoundEffects = o);
             selectionRoot.Childs[0].Childs[4].OnDirectionAction = (dir) => OptionsSelector(dir, () => Options.IsBloodEnabled, o => Options.IsBloodEnabled = o);
             selectionRoot.Childs[0].Childs[4].OnButtonAction = (btn, i) => OptionsButtonsAction(btn, () => Options.IsBloodEnabled, o => Options.IsBloodEnabled = o);
-            selectionRoot.Childs[0].Childs[5].OnDirectionAction = (btn) => BotSelector(btn, selectionRoot.Childs[0].Childs[5]);
+            selectionRoot.Childs[0].Childs[5].OnDirectionAction = (dir) => BotSelector(dir, selectionRoot.Childs[0].Childs[5]);
             selectionRoot.Childs[0].Childs[5].OnButtonAction = BotButtonsAction;
 
             //Tab Interface
