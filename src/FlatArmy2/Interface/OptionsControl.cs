@@ -321,7 +321,7 @@ namespace DalriVex.FlatArmy2.Interface
         private bool BotButtonsAction(ActionButtonsEnum btn, int childIndex)
         {
             // While a blocking window is open, input is not consumed so the window keeps control.
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
@@ -350,7 +350,7 @@ namespace DalriVex.FlatArmy2.Interface
 
         private bool OptionsButtonsAction(ActionButtonsEnum btn, DGetter get, DSetter set)
         {
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
@@ -366,7 +366,7 @@ namespace DalriVex.FlatArmy2.Interface
 
         private bool OptionsSelector(DirectionButtonsEnum dir, DGetter get, DSetter set)
         {
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
@@ -393,7 +393,7 @@ namespace DalriVex.FlatArmy2.Interface
 
         private bool StickersSelector(DirectionButtonsEnum dir)
         {
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
