@@ -57,10 +57,10 @@ namespace DalriVex.FlatArmy2.Interface
 		Statuses SetAlpha(ContinuesPath p, Image icon, float duration, bool invert)
 		{
 			var value = Mathf.Clamp01(p.DeltaF / duration);
-			var c = icon.color;
+			var color = icon.color;
 			// Invert runs the fade from alpha 1 down to 0.
-			c.a = invert ? 1f - value : value;
-			icon.color = c;
+			color.a = invert ? 1f - value : value;
+			icon.color = color;
 
 			if (value < 1)
 				return Statuses.Wait;
