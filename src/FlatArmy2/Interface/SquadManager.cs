@@ -239,8 +239,7 @@ namespace DalriVex.FlatArmy2.Interface
                 }
 
                 // Copied to an array because entries are removed during the loop.
-                var kvps = playerLines.ToArray();
-                foreach (var kvp in kvps)
+                foreach (var kvp in playerLines.ToArray())
                 {
                     bool found = info.Players.Count(o => o.Nickname == kvp.Key) > 0;
                     if (!found)
