@@ -279,7 +279,7 @@ namespace DalriVex.FlatArmy2.Interface
             selectionRoot.Childs[0].Childs[3].OnButtonAction = (btn, i) => OptionsButtonsAction(btn, () => Options.SoundEffects, o => Options.SoundEffects = o);
             selectionRoot.Childs[0].Childs[4].OnDirectionAction = (dir) => OptionsSelector(dir, () => Options.IsBloodEnabled, o => Options.IsBloodEnabled = o);
             selectionRoot.Childs[0].Childs[4].OnButtonAction = (btn, i) => OptionsButtonsAction(btn, () => Options.IsBloodEnabled, o => Options.IsBloodEnabled = o);
-            selectionRoot.Childs[0].Childs[5].OnDirectionAction = (btn) => BotSelector(btn, selectionRoot.Childs[0].Childs[5]);
+            selectionRoot.Childs[0].Childs[5].OnDirectionAction = (dir) => BotSelector(dir, selectionRoot.Childs[0].Childs[5]);
             selectionRoot.Childs[0].Childs[5].OnButtonAction = BotButtonsAction;
 
             //Tab Interface
@@ -321,7 +321,7 @@ namespace DalriVex.FlatArmy2.Interface
         private bool BotButtonsAction(ActionButtonsEnum btn, int childIndex)
         {
             // While a blocking window is open, input is not consumed so the window keeps control.
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
@@ -350,7 +350,7 @@ namespace DalriVex.FlatArmy2.Interface
 
         private bool OptionsButtonsAction(ActionButtonsEnum btn, DGetter get, DSetter set)
         {
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
@@ -366,7 +366,7 @@ namespace DalriVex.FlatArmy2.Interface
 
         private bool OptionsSelector(DirectionButtonsEnum dir, DGetter get, DSetter set)
         {
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }
@@ -393,7 +393,7 @@ namespace DalriVex.FlatArmy2.Interface
 
         private bool StickersSelector(DirectionButtonsEnum dir)
         {
-            if (Main.Instance.Data.Get("blocking_window", (object)null) != null)
+            if (Main.Instance.Data.Get("blocking_window", null) != null)
             {
                 return false;
             }

@@ -95,10 +95,10 @@ namespace DalriVex.FlatArmy2.Interface
             {
               // Args[1] is expected to hold the PrivateMessage; a missing or wrong value ends up
               // in the catch.
-              PrivateMessage message = eventInfo.Args[1] as PrivateMessage;
-              if (message.Type == PrivateMessage.TypeEnum.InviteToSquad)
+              PrivateMessage privateMessage = eventInfo.Args[1] as PrivateMessage;
+              if (privateMessage.Type == PrivateMessage.TypeEnum.InviteToSquad)
               {
-                             SquadGameInfo info = message.Message as SquadGameInfo;
+                             SquadGameInfo info = privateMessage.Message as SquadGameInfo;
                              MessageContent content = MessageContent.GetWindowYesNo(
                                  "invite_question", 
                                  L._("invite_question", info.Master), 
@@ -239,8 +239,7 @@ namespace DalriVex.FlatArmy2.Interface
                 }
 
                 // Copied to an array because entries are removed during the loop.
-                var kvps = playerLines.ToArray();
-                foreach (var kvp in kvps)
+                foreach (var kvp in playerLines.ToArray())
                 {
                     bool found = info.Players.Count(o => o.Nickname == kvp.Key) > 0;
                     if (!found)
@@ -281,41 +280,41 @@ namespace DalriVex.FlatArmy2.Interface
             // flicker.
             Dictionary<PhotonAccountInfo, FriendInfo> newRows = new Dictionary<PhotonAccountInfo, FriendInfo>();
 
-            foreach (var row in Main.Instance.Chat.Friends)
+            foreach (var friend in Main.Instance.Chat.Friends)
             {
                 FriendInfo line;
 
-                if (currentRows.ContainsKey(row))
+                if (currentRows.ContainsKey(friend))
                 {
-                    line = currentRows[row];
+                    line = currentRows[friend];
                 }
                 else
                 {
                     line = friendPrefab.Clone(true);
                 }
 
-                line.Setup(row);
+                line.Setup(friend);
 
-                if(row.Status == ChatUserStatusEnum.Online)
+                if(friend.Status == ChatUserStatusEnum.Online)
                 {
                     // The current friend is copied into its own local for the invite callback.
-                    PhotonAccountInfo curentNick = row;
+                    PhotonAccountInfo invitedFriend = friend;
                     line.SetupButton(L._("invite"), () =>
                     {
                         SquadPlayerInfo inv = new SquadPlayerInfo();
-                        inv.Nickname = curentNick.Nickname;
-                        inv.Level = (int)curentNick.Level;
+                        inv.Nickname = invitedFriend.Nickname;
+                        inv.Level = (int)invitedFriend.Level;
                         // Invitees start as Offline until their own updates arrive.
                         inv.Status = SquadPlayerStatusEnum.Offline;
                         inv.Team = currentInviteTeam;
 
-                        Debug.LogWarning("invite " + curentNick.Nickname);
+                        Debug.LogWarning("invite " + invitedFriend.Nickname);
                         InviteToSquad(inv);
                         Model.Set("squad_setup_friends", false); 
                     });
                 }
 
-                newRows[row] = line;
+                newRows[friend] = line;
             }
 
             // Destroys rows for friends no longer in the list before the map is replaced.
@@ -337,23 +336,23 @@ namespace DalriVex.FlatArmy2.Interface
         {
             int index = 0;
             // Order: higher status value first, then smallest level gap to the local player.
-            foreach (var o in currentRows.OrderByDescending(o => (int)o.Key.Status).ThenBy(o => Mathf.Abs((int)o.Key.Level - (int)CharacterData.Instance.Info.Level)))
+            foreach (var row in currentRows.OrderByDescending(o => (int)o.Key.Status).ThenBy(o => Mathf.Abs((int)o.Key.Level - (int)CharacterData.Instance.Info.Level)))
             {
                 // Counting from 1 gives the first row the lighter shade, alternating after that.
                 index++;
 
                 if (index % 2 == 0)
                 {
-                    o.Value.BgImage.color = new Color(0.1f, 0.1f, 0.1f, 0.6f);
+                    row.Value.BgImage.color = new Color(0.1f, 0.1f, 0.1f, 0.6f);
                 }
                 else
                 {
-                    o.Value.BgImage.color = new Color(0.2f, 0.2f, 0.2f, 0.6f);
+                    row.Value.BgImage.color = new Color(0.2f, 0.2f, 0.2f, 0.6f);
                 }
 
                 // Each row moves to the top in turn, so the last row visited ends up first; the
                 // on-screen order is the reverse of this loop.
-                o.Value.transform.SetAsFirstSibling();            
+                row.Value.transform.SetAsFirstSibling();            
             }
         }
     
