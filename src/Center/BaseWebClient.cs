@@ -28,10 +28,10 @@ namespace DalriVex.Center
         {
             using (var sha1 = SHA1.Create())
             {
-                var deviceUniqueIdentifier = sha1.ComputeHash(Encoding.UTF8.GetBytes(SystemInfo.deviceUniqueIdentifier));
+                var hash = sha1.ComputeHash(Encoding.UTF8.GetBytes(SystemInfo.deviceUniqueIdentifier));
 
                 var stringBuilder = new StringBuilder();
-                foreach (var b in deviceUniqueIdentifier)
+                foreach (var b in hash)
                 {
                     stringBuilder.Append(b.ToString("x2").ToLower());
                 }
@@ -78,12 +78,12 @@ namespace DalriVex.Center
             // own delegate.
             if (typeof(T) == typeof(string))
             {
-                var rr = SGWebRequest.Send(targetUrl, dataToSend, (c) =>
+                var request = SGWebRequest.Send(targetUrl, dataToSend, (text) =>
                 {
                     if (callbackGeneric != null)
-                        (callbackGeneric as DResult<string>)(c as string);
+                        (callbackGeneric as DResult<string>)(text as string);
                 }, useZip);
-                Instance.StartCoroutine(WaitForRequestResult(rr));
+                Instance.StartCoroutine(WaitForRequestResult(request));
             }
             else if (typeof(T) == typeof(JSONNode))
             {
@@ -115,8 +115,8 @@ namespace DalriVex.Center
                 };
 
                 Debug.Log("Post targetUrl: " + targetUrl);
-                var r = SGWebRequest.Send(targetUrl, dataToSend, (c) => callback(c), useZip);
-                Instance.StartCoroutine(WaitForRequestResult(r));
+                var request = SGWebRequest.Send(targetUrl, dataToSend, (text) => callback(text), useZip);
+                Instance.StartCoroutine(WaitForRequestResult(request));
             }
             else
                 throw new NotImplementedException("SendRequest cant recive type " + typeof(T));
