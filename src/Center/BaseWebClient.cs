@@ -81,7 +81,7 @@ namespace DalriVex.Center
                 var request = SGWebRequest.Send(targetUrl, dataToSend, (text) =>
                 {
                     if (callbackGeneric != null)
-                        (callbackGeneric as DResult<string>)(text as string);
+                        (callbackGeneric as DResult<string>)(text);
                 }, useZip);
                 Instance.StartCoroutine(WaitForRequestResult(request));
             }
@@ -99,7 +99,7 @@ namespace DalriVex.Center
                             var jsonNode = JSONNode.Parse(result);
                             parsed = true;
                             if (callbackGeneric != null)
-                                (callbackGeneric as DResult<JSONNode>)(jsonNode as JSONNode);
+                                (callbackGeneric as DResult<JSONNode>)(jsonNode);
                             // The return, or parsed when the callback throws, skips the null
                             // callback below, so a parsed result is delivered only once.
                             return;
