@@ -86,7 +86,7 @@ namespace DalriVex.Center
             // A constructor never yields null, so this check never fails; a missing class throws
             // instead.
             if (notification != null) {
-                notification.CallStatic ("SetNotification", id, (long)delayMs, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
+                notification.CallStatic ("SetNotification", id, delayMs, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
             }
             return id;
         }
@@ -107,7 +107,7 @@ namespace DalriVex.Center
         {
             AndroidJavaClass notification = new AndroidJavaClass (fullClassName);
             if (notification != null) {
-                notification.CallStatic ("SetRepeatingNotification", id, (long)delayMs, title, message, message, (long)timeoutMs, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
+                notification.CallStatic ("SetRepeatingNotification", id, delayMs, title, message, message, timeoutMs, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, bigIcon, "notify_icon_small", bgColor.r * 65536 + bgColor.g * 256 + bgColor.b, Application.identifier);
             }
             return id;
         }
