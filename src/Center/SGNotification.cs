@@ -29,8 +29,8 @@ namespace DalriVex.Center
                 OneSignal.UnityBuilder unityBuilder = OneSignal.StartInit(oneSignalAppId, googleProjectId);
                 // Handler delegates are cached in static fields, so repeated Awake calls reuse the
                 // same delegate instances.
-                OneSignal.UnityBuilder unityBuilder1 = unityBuilder.HandleNotificationOpened(SGNotification.openedHandler ?? (SGNotification.openedHandler = new OneSignal.NotificationOpened(SGNotification.HandleNotificationOpened)));
-                unityBuilder1.HandleNotificationReceived(SGNotification.receivedHandler ?? (SGNotification.receivedHandler = new OneSignal.NotificationReceived(SGNotification.HandleNotificationReceived))).EndInit();
+                unityBuilder.HandleNotificationOpened(SGNotification.openedHandler ?? (SGNotification.openedHandler = new OneSignal.NotificationOpened(SGNotification.HandleNotificationOpened)))
+                    .HandleNotificationReceived(SGNotification.receivedHandler ?? (SGNotification.receivedHandler = new OneSignal.NotificationReceived(SGNotification.HandleNotificationReceived))).EndInit();
             }
         }
 
