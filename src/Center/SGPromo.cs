@@ -246,7 +246,7 @@ namespace DalriVex.Center {
 			}
 
 			instance.callback = callback;
-			instance.showingPromo = instance.offers.Where( o => o.IsReady ).OrderBy( o => (float)UnityEngine.Random.value ).FirstOrDefault();
+			instance.showingPromo = instance.offers.Where( o => o.IsReady ).OrderBy( o => UnityEngine.Random.value ).FirstOrDefault();
 
 
 			instance.canvasGo.SetActive( true );
