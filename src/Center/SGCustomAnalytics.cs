@@ -39,17 +39,16 @@ namespace DalriVex.Center
                     data["uid"] = uid;
 
                     JSONArray decArr = new JSONArray();
-                    foreach (var i in decimalValues)
+                    foreach (var value in decimalValues)
                     {
-                        double d = i;
-                        decArr.Add(d);
+                        decArr.Add(value);
                     }
                     data["decimal_values"] = decArr;
 
                     JSONArray strArr = new JSONArray();
-                    foreach (var i in stringValues)
+                    foreach (var value in stringValues)
                     {
-                        strArr.Add(i);
+                        strArr.Add(value);
                     }
                     data["string_values"] = strArr;
 
