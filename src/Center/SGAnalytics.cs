@@ -187,8 +187,8 @@ namespace DalriVex.Center
 			if (instance == null || !instance.initDone)
 				return;
 			
-			var o = SimpleJSON.JSONNode.Parse(product.receipt);
-			var payload = SimpleJSON.JSONNode.Parse((string)o["Payload"]);
+			var receipt = SimpleJSON.JSONNode.Parse(product.receipt);
+			var payload = SimpleJSON.JSONNode.Parse((string)receipt["Payload"]);
 
 			var signature = (string)payload["signature"];
 			var json = (string)payload["json"];
