@@ -173,14 +173,14 @@ namespace DalriVex.Center
         /// <summary>
         /// A null isoCurrency throws ArgumentNullException from ContainsKey.
         /// </summary>
-        public string FormatCurrency(string isoCurrency, double result)
+        public string FormatCurrency(string isoCurrency, double amount)
         {
             // "c" takes the symbol, the digit grouping and the number of decimals from the mapped
             // culture, rounding to that number of decimals.
             if (cultures.ContainsKey(isoCurrency))
-                return result.ToString("c", cultures[isoCurrency]);
+                return amount.ToString("c", cultures[isoCurrency]);
             else
-                return result.ToString() + " " + isoCurrency;
+                return amount.ToString() + " " + isoCurrency;
         }
     }
 }
