@@ -8,16 +8,16 @@ namespace DalriVex.Center {
 		/// Deactivates the object while adding so Awake and OnEnable wait until onInit has set the
 		/// component up.
 		/// </summary>
-		internal static T AddComponentWithInit<T> (this GameObject obj, Action<T> onInit) where T : Component {
-			bool previousState = obj.activeSelf;
-			obj.SetActive (false);
-			T t = obj.AddComponent<T> ();
+		internal static T AddComponentWithInit<T> (this GameObject gameObject, Action<T> onInit) where T : Component {
+			bool previousState = gameObject.activeSelf;
+			gameObject.SetActive (false);
+			T component = gameObject.AddComponent<T> ();
 			if (onInit != null) {
-				onInit (t);
+				onInit (component);
 			}
 			// Restores the earlier active state rather than forcing it on.
-			obj.SetActive (previousState);
-			return t;
+			gameObject.SetActive (previousState);
+			return component;
 		}
 	}
 }
