@@ -5,11 +5,11 @@ namespace DalriVex.FSM
 {
     public static class Utils
     {
-        public static bool IsSimpleType(this object t)
+        public static bool IsSimpleType(this object value)
         {
             // Throws on null. String counts as simple though it is not primitive, and decimal does
             // not.
-            Type typeOfVal = t.GetType();
+            Type typeOfVal = value.GetType();
             return typeOfVal.IsPrimitive || typeOfVal.Equals(typeof(string));
         }
     }
