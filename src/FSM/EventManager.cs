@@ -37,10 +37,10 @@ namespace DalriVex.FSM
             // An event nobody listens to is ignored, not treated as an error.
             if (!_events.ContainsKey(args.EventName)) return;
 
-            HashSet<DZEvent> hashset = _events[args.EventName].Listeners;
-            DZEvent[] listeners = new DZEvent[hashset.Count];
+            HashSet<DZEvent> listenerSet = _events[args.EventName].Listeners;
+            DZEvent[] listeners = new DZEvent[listenerSet.Count];
             // copy listeners to temp array because listeneres collection can be modified while traversing
-            hashset.CopyTo(listeners);
+            listenerSet.CopyTo(listeners);
             if (listeners.Length == 0) return;
             var timer = new System.Diagnostics.Stopwatch();
             timer.Start();
