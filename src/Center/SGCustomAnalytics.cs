@@ -97,47 +97,47 @@ namespace DalriVex.Center
         /// Converts one value recursively; strings are not ICollection, so they fall through to the
         /// string branch rather than becoming arrays.
         /// </summary>
-        protected static JSONNode GetNode(object o)
+        protected static JSONNode GetNode(object value)
         {
             // Dictionaries are ICollection too, so they become arrays of their entries' ToString
             // text, not JSON objects.
-            if (o is ICollection)
+            if (value is ICollection)
             {
                 var arr = new JSONArray();
-                foreach (var item in (ICollection) o)
+                foreach (var item in (ICollection) value)
                 {
                     arr.Add(GetNode(item));
                 }
                 return arr;
             }
-            else if (o is DateTime)
+            else if (value is DateTime)
             {
-                var dt = (DateTime) o;
+                var dt = (DateTime) value;
                 // Sent as UTC with no zone marker; a local 2024-01-01 12:00 at UTC+3 goes out as
                 // "2024-01-01 09:00:00".
                 return new JSONString(dt.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"));
             }
-            else if (o is Boolean)
+            else if (value is Boolean)
             {
                 // Checked before IsNumeric, although IsNumeric already excludes Boolean.
-                return new JSONBool(Convert.ToBoolean(o));
+                return new JSONBool(Convert.ToBoolean(value));
             }
-            else if (IsNumeric(o))
+            else if (IsNumeric(value))
             {
                 // Numbers lose precision past two decimals: 3.14159 becomes 3.14, and large longs
                 // pass through double.
-                return new JSONNumber(Math.Round(Convert.ToDouble(o), 2));
+                return new JSONNumber(Math.Round(Convert.ToDouble(value), 2));
             }
             else
             {
                 // A null field reaches here and throws, which drops the whole event.
-                return new JSONString(o.ToString());
+                return new JSONString(value.ToString());
             }
         }
         
-        protected static bool IsNumeric(object x)
+        protected static bool IsNumeric(object value)
         {
-            return x != null ? IsNumeric(x.GetType()) : false;
+            return value != null ? IsNumeric(value.GetType()) : false;
         }
 
         protected static bool IsNumeric(Type type)
