@@ -83,7 +83,7 @@ namespace DalriVex.Center {
 		}
 
 
-		// GAME_PROMO_URL points the game at another promotion server (the stand-in); the coded host stays the default.
+		// GAME_PROMO_URL points the game at another promotion server; the coded host stays the default.
 		static string Domain {
 			get {
 				return Environment.GetEnvironmentVariable( "GAME_PROMO_URL" ) ?? DOMAIN_URL;

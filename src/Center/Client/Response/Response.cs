@@ -68,7 +68,7 @@ namespace DalriVex.Center.Client.Response
 			test = e.Descendants("test").FirstOrDefault().Value == "True";
 			
 			// Image paths are relative and get prefixed with the offer host, so the server must
-			// send them starting with a slash. GAME_PROMO_URL (the promotion stand-in) serves them too.
+			// send them starting with a slash. GAME_PROMO_URL serves them too.
 			string host = Environment.GetEnvironmentVariable("GAME_PROMO_URL") ?? "https://offers.portal.example";
 			landscapeImageUrl = host + e.Descendants("l_img").FirstOrDefault().Value;
 			portraitImageUrl = host + e.Descendants("p_img").FirstOrDefault().Value;
