@@ -83,7 +83,7 @@ namespace DalriVex.Center {
 		}
 
 
-		// GAME_PROMO_URL points the game at another promotion server (the stand-in); the coded host stays the default.
+		// GAME_PROMO_URL points the game at another promotion server; the coded host stays the default.
 		static string Domain {
 			get {
 				return Environment.GetEnvironmentVariable( "GAME_PROMO_URL" ) ?? DOMAIN_URL;
@@ -246,7 +246,7 @@ namespace DalriVex.Center {
 			}
 
 			instance.callback = callback;
-			instance.showingPromo = instance.offers.Where( o => o.IsReady ).OrderBy( o => (float)UnityEngine.Random.value ).FirstOrDefault();
+			instance.showingPromo = instance.offers.Where( o => o.IsReady ).OrderBy( o => UnityEngine.Random.value ).FirstOrDefault();
 
 
 			instance.canvasGo.SetActive( true );
