@@ -80,26 +80,26 @@ namespace DalriVex.FlatArmy2
 			{
 				// Base speed before modifiers. With no weapon in the current slot, the buffs and
 				// poison are not applied either.
-				float num = 3.9f;
+				float speed = 3.9f;
 				PlayerWeaponInstance playerWeaponInstance = Player.Weapons[CurrentWeaponSlot];
 				if (playerWeaponInstance != null)
 				{
-					num *= playerWeaponInstance.Props.MovementSpeed;
+					speed *= playerWeaponInstance.Props.MovementSpeed;
 					if (BodyEffects.HasFlag(BodyEffectEnum.SpeedUp))
 					{
 						Character.SpecialSkillData specialSkillData = Player.GetSpecialSkillData(SpecialSkillEnum.SpeedBuff, playerWeaponInstance.Item.StuffWeapon.DamageType);
 						if (specialSkillData.Value1 > 0f)
 						{
-							num *= 1f + specialSkillData.Value1;
+							speed *= 1f + specialSkillData.Value1;
 						}
 					}
 					if (BodyEffects.HasFlag(BodyEffectEnum.Poison))
 					{
 						// The stat is a fraction to subtract, so 0.3 gives 70% speed.
-						num *= 1f - StuffHolder.Stats.GetFloat("Combat", "Poison_movement_dec");
+						speed *= 1f - StuffHolder.Stats.GetFloat("Combat", "Poison_movement_dec");
 					}
 				}
-				return num;
+				return speed;
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace DalriVex.FlatArmy2
 		/// </summary>
 		public void UpdateEffects()
 		{
-			List<Material> list = new List<Material>();
+			List<Material> effectMaterials = new List<Material>();
 			foreach (EffectHolder effect in PrefabInfo.Effects)
 			{
 				foreach (GameObject particle in effect.Particles)
@@ -302,41 +302,41 @@ namespace DalriVex.FlatArmy2
 			Helper.UpdateActive(PrefabInfo.EnemyTeamMarker, false);
 			if (IsInActiveRoom && Player.Team > 0 && Player.Team != Main.Instance.PhotonClient.LocalPlayer.Team)
 			{
-				list.Add(PrefabInfo.EnemyTeamMaterial);
+				effectMaterials.Add(PrefabInfo.EnemyTeamMaterial);
 				Helper.UpdateActive(PrefabInfo.EnemyTeamMarker, true);
 			}
 			if (currentEffects.HasFlag(BodyEffectEnum.Godlike))
 			{
-				list.Add(AddEffectMaterial(BodyEffectEnum.Godlike));
+				effectMaterials.Add(AddEffectMaterial(BodyEffectEnum.Godlike));
 			}
 			else if (currentEffects.HasFlag(BodyEffectEnum.Regen))
 			{
-				list.Add(AddEffectMaterial(BodyEffectEnum.Regen));
+				effectMaterials.Add(AddEffectMaterial(BodyEffectEnum.Regen));
 			}
 			else if (currentEffects.HasFlag(BodyEffectEnum.Berserk))
 			{
-				list.Add(AddEffectMaterial(BodyEffectEnum.Berserk));
+				effectMaterials.Add(AddEffectMaterial(BodyEffectEnum.Berserk));
 			}
 			if (currentEffects.HasFlag(BodyEffectEnum.Invulnerable))
 			{
-				list.Add(AddEffectMaterial(BodyEffectEnum.Invulnerable));
+				effectMaterials.Add(AddEffectMaterial(BodyEffectEnum.Invulnerable));
 			}
 			if (currentEffects.HasFlag(BodyEffectEnum.SpeedUp))
 			{
-				list.Add(AddEffectMaterial(BodyEffectEnum.SpeedUp));
+				effectMaterials.Add(AddEffectMaterial(BodyEffectEnum.SpeedUp));
 			}
 			if (currentEffects.HasFlag(BodyEffectEnum.Poison))
 			{
-				list.Add(AddEffectMaterial(BodyEffectEnum.Poison));
+				effectMaterials.Add(AddEffectMaterial(BodyEffectEnum.Poison));
 			}
 			foreach (SkinnedMeshRenderer bodySkinRenderer in PrefabInfo.BodySkinRenderers)
 			{
-				List<Material> list2 = new List<Material>();
+				List<Material> materials = new List<Material>();
 				// Keeps only the first (base) material and appends the overlays, so repeated calls
 				// do not pile up materials.
-				list2.Add(bodySkinRenderer.material);
-				list2.AddRange(list);
-				bodySkinRenderer.materials = list2.ToArray();
+				materials.Add(bodySkinRenderer.material);
+				materials.AddRange(effectMaterials);
+				bodySkinRenderer.materials = materials.ToArray();
 			}
 		}
 
@@ -370,24 +370,24 @@ namespace DalriVex.FlatArmy2
 				Front = "grenade_front",
 				Down = "grenade_down"
 			};
-			List<string> list = new List<string>();
-			list.Add("melee_shoot_1");
-			list.AddRange(PrimaryAnimations.GetValues());
-			list.AddRange(GrenadeAnimations.GetValues());
+			List<string> aimingClips = new List<string>();
+			aimingClips.Add("melee_shoot_1");
+			aimingClips.AddRange(PrimaryAnimations.GetValues());
+			aimingClips.AddRange(GrenadeAnimations.GetValues());
 			// Aiming and melee clips go on layer 1 with additive Blend so they overlay the
 			// movement on layer 0.
-			foreach (string item in list)
+			foreach (string item in aimingClips)
 			{
 				Animator[item].blendMode = AnimationBlendMode.Blend;
 				Animator[item].layer = 1;
 				Animator[item].speed = 3f;
 			}
-			string[] array = new string[3] { "melee_shoot_1", "melee_idle", "melee_run" };
-			foreach (string text in array)
+			string[] meleeClips = new string[3] { "melee_shoot_1", "melee_idle", "melee_run" };
+			foreach (string clip in meleeClips)
 			{
-				Animator[text].blendMode = AnimationBlendMode.Blend;
-				Animator[text].layer = 1;
-				Animator[text].speed = 1f;
+				Animator[clip].blendMode = AnimationBlendMode.Blend;
+				Animator[clip].layer = 1;
+				Animator[clip].speed = 1f;
 			}
 			// Melee swing and reload move to layer 2 so they take priority over aiming on layer 1.
 			Animator["melee_shoot_1"].layer = 2;
@@ -433,15 +433,15 @@ namespace DalriVex.FlatArmy2
 			// Eases toward the target at a factor of 20 per second. A factor above 1 would
 			// overshoot, so this assumes frame times below 0.05 s.
 			base.transform.position = Vector3.Lerp(base.transform.position, Position, Time.deltaTime * 20f);
-			float num = Vector3.Distance(base.transform.position, TopColliderPoint);
+			float height = Vector3.Distance(base.transform.position, TopColliderPoint);
 			// A zero or NaN height would break the capsule, so it falls back to 1.
-			if (float.IsNaN(num) || num == 0f)
+			if (float.IsNaN(height) || height == 0f)
 			{
-				num = 1f;
+				height = 1f;
 			}
 			// The capsule spans from the feet up to the top point, centred halfway.
-			DamageCollider.center = new Vector3(0f, num / 2f, 0f);
-			DamageCollider.height = num;
+			DamageCollider.center = new Vector3(0f, height / 2f, 0f);
+			DamageCollider.height = height;
 			Jetpack[] jetpacks = PrefabInfo.Jetpacks;
 			foreach (Jetpack jetpack in jetpacks)
 			{
@@ -525,50 +525,50 @@ namespace DalriVex.FlatArmy2
 			{
 				return;
 			}
-			float num = Vector2.Angle(Vector2.right, ShootingVector);
+			float angle = Vector2.Angle(Vector2.right, ShootingVector);
 			// Fraction of the way through the current 90 degree quadrant, measured from the right
 			// axis. For example, a vector at 30 degrees gives 0.333, so Up blends at 0.333 and
 			// Front at 0.667. At 135 degrees it is 0.5 on the left side.
-			float num2 = num % 90f / 90f;
+			float quadrantFraction = angle % 90f / 90f;
 			// Dead zone so that small jitter around an axis does not flip between up, down and
 			// front blends.
-			float num3 = 0.001f;
-			if (ShootingVector.x > num3)
+			float deadZone = 0.001f;
+			if (ShootingVector.x > deadZone)
 			{
-				if (ShootingVector.y > num3)
+				if (ShootingVector.y > deadZone)
 				{
-					Animator.Blend(t.Up, num2);
-					Animator.Blend(t.Front, 1f - num2);
+					Animator.Blend(t.Up, quadrantFraction);
+					Animator.Blend(t.Front, 1f - quadrantFraction);
 					Animator[t.Down].weight = 0f;
 				}
-				else if (ShootingVector.y < (0f - num3))
+				else if (ShootingVector.y < -deadZone)
 				{
 					Animator[t.Up].weight = 0f;
-					Animator.Blend(t.Front, 1f - num2);
-					Animator.Blend(t.Down, num2);
+					Animator.Blend(t.Front, 1f - quadrantFraction);
+					Animator.Blend(t.Down, quadrantFraction);
 				}
 				else
 				{
 					Animator[t.Up].weight = 0f;
-					Animator.Blend(t.Front, 1f - num2);
+					Animator.Blend(t.Front, 1f - quadrantFraction);
 					Animator[t.Down].weight = 0f;
 				}
 			}
-			else if (ShootingVector.x < (0f - num3))
+			else if (ShootingVector.x < -deadZone)
 			{
-				if (ShootingVector.y > num3)
+				if (ShootingVector.y > deadZone)
 				{
 					// On the left side the angle runs from 90 to 180, so the fraction is measured
 					// from straight up and the weights are swapped compared with the right side.
-					Animator.Blend(t.Up, 1f - num2);
-					Animator.Blend(t.Front, num2);
+					Animator.Blend(t.Up, 1f - quadrantFraction);
+					Animator.Blend(t.Front, quadrantFraction);
 					Animator[t.Down].weight = 0f;
 				}
-				else if (ShootingVector.y < (0f - num3))
+				else if (ShootingVector.y < -deadZone)
 				{
 					Animator[t.Up].weight = 0f;
-					Animator.Blend(t.Front, num2);
-					Animator.Blend(t.Down, 1f - num2);
+					Animator.Blend(t.Front, quadrantFraction);
+					Animator.Blend(t.Down, 1f - quadrantFraction);
 				}
 				else
 				{
@@ -577,13 +577,13 @@ namespace DalriVex.FlatArmy2
 					Animator[t.Down].weight = 0f;
 				}
 			}
-			else if (ShootingVector.y > num3)
+			else if (ShootingVector.y > deadZone)
 			{
 				Animator.Blend(t.Up, 1f);
 				Animator[t.Front].weight = 0f;
 				Animator[t.Down].weight = 0f;
 			}
-			else if (ShootingVector.y < (0f - num3))
+			else if (ShootingVector.y < -deadZone)
 			{
 				Animator[t.Up].weight = 0f;
 				Animator[t.Front].weight = 0f;
@@ -824,17 +824,17 @@ namespace DalriVex.FlatArmy2
 			// The ray starts 0.5 above the pivot and reaches 1 unit down, so ground up to 0.5
 			// below the feet still counts as grounded.
 			IsGrounded = Physics.Raycast(new Ray(base.transform.position + Vector3.up * 0.5f, Vector3.down), 1f, Helper.GetLayerMask(LayerEnum.Level));
-			Vector3 vector = new Vector3(Position.x, Position.y, 0f);
-			Vector3 a = vector - lastPosition;
+			Vector3 targetPosition = new Vector3(Position.x, Position.y, 0f);
+			Vector3 step = targetPosition - lastPosition;
 			float time = Time.time;
 			// Velocity is derived from the target Position, not the smoothed transform. The step
 			// is averaged over the time since the last real movement, then eased toward the new
 			// value at 3 per second.
-			currentVelocity = Vector3.Lerp(currentVelocity, a / (time - lastTimePositionChange), Time.deltaTime * 3f);
+			currentVelocity = Vector3.Lerp(currentVelocity, step / (time - lastTimePositionChange), Time.deltaTime * 3f);
 			// Under 0.05 units of movement counts as standing still. lastPosition and
 			// lastTimePositionChange are then left unchanged, so the next real move is measured
 			// across the whole pause.
-			if (Vector3.Distance(vector, lastPosition) < 0.05f)
+			if (Vector3.Distance(targetPosition, lastPosition) < 0.05f)
 			{
 				// Waits 0.1 s before falling back to idle or sit so that brief gaps in network
 				// positions do not flicker the animation. This only happens on the ground or while
@@ -858,28 +858,28 @@ namespace DalriVex.FlatArmy2
 				}
 				return;
 			}
-			float num = Mathf.Abs(currentVelocity.x);
-			bool flag = true;
+			float speedX = Mathf.Abs(currentVelocity.x);
+			bool isForward = true;
 			// False when moving opposite to where the character aims, which selects the backward
 			// walk, creep and run clips.
-			if ((ShootingVector.x < 0f && a.x > 0f) || (ShootingVector.x > 0f && a.x < 0f))
+			if ((ShootingVector.x < 0f && step.x > 0f) || (ShootingVector.x > 0f && step.x < 0f))
 			{
-				flag = false;
+				isForward = false;
 			}
 			float crossfadeLength = 0.15f;
 			// Landing speed mapped to 0..1, where a fall at 5 units/s or faster gives 1. For
 			// example, landing at -2.5 gives 0.5, which keeps a crouch for 0.1 s after touchdown.
 			float groundFallthru = Mathf.Clamp01(groundVelocity.y / -5f);
-			bool flag2 = GroundDuration < groundFallthru * 0.2f;
-			if (flag2)
+			bool isLanding = GroundDuration < groundFallthru * 0.2f;
+			if (isLanding)
 			{
-				num *= 0.5f;
+				speedX *= 0.5f;
 			}
 			if (IsGrounded)
 			{
-				if (num < MaxPlayerSpeed * 0.1f)
+				if (speedX < MaxPlayerSpeed * 0.1f)
 				{
-					if (MovingVector.y < -0.7f || flag2)
+					if (MovingVector.y < -0.7f || isLanding)
 					{
 						UpdateSitting(true);
 						Animator.CrossFade("sit", crossfadeLength);
@@ -894,70 +894,70 @@ namespace DalriVex.FlatArmy2
 						}
 					}
 				}
-				else if (num < MaxPlayerSpeed * 0.7f || flag2)
+				else if (speedX < MaxPlayerSpeed * 0.7f || isLanding)
 				{
-					if (MovingVector.y < -0.7f || flag2)
+					if (MovingVector.y < -0.7f || isLanding)
 					{
 						UpdateSitting(true);
-						if (flag)
+						if (isForward)
 						{
 							Animator.CrossFade("sit_creep", crossfadeLength);
 							// Clip speed scales with horizontal speed. Walk and creep use 0.75 per
 							// unit and run uses 0.25, so a speed of 4 plays run at 1x.
-							Animator["sit_creep"].speed = num * 0.75f;
+							Animator["sit_creep"].speed = speedX * 0.75f;
 						}
 						else
 						{
 							Animator.CrossFade("sit_creep_back", crossfadeLength);
-							Animator["sit_creep_back"].speed = num * 0.75f;
+							Animator["sit_creep_back"].speed = speedX * 0.75f;
 						}
 					}
 					else
 					{
 						UpdateSitting(false);
-						if (flag)
+						if (isForward)
 						{
 							Animator.CrossFade("walk", crossfadeLength);
-							Animator["walk"].speed = num * 0.75f;
+							Animator["walk"].speed = speedX * 0.75f;
 						}
 						else
 						{
 							Animator.CrossFade("walk_back", crossfadeLength);
-							Animator["walk_back"].speed = num * 0.75f;
+							Animator["walk_back"].speed = speedX * 0.75f;
 						}
 					}
 				}
-				else if (MovingVector.y < -0.7f || flag2)
+				else if (MovingVector.y < -0.7f || isLanding)
 				{
 					UpdateSitting(true);
-					if (flag)
+					if (isForward)
 					{
 						Animator.CrossFade("sit_creep", crossfadeLength);
-						Animator["sit_creep"].speed = num * 0.75f;
+						Animator["sit_creep"].speed = speedX * 0.75f;
 					}
 					else
 					{
 						Animator.CrossFade("sit_creep_back", crossfadeLength);
-						Animator["sit_creep_back"].speed = num * 0.75f;
+						Animator["sit_creep_back"].speed = speedX * 0.75f;
 					}
 				}
 				else
 				{
 					UpdateSitting(false);
-					if (flag)
+					if (isForward)
 					{
 						Animator.CrossFade("run", crossfadeLength);
-						Animator["run"].speed = num * 0.25f;
+						Animator["run"].speed = speedX * 0.25f;
 						if (currentActiveSlot == WeaponSlotEnum.Melee)
 						{
 							Animator.Play("melee_run");
-							Animator["melee_run"].speed = num * 0.25f;
+							Animator["melee_run"].speed = speedX * 0.25f;
 						}
 					}
 					else
 					{
 						Animator.CrossFade("run_back", crossfadeLength);
-						Animator["run_back"].speed = num * 0.25f;
+						Animator["run_back"].speed = speedX * 0.25f;
 					}
 				}
 			}
@@ -978,7 +978,7 @@ namespace DalriVex.FlatArmy2
 				}
 			}
 			lastTimePositionChange = Time.time;
-			lastPosition = vector;
+			lastPosition = targetPosition;
 		}
 
 		/// <summary>
@@ -994,13 +994,13 @@ namespace DalriVex.FlatArmy2
 			return true;
 		}
 
-		public void DieAnimationStart(DamageTypeEnum mode, bool headshot, Vector3 vector, BasePlayer killer, BasePlayer victim)
+		public void DieAnimationStart(DamageTypeEnum mode, bool headshot, Vector3 direction, BasePlayer killer, BasePlayer victim)
 		{
 			RagdollTypeEnum ragdoll = RagdollTypeEnum.Default;
 			// Explosive kills pick the Beef ragdoll one time in five, and the WeakBones ragdoll
 			// otherwise. Headshots pick Decapitation one time in five, and RocketHead otherwise.
-			bool flag = mode == DamageTypeEnum.HandGrenade || mode == DamageTypeEnum.Launcher;
-			if (flag)
+			bool isExplosive = mode == DamageTypeEnum.HandGrenade || mode == DamageTypeEnum.Launcher;
+			if (isExplosive)
 			{
 				if (UnityEngine.Random.value < 0.2f)
 				{
@@ -1030,23 +1030,23 @@ namespace DalriVex.FlatArmy2
 			RagdollEnable(true, ragdoll);
 			// Impulse of 5 along the hit direction plus the body's own motion, applied as a
 			// velocity change so it does not depend on mass.
-			Vector3 vector2 = vector.normalized * 5f + new Vector3(currentVelocity.x, currentVelocity.y, 0f);
+			Vector3 impulse = direction.normalized * 5f + new Vector3(currentVelocity.x, currentVelocity.y, 0f);
 			if (ragdoll == RagdollTypeEnum.RocketHead)
 			{
-				customizator.RagdollHead.GetComponent<Rigidbody>().AddForce(vector2, ForceMode.VelocityChange);
+				customizator.RagdollHead.GetComponent<Rigidbody>().AddForce(impulse, ForceMode.VelocityChange);
 			}
-			Rigidbody[] componentsInChildren = customizator.RagdollInstance.GetComponentsInChildren<Rigidbody>(true);
-			foreach (Rigidbody rigidbody in componentsInChildren)
+			Rigidbody[] rigidbodies = customizator.RagdollInstance.GetComponentsInChildren<Rigidbody>(true);
+			foreach (Rigidbody rigidbody in rigidbodies)
 			{
 				if (Helper.IsExplosiveDamageType(mode))
 				{
 					// Explosive kills instead push every limb away from the hit point, which is
 					// passed in as the explosion origin.
-					rigidbody.AddExplosionForce(8f, vector, 30f, 0f, ForceMode.VelocityChange);
+					rigidbody.AddExplosionForce(8f, direction, 30f, 0f, ForceMode.VelocityChange);
 				}
 				else
 				{
-					rigidbody.AddForce(vector2, ForceMode.VelocityChange);
+					rigidbody.AddForce(impulse, ForceMode.VelocityChange);
 				}
 			}
 		}
