@@ -442,8 +442,7 @@ namespace DalriVex.FlatArmy2
 			// The capsule spans from the feet up to the top point, centred halfway.
 			DamageCollider.center = new Vector3(0f, height / 2f, 0f);
 			DamageCollider.height = height;
-			Jetpack[] jetpacks = PrefabInfo.Jetpacks;
-			foreach (Jetpack jetpack in jetpacks)
+			foreach (Jetpack jetpack in PrefabInfo.Jetpacks)
 			{
 				jetpack.SetPower(JetpackForce * 2f);
 			}
@@ -600,13 +599,11 @@ namespace DalriVex.FlatArmy2
 		public void ChangeVisible(bool isVisible)
 		{
 			DamageCollider.enabled = isVisible;
-			SkinnedMeshRenderer[] bodySkinRenderers = PrefabInfo.BodySkinRenderers;
-			foreach (Renderer renderer in bodySkinRenderers)
+			foreach (Renderer renderer in PrefabInfo.BodySkinRenderers)
 			{
 				Helper.UpdateEnabled(renderer, isVisible);
 			}
-			Jetpack[] jetpacks = PrefabInfo.Jetpacks;
-			foreach (Jetpack jetpack in jetpacks)
+			foreach (Jetpack jetpack in PrefabInfo.Jetpacks)
 			{
 				jetpack.gameObject.SetActive(isVisible);
 			}
@@ -811,8 +808,7 @@ namespace DalriVex.FlatArmy2
 		{
 			if (!(info == null) && info is GunPrefabInfo && (info as GunPrefabInfo).gameObject != null)
 			{
-				Renderer[] flares = (info as GunPrefabInfo).flares;
-				foreach (Renderer renderer in flares)
+				foreach (Renderer renderer in (info as GunPrefabInfo).flares)
 				{
 					renderer.enabled = false;
 				}
@@ -826,11 +822,10 @@ namespace DalriVex.FlatArmy2
 			IsGrounded = Physics.Raycast(new Ray(base.transform.position + Vector3.up * 0.5f, Vector3.down), 1f, Helper.GetLayerMask(LayerEnum.Level));
 			Vector3 targetPosition = new Vector3(Position.x, Position.y, 0f);
 			Vector3 step = targetPosition - lastPosition;
-			float time = Time.time;
 			// Velocity is derived from the target Position, not the smoothed transform. The step
 			// is averaged over the time since the last real movement, then eased toward the new
 			// value at 3 per second.
-			currentVelocity = Vector3.Lerp(currentVelocity, step / (time - lastTimePositionChange), Time.deltaTime * 3f);
+			currentVelocity = Vector3.Lerp(currentVelocity, step / (Time.time - lastTimePositionChange), Time.deltaTime * 3f);
 			// Under 0.05 units of movement counts as standing still. lastPosition and
 			// lastTimePositionChange are then left unchanged, so the next real move is measured
 			// across the whole pause.
