@@ -159,9 +159,9 @@ namespace DalriVex.FlatArmy2 {
             }
 
 
-            Color tmpColor2 = greenBG.sharedMaterial.GetColor("_color");
-            tmpColor2.a = Mathf.Lerp(tmpColor2.a, this.activeRain ? 0.3f : 0f, Time.deltaTime * 3f);
-            greenBG.sharedMaterial.SetColor("_color", tmpColor2);
+            Color bgColor = greenBG.sharedMaterial.GetColor("_color");
+            bgColor.a = Mathf.Lerp(bgColor.a, this.activeRain ? 0.3f : 0f, Time.deltaTime * 3f);
+            greenBG.sharedMaterial.SetColor("_color", bgColor);
         }
 
         public bool IsInVoidzone(Vector3 position) {
@@ -173,9 +173,9 @@ namespace DalriVex.FlatArmy2 {
         /// <summary>
         /// Tracks which players stand on the button from its enter and exit events.
         /// </summary>
-        void OnButtonPushed(bool status, GameObject obj) {
-            if (Helper.IsOnLayer(obj, LayerEnum.Player)) {
-                AvatarBase avatar = obj.GetComponent<AvatarBase>();
+        void OnButtonPushed(bool status, GameObject other) {
+            if (Helper.IsOnLayer(other, LayerEnum.Player)) {
+                AvatarBase avatar = other.GetComponent<AvatarBase>();
                 if (avatar == null) {
                     return;
                 }
