@@ -106,7 +106,7 @@ namespace DalriVex.FlatArmy2
             var view = this.MainScroll.transform as RectTransform;
             var offset = Vector2.zero;
             // The amount by which the content exceeds the view, i.e. the scroll range per axis.
-            var viewow = content.rect.size - view.rect.size;
+            var scrollRange = content.rect.size - view.rect.size;
 
             if (Main.Instance.InputManager.ControlType != ControlTypeEnum.Keyboard)
             {
@@ -120,7 +120,7 @@ namespace DalriVex.FlatArmy2
                     // The y position is centred vertically, e.g. target y -500 in a 300-high view
                     // gives 350.
                     offset.y = -target.y - view.rect.height / 2;
-                    this.preferScrollPosition.y = offset.ClampPositive(viewow).y;
+                    this.preferScrollPosition.y = offset.ClampPositive(scrollRange).y;
                 }
 
                 if (content.rect.size.x <= view.rect.size.x)
@@ -132,7 +132,7 @@ namespace DalriVex.FlatArmy2
                     offset.x = -target.x + view.rect.width / 2;
                     // The x offset is negated around the clamp, because horizontal positions run
                     // negative while the clamp works on positives.
-                    this.preferScrollPosition.x = -(-offset).ClampPositive(viewow).x;
+                    this.preferScrollPosition.x = -(-offset).ClampPositive(scrollRange).x;
                 }
                 
                 if (instant)
@@ -188,9 +188,9 @@ namespace DalriVex.FlatArmy2
                 return;
             }
 
-            var viewow = new Vector2(Mathf.Max(0, content.rect.width - view.rect.width), Mathf.Max(0, content.rect.height - view.rect.height));
+            var scrollRange = new Vector2(Mathf.Max(0, content.rect.width - view.rect.width), Mathf.Max(0, content.rect.height - view.rect.height));
             var offset = content.anchoredPosition + dir * this.speed;
-            content.anchoredPosition = offset.ClampPositive(viewow);
+            content.anchoredPosition = offset.ClampPositive(scrollRange);
         }
 
         protected bool TryGetPreviousPanel(ZEventArgs data, out PanelEnum panel)
