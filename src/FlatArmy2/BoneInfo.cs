@@ -87,12 +87,12 @@ namespace DalriVex.FlatArmy2
 				Joint.anchor = Vector3.zero;
 
 				var rotation = Joint.connectedBody.transform.rotation;
-				var baseTransform = Joint.connectedBody.transform.position;
-				var craftedBonePosition = transform.position;
+				var parentPosition = Joint.connectedBody.transform.position;
+				var bonePosition = transform.position;
 				// Offset of this bone from its connected body, in that body's local space; for
 				// example a parent turned 90 degrees about Z sees a world offset of (1,0,0) as
 				// (0,-1,0).
-				var offsetFromParent = Quaternion.Inverse(rotation) * (craftedBonePosition - baseTransform);
+				var offsetFromParent = Quaternion.Inverse(rotation) * (bonePosition - parentPosition);
 				// The offset is scaled by 5 before use as the connected anchor.
 				Joint.connectedAnchor = offsetFromParent * 5f;
 
