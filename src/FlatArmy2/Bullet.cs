@@ -58,12 +58,12 @@ namespace DalriVex.FlatArmy2
 			this.Velocity = Vector3.Lerp(this.Velocity,Vector3.zero,Time.deltaTime*0.25f);
 			transform.rotation = Quaternion.LookRotation(Velocity.normalized, Vector3.up);
 
-			Vector3 tmove = Velocity * Time.deltaTime;
+			Vector3 move = Velocity * Time.deltaTime;
 
 			// The ray starts from the position two steps back rather than the last one, so hits
 			// close to the previous step are not skipped between frames.
 			Vector3 prewPos = GetPrewPosition();
-			Vector3 nextPos = transform.position + tmove;
+			Vector3 nextPos = transform.position + move;
 
 			Vector3 bulletVelocity = nextPos - prewPos;
 
@@ -79,7 +79,7 @@ namespace DalriVex.FlatArmy2
 				}
 				// Level
 				if (Helper.IsOnLayer(hit.transform.gameObject, LayerEnum.Level)) {
-					if (!this.IsRicochet(hit, tmove)) {
+					if (!this.IsRicochet(hit, move)) {
 						EffectPool.CreateWallHit(hit.point, hit.normal, instance.Info.WallEffectPrefab);
 						
 						stopBullet = true;
@@ -126,7 +126,7 @@ namespace DalriVex.FlatArmy2
 				Stop(stopPoint);
 			}
 			else {
-				transform.position += tmove;
+				transform.position += move;
 				positions.Add(transform.position);
 			}
 
