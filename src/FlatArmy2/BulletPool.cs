@@ -44,11 +44,11 @@ namespace DalriVex.FlatArmy2
 			if (free.Count () == 0) {
 				// The id must match a prefab folder in Resources, or the load returns null and
 				// Instantiate throws.
-				var chargeGameObject = Instantiate (Resources.Load (string.Format ("Bullets/{0}/prefab", bulletId)) as GameObject) as GameObject;
+				var chargeGameObject = Instantiate (Resources.Load (string.Format ("Bullets/{0}/prefab", bulletId)) as GameObject);
 				chargeGameObject.transform.parent = this.transform;
-				var tmp = chargeGameObject.AddComponent<T>();
-				bullets.Add (tmp);
-				return tmp;
+				var charge = chargeGameObject.AddComponent<T>();
+				bullets.Add (charge);
+				return charge;
 			}
 			return free.First () as T;
 		}
