@@ -34,11 +34,11 @@ namespace DalriVex.FlatArmy2{
 				gameObject.SetActive (State);
 			}
 		}
-		void OnRaycasterControl (ZEventArgs a)
+		void OnRaycasterControl (ZEventArgs args)
 		{
 			// Args[1] carries the new value of the raycaster state and must be a bool, or the cast
 			// throws.
-			raycaster.enabled = (bool)a.Args [1];
+			raycaster.enabled = (bool)args.Args [1];
 		}
 		protected override void OnStartOpen ()
 		{
