@@ -79,8 +79,8 @@ namespace DalriVex.FlatArmy2
 					
 					// Advantage is clamped to 0.2..1 and used as the chance of actually going to
 					// melee, so even a weak bot goes 20% of the time.
-					var rand = Mathf.Clamp(bot.Advantage, 0.2f, 1);
-					if (doMelee && Random.Range(0f, 1f) < rand)
+					var meleeChance = Mathf.Clamp(bot.Advantage, 0.2f, 1);
+					if (doMelee && Random.Range(0f, 1f) < meleeChance)
 					{
 						Parent.ChangeState("MeleeState", target);
 					}
