@@ -260,7 +260,7 @@ namespace DalriVex.FlatArmy2
 			if(currentFriends.ContainsKey(user)) {
 				currentFriends[user].Status = (ChatUserStatusEnum)status;
 				if(OnPlayerStatusChange != null) {
-					OnPlayerStatusChange((string)user, (ChatUserStatusEnum)status);
+					OnPlayerStatusChange(user, (ChatUserStatusEnum)status);
 				}
 			} else {
 				Debug.LogWarning("[ChatManager] OnStatusUpdate. recived status from not inited friend " + user);
@@ -360,16 +360,16 @@ namespace DalriVex.FlatArmy2
 
 		private void OnNewLine(ZEventArgs eventInfo) {
 			var line = eventInfo.Args[0] as ChatMessageLine;
-			var go = linePrefab.Clone();
-			go.color = line.Color;
+			var lineText = linePrefab.Clone();
+			lineText.color = line.Color;
 			// A line with no sender, such as a system notice, is shown without the "[name]"
 			// prefix.
 			if(line.Sender == null) {
-				go.text = line.Message;
+				lineText.text = line.Message;
 			} else {
-				go.text = string.Format("[{0}] {1}", line.Sender, line.Message);
+				lineText.text = string.Format("[{0}] {1}", line.Sender, line.Message);
 			}
-			currentLines.Add(go);
+			currentLines.Add(lineText);
 			// Keeps at most 100 lines; the 101st line removes the oldest.
 			if(currentLines.Count > maxLineCount) {
 				var first = currentLines.First();
