@@ -166,10 +166,9 @@ namespace DalriVex.FlatArmy2
         }
         void OpenChest(ChestButton chest)
         {
-            var d = CharacterData.Instance;
             // Incremented before GetChestItem, which compares this count with the tutorial reward
             // table size.
-            d.OpenChestCount++;
+            CharacterData.Instance.OpenChestCount++;
 
             // Counts chests already opened, this one included, since Open has not run yet. With
             // place 2 the third chest gets the premium roll: 3 == 5 - 2.
@@ -191,9 +190,9 @@ namespace DalriVex.FlatArmy2
             }
             else if(item is CurrencyItem)
             {
-                var c = item as CurrencyItem;
-                CharacterData.Instance.ChangeCurrency(c.CurrencyType, c.Amount);
-                AddRewardToDictionary(c.CurrencyType.ToString(), c.Amount);
+                var currency = item as CurrencyItem;
+                CharacterData.Instance.ChangeCurrency(currency.CurrencyType, currency.Amount);
+                AddRewardToDictionary(currency.CurrencyType.ToString(), currency.Amount);
             }
 
         }
