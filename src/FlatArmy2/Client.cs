@@ -201,7 +201,7 @@ namespace DalriVex.FlatArmy2
         {
             switch (operationResponse.OperationCode)
             {
-               case (byte)OperationCode.GetRegions:
+               case OperationCode.GetRegions:
                     {
                         IsServersRecived = true;
                         break;
@@ -328,13 +328,13 @@ namespace DalriVex.FlatArmy2
         public override void OnEvent(EventData photonEvent)
         {
             int ownerId = 0;
-            if (photonEvent.Parameters.ContainsKey((byte)EventCodes.LoopedPacketFlag))
-                ownerId = (int)photonEvent[(byte)EventCodes.LoopedPacketFlag];
+            if (photonEvent.Parameters.ContainsKey(EventCodes.LoopedPacketFlag))
+                ownerId = (int)photonEvent[EventCodes.LoopedPacketFlag];
 
             int subjectId = int.MinValue;
-            if (photonEvent.Parameters.ContainsKey((byte)ParameterCode.Data) &&
-                (photonEvent.Parameters[(byte)ParameterCode.Data] as Hashtable).ContainsKey((byte)EventCodes.SubjectId))
-                subjectId = (short)(photonEvent.Parameters[(byte)ParameterCode.Data] as Hashtable)[(byte)EventCodes.SubjectId];
+            if (photonEvent.Parameters.ContainsKey(ParameterCode.Data) &&
+                (photonEvent.Parameters[ParameterCode.Data] as Hashtable).ContainsKey(EventCodes.SubjectId))
+                subjectId = (short)(photonEvent.Parameters[ParameterCode.Data] as Hashtable)[EventCodes.SubjectId];
 
             BasePlayer senderPlayer = null;
             BasePlayer subjectPlayer = null;
@@ -363,13 +363,13 @@ namespace DalriVex.FlatArmy2
             }
 
             var evData = new Hashtable();
-            if (photonEvent.Parameters.ContainsKey((byte)ParameterCode.Data))
-                evData = photonEvent.Parameters[(byte)ParameterCode.Data] as Hashtable;
+            if (photonEvent.Parameters.ContainsKey(ParameterCode.Data))
+                evData = photonEvent.Parameters[ParameterCode.Data] as Hashtable;
 
             OnEventCustom(photonEvent.Code, senderPlayer, evData);
 
             // Обработка конкретно для нас
-            if (senderPlayer.IsLocal && evData.ContainsKey((byte)EventCodes.LoopedPacketFlag) && ((byte)evData[(byte)EventCodes.LoopedPacketFlag] == 1))
+            if (senderPlayer.IsLocal && evData.ContainsKey(EventCodes.LoopedPacketFlag) && ((byte)evData[EventCodes.LoopedPacketFlag] == 1))
             {
                 return;
             }
@@ -459,7 +459,7 @@ namespace DalriVex.FlatArmy2
                 var player = CurrentRoom.GetPlayer(id) as NpcPlayer;
                 if (player != null)
                 {
-                    CurrentRoom.RemovePlayer((Player)player);
+                    CurrentRoom.RemovePlayer(player);
                     player.OnLeaveRoom();
 
                     if (onPlayerLeave != null)
@@ -592,8 +592,8 @@ namespace DalriVex.FlatArmy2
                 SequenceChannel = sequenceChannel,
             };
 
-            if (subject != null) evData[(byte)EventCodes.SubjectId] = (short)subject.ID;
-            if (IsLocalLoopOn) evData[(byte)EventCodes.LoopedPacketFlag] = (byte)1;
+            if (subject != null) evData[EventCodes.SubjectId] = (short)subject.ID;
+            if (IsLocalLoopOn) evData[EventCodes.LoopedPacketFlag] = (byte)1;
 
             if (Main.Instance.IsOfflineMode)
                 OnEventCustomLocal(eventCode, subject == null ? LocalPlayer : (BasePlayer)subject, evData);
@@ -678,7 +678,7 @@ namespace DalriVex.FlatArmy2
                 shootToSend = null;
             }
 
-            SendRaiseEvent((byte)(EventCodes.Move), evData, false, ReceiverGroup.All, 1, EventCaching.DoNotCache, subject);
+            SendRaiseEvent(EventCodes.Move, evData, false, ReceiverGroup.All, 1, EventCaching.DoNotCache, subject);
         }
 
         public void SendShoot(ShootInfo info)
@@ -692,7 +692,7 @@ namespace DalriVex.FlatArmy2
             evData[(byte)5] = info.Angle;
             evData[(byte)6] = (int)(byte)info.DamageType;
 
-            SendRaiseEvent((byte)(EventCodes.Shoot), evData, true, ReceiverGroup.All, 0, EventCaching.DoNotCache, info.Subject);
+            SendRaiseEvent(EventCodes.Shoot, evData, true, ReceiverGroup.All, 0, EventCaching.DoNotCache, info.Subject);
         }
 
         public void SendDie(DeathInfo info, NpcPlayer subject = null)
