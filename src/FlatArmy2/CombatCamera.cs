@@ -96,7 +96,7 @@ namespace DalriVex.FlatArmy2
         void LateUpdate()
         {
             float aspect = 1.6f;
-            float screen_aspect = (float)Screen.width / (float)Screen.height;
+            float screen_aspect = (float)Screen.width / Screen.height;
             // Size 4 at a 1.6 aspect, scaled so the visible width stays constant. At 16:9 (about
             // 1.78) the size is about 3.6.
             Camera.main.orthographicSize = 4.0f * aspect / screen_aspect;
@@ -180,20 +180,20 @@ namespace DalriVex.FlatArmy2
                     // A zero-size limit means the camera is not clamped.
                     if(Level.Instance != null && Level.Instance.CameraLimit.size != Vector2.zero)
                     {
-                        var l = Level.Instance.CameraLimit;
+                        var limit = Level.Instance.CameraLimit;
 
                         // Half extents of the view, read after zoom changed the size. They keep
                         // the view edges inside CameraLimit.
-                        var minY = Camera.main.orthographicSize;
-                        var minX = Camera.main.orthographicSize * Camera.main.aspect;
+                        var halfHeight = Camera.main.orthographicSize;
+                        var halfWidth = Camera.main.orthographicSize * Camera.main.aspect;
                         currentPosition.x = Mathf.Clamp(
                                             currentPosition.x,
-                                            l.x - l.width / 2 + minX,
-                                            l.x + l.width / 2 - minX);
+                                            limit.x - limit.width / 2 + halfWidth,
+                                            limit.x + limit.width / 2 - halfWidth);
                         currentPosition.y = Mathf.Clamp(
                                             currentPosition.y,
-                                            l.y - l.height / 2 + minY,
-                                            l.y + l.height / 2 - minY);
+                                            limit.y - limit.height / 2 + halfHeight,
+                                            limit.y + limit.height / 2 - halfHeight);
                     }
                 }
             }
@@ -211,8 +211,8 @@ namespace DalriVex.FlatArmy2
                 else
                 {
                     // The swing back to centre uses VelocityOnReturn.
-                    float targetPower = targetVector == Vector2.zero ? shakeVelocityOnReturn : shakeVelocity;
-                    shakeVector = Vector3.MoveTowards(shakeVector, targetVector, targetPower * Time.deltaTime);
+                    float speed = targetVector == Vector2.zero ? shakeVelocityOnReturn : shakeVelocity;
+                    shakeVector = Vector3.MoveTowards(shakeVector, targetVector, speed * Time.deltaTime);
                 }
             }
             Camera.main.transform.position = currentPosition + (Vector3)shakeVector;
