@@ -39,12 +39,12 @@ namespace DalriVex.FlatArmy2
 
         void OnScoreChange()
         {
-            var obj = Model.Get<string[]>("teams_score_text");
-            if (obj != null)
+            var scores = Model.Get<string[]>("teams_score_text");
+            if (scores != null)
             {
                 // Expects at least two entries: index 0 is red, index 1 is blue.
-                redScore.text = obj[0];
-                blueScore.text = obj[1];
+                redScore.text = scores[0];
+                blueScore.text = scores[1];
             }
             else
             {
