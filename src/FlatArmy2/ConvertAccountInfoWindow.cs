@@ -28,8 +28,7 @@ namespace DalriVex.FlatArmy2
 			if (isConvert != null) {
 				// Clears the flag so the notice doesn't show again on the next Start.
 				Model.Set(dataname, null);
-				string text = L._("convert_account_message");
-				message.text = text;
+				message.text = L._("convert_account_message");
 				content.SetActive(true);
 			}
 		}
