@@ -102,9 +102,9 @@ namespace DalriVex.FlatArmy2
 	        cards.ForEach( card=> Destroy (card.gameObject ));
 			cards.Clear();
 
-			IEnumerable<Rarity> rare = Helper.GetEnumValues<Rarity>();
-			foreach (var rarity in rare) {
-				var newElementGO = GameObject.Instantiate (cardPrefab) as GameObject;
+			IEnumerable<Rarity> rarities = Helper.GetEnumValues<Rarity>();
+			foreach (var rarity in rarities) {
+				var newElementGO = GameObject.Instantiate (cardPrefab);
 				newElementGO.SetActive (true);
 				newElementGO.transform.SetParentClear (cardPrefab.transform.parent);
 				var newElement = newElementGO.GetComponent<CraftListCard>();
@@ -114,7 +114,7 @@ namespace DalriVex.FlatArmy2
 				
 				cards.Add(newElement);
 				
-				var newElement2GO = GameObject.Instantiate (cardPrefab) as GameObject;
+				var newElement2GO = GameObject.Instantiate (cardPrefab);
 				newElement2GO.SetActive (true);
 				newElement2GO.transform.SetParentClear (cardPrefab.transform.parent);
 				var newElement2 = newElement2GO.GetComponent<CraftListCard>();
@@ -156,12 +156,12 @@ namespace DalriVex.FlatArmy2
 		
 		public bool CanCraft(Rarity rarity, bool isWeapon) {
 			// Every craft needs all 4 part subtypes (0 to 3), each at least the required count.
-			var parntCont = 4;
+			var partSubtypeCount = 4;
 			// The needed part count depends on the player's level and the rarity.
 			var craftItem = StuffHolder.CraftItemInfo((int) CharacterData.Instance.Info.Level);
 			var requirePartsCount = craftItem.PartsCountFromRarity(rarity);
 			var canCraft = true;
-			for(var i = 0; i < parntCont; i++) {
+			for(var i = 0; i < partSubtypeCount; i++) {
 				var item = new InventoryItem { Rarity = rarity, ItemSubtype = i };
 				var current = CharacterData.Instance.GetInventoryItemsAmount(item);
 				canCraft &= current >= requirePartsCount;
@@ -169,8 +169,8 @@ namespace DalriVex.FlatArmy2
 			return canCraft;
 		}
 
-		private int PartsArmorCost(Rarity raruty) {
-			switch (raruty) {
+		private int PartsArmorCost(Rarity rarity) {
+			switch (rarity) {
 				case Rarity.Common:
 					return StuffHolder.Stats.GetInt("Craft", "armor_common_parts");
 				case Rarity.Uncommon:
@@ -180,8 +180,8 @@ namespace DalriVex.FlatArmy2
 			}
 		}
 
-		private int TagsArmorCost(Rarity raruty) {
-			switch (raruty) {
+		private int TagsArmorCost(Rarity rarity) {
+			switch (rarity) {
 				case Rarity.Common:
 					return StuffHolder.Stats.GetInt("Craft", "armor_common_cost");
 				case Rarity.Uncommon:
@@ -194,7 +194,7 @@ namespace DalriVex.FlatArmy2
 		private void BuildPartsForCard(CraftListCard card) {
 			partCards.ForEach( tag=> Destroy (tag.gameObject ));
 			partCards.Clear();
-			var parnCont = 4;
+			var partSubtypeCount = 4;
 
 			var craftItem = StuffHolder.CraftItemInfo((int) CharacterData.Instance.Info.Level);
 			// Weapons take their price from the level table, armor from the fixed Craft stats.
@@ -205,13 +205,13 @@ namespace DalriVex.FlatArmy2
 			craftButtonText.text = tagsPrice.ToString();
 			items = new List<InventoryItem>();
 
-			for(var i = 0; i < parnCont; i++) {
+			for(var i = 0; i < partSubtypeCount; i++) {
 				// Amount is negative so the item can be passed straight to
 				// ChangeInventoryItemsAmount to spend the parts.
 				var item = new InventoryItem { Rarity = card.Rarity, ItemSubtype = i, Amount = -requirePartsCount };
 				var current = CharacterData.Instance.GetInventoryItemsAmount(item);
 				var enough = current >= -(int)item.Amount;
-				var go = GameObject.Instantiate(partCardPrefab) as GameObject;
+				var go = GameObject.Instantiate(partCardPrefab);
 				go.SetActive(true);
 				go.transform.SetParentClear(partCardPrefab.transform.parent);
 				var crCard = go.GetComponent<CraftPartCard>();
@@ -226,24 +226,24 @@ namespace DalriVex.FlatArmy2
 		private void CheckBlinkCrafts()
 		{
 			bool[] isWeaponValues = {false, true};
-			bool notfy = false;
+			bool canCraftAny = false;
 			foreach (var rarity in Helper.GetEnumValues<Rarity>())
 			{
-				if (notfy)
+				if (canCraftAny)
 					break;
 				
 				foreach (var isWeapon in isWeaponValues)
 				{
 					if (CanCraft(rarity, isWeapon))
 					{
-						notfy = true;
+						canCraftAny = true;
 						break;
 					}
 				}
 			}
 			
 			// The craft button blinks if any rarity and kind can be crafted now.
-			Main.Instance.Data.Set(ButtonControl.GetBlinkKey("craft"), notfy);
+			Main.Instance.Data.Set(ButtonControl.GetBlinkKey("craft"), canCraftAny);
 		}
 	}
 }
