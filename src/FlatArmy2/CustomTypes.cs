@@ -52,8 +52,8 @@ namespace DalriVex.FlatArmy2
                         bw.Write(true);
                         bw.Write((byte)skills[skill].Type);
                         bw.Write((byte)skills[skill].DamageType);
-                        bw.Write((float)skills[skill].Value1);
-                        bw.Write((float)skills[skill].Value2);
+                        bw.Write(skills[skill].Value1);
+                        bw.Write(skills[skill].Value2);
                     }
                     else
                     {
@@ -80,7 +80,7 @@ namespace DalriVex.FlatArmy2
                 {
                     if (props.ContainsKey(prop))
                     {
-                        bw.Write((float)props[prop]);
+                        bw.Write(props[prop]);
                     }
                     else
                     {
@@ -309,8 +309,8 @@ namespace DalriVex.FlatArmy2
                 result.GameType = (GameTypeEnum)br.ReadInt32();
 
                 // Each player needs at least its 4-byte length prefix, which bounds the count.
-                var cnt = ReadLength(br, 4);
-                for (int i = 0; i < cnt; ++i)
+                var playerCount = ReadLength(br, 4);
+                for (int i = 0; i < playerCount; ++i)
                 {
                     var playerInfoLength = ReadLength(br, 1);
                     result.Players.Add((SquadPlayerInfo)DeserializeSquadPlayer(br.ReadBytes(playerInfoLength)));
@@ -441,14 +441,14 @@ namespace DalriVex.FlatArmy2
         /// Fills a fixed 16-byte buffer in w, x, y, z order at offsets 0, 4, 8 and 12. The stream
         /// wraps that array, so the buffer itself is returned.
         /// </summary>
-        public static byte[] SerializeQuaternion(object obj) {
-            UnityEngine.Quaternion uq = (UnityEngine.Quaternion)obj;
+        public static byte[] SerializeQuaternion(object customobject) {
+            UnityEngine.Quaternion quaternion = (UnityEngine.Quaternion)customobject;
             byte[] bytes = new byte[4 * 4];
             using (MemoryStream ms = new MemoryStream(bytes)) {
-                ms.Write(BitConverter.GetBytes(uq.w), 0, 4);
-                ms.Write(BitConverter.GetBytes(uq.x), 0, 4);
-                ms.Write(BitConverter.GetBytes(uq.y), 0, 4);
-                ms.Write(BitConverter.GetBytes(uq.z), 0, 4);
+                ms.Write(BitConverter.GetBytes(quaternion.w), 0, 4);
+                ms.Write(BitConverter.GetBytes(quaternion.x), 0, 4);
+                ms.Write(BitConverter.GetBytes(quaternion.y), 0, 4);
+                ms.Write(BitConverter.GetBytes(quaternion.z), 0, 4);
 
             }
             return bytes;
