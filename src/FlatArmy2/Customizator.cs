@@ -188,55 +188,53 @@ namespace DalriVex.FlatArmy2
 
 				if (targetBone != null)
 				{
-					var prefabMenshFilter = item.Prefab.transform.Find(meatPath).GetComponent<MeshFilter>();
-					targetBone.Mesh.sharedMesh = prefabMenshFilter.sharedMesh;
+					var prefabMeshFilter = item.Prefab.transform.Find(meatPath).GetComponent<MeshFilter>();
+					targetBone.Mesh.sharedMesh = prefabMeshFilter.sharedMesh;
 				}
 			}
 		}
 
-		public WeaponPrefabInfo EquipGun(WeaponItem g)
+		public WeaponPrefabInfo EquipGun(WeaponItem weapon)
 		{
 			// Old gun copies are destroyed at once so the new ones do not sit next to them under
 			// the same holder.
-			if (weapons[g.StuffWeapon.Slot] != null)
+			if (weapons[weapon.StuffWeapon.Slot] != null)
 			{
-				weapons[g.StuffWeapon.Slot].Instances.ForEach(o => DestroyImmediate(o));
-				weapons[g.StuffWeapon.Slot].Instances.Clear();
+				weapons[weapon.StuffWeapon.Slot].Instances.ForEach(o => DestroyImmediate(o));
+				weapons[weapon.StuffWeapon.Slot].Instances.Clear();
 			}
 			else
 			{
-				weapons[g.StuffWeapon.Slot] = new GunContainer();
+				weapons[weapon.StuffWeapon.Slot] = new GunContainer();
 			}
 
-			weapons[g.StuffWeapon.Slot].Weapon = g;
+			weapons[weapon.StuffWeapon.Slot].Weapon = weapon;
 
 			// With no prefab the slot holds the item but no instance, and null is returned.
-			if (g.Prefab == null)
+			if (weapon.Prefab == null)
 			{
-				Debug.Log("Can't load prefab for " + g.StuffWeapon.Key);
+				Debug.Log("Can't load prefab for " + weapon.StuffWeapon.Key);
 				return null;
 			}
 
-			FitWeapon(g, ragdollPrefab);
+			FitWeapon(weapon, ragdollPrefab);
 			// Only the live skeleton's weapon info is returned.
-			var result = FitWeapon(g, skeletInstance);
-
-			return result;
+			return FitWeapon(weapon, skeletInstance);
 		}
 
-		private WeaponPrefabInfo FitWeapon(WeaponItem g, RagdollPrefabInfo prefabInfo)
+		private WeaponPrefabInfo FitWeapon(WeaponItem weapon, RagdollPrefabInfo prefabInfo)
 		{
-			var instance = Instantiate(g.Prefab, prefabInfo.GunHolder);
+			var instance = Instantiate(weapon.Prefab, prefabInfo.GunHolder);
 
 			instance.transform.localPosition = Vector3.zero;
 			instance.transform.localRotation = Quaternion.identity;
 			instance.transform.localScale = new Vector3(1.001f, 1, 1);
-			instance.name = "gun_" + g.StuffWeapon.Slot;
+			instance.name = "gun_" + weapon.StuffWeapon.Slot;
 
 			prefabInfo.UpdateGuns(instance.transform);
 
 			var result = instance.GetComponent<WeaponPrefabInfo>();
-			weapons[g.StuffWeapon.Slot].Instances.Add(instance);
+			weapons[weapon.StuffWeapon.Slot].Instances.Add(instance);
 
 			return result;
 		}
@@ -276,8 +274,8 @@ namespace DalriVex.FlatArmy2
 			{
 				if (boneIndexes.ContainsKey(bone.Name))
 				{
-                    var originBon = bonesOrigin[boneIndexes[bone.Name]];
-					var model = new Bone(originBon, bone);
+                    var originBone = bonesOrigin[boneIndexes[bone.Name]];
+					var model = new Bone(originBone, bone);
 
 					bones.Add(model);
 				}
