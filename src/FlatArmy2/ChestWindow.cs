@@ -97,7 +97,7 @@ namespace DalriVex.FlatArmy2
             {
                 videoPanel.gameObject.SetActive(true);
                 Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), true);
-                Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != 3);
+                Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != (int)TutorStatesEnum.Skills);
             }
         }
 
@@ -150,8 +150,8 @@ namespace DalriVex.FlatArmy2
                     }
 
                     Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), true);
-                    // Next stays disabled while the tutorial stage is 3.
-                    Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != 3);
+                    // Next stays disabled while the tutorial stage is Skills.
+                    Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != (int)TutorStatesEnum.Skills);
                 }
             }
         }
