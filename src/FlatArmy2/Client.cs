@@ -71,75 +71,23 @@ namespace DalriVex.FlatArmy2
             }
         }
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action onDisconnect;
-        public event Action OnDisconnect
-        {
-            add
-            {
-                var originalValue = onDisconnect;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onDisconnect, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onDisconnect;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onDisconnect, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action OnDisconnect;
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action onJoinRoom;
-        public event Action OnJoinRoom
-        {
-            add
-            {
-                var originalValue = onJoinRoom;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onJoinRoom, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onJoinRoom;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onJoinRoom, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action OnJoinRoom;
 
         protected void CallOnJoinRoom()
         {
-            if (onJoinRoom != null)
+            if (OnJoinRoom != null)
             {
-                onJoinRoom();
+                OnJoinRoom();
             }
         }
 
         protected void CallOnDisconnect()
         {
-            if (onDisconnect != null)
+            if (OnDisconnect != null)
             {
-                onDisconnect();
+                OnDisconnect();
             }
         }
 
@@ -218,9 +166,9 @@ namespace DalriVex.FlatArmy2
                 case ClientState.Disconnected:
                     
                     Debug.LogFormat("Photon has disconnected in state {0}", Main.Instance.StateMachine.StateName);
-                    if (onDisconnect != null)
+                    if (OnDisconnect != null)
                     {
-                        onDisconnect();
+                        OnDisconnect();
                     }
                     
                     break;
@@ -237,9 +185,9 @@ namespace DalriVex.FlatArmy2
                     break;
 
                 case ClientState.Joined: // on room enter
-                    if (onJoinRoom != null)
+                    if (OnJoinRoom != null)
                     {
-                        onJoinRoom();
+                        OnJoinRoom();
                     }
 
                     break;
@@ -253,67 +201,15 @@ namespace DalriVex.FlatArmy2
             base.OnEnterGameroom();
         }
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action<BasePlayer> onPlayerJoined;
-        public event Action<BasePlayer> OnPlayerJoined
-        {
-            add
-            {
-                var originalValue = onPlayerJoined;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerJoined, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onPlayerJoined;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerJoined, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action<BasePlayer> OnPlayerJoined;
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action<BasePlayer> onPlayerLeave;
-        public event Action<BasePlayer> OnPlayerLeave
-        {
-            add
-            {
-                var originalValue = onPlayerLeave;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerLeave, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onPlayerLeave;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerLeave, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action<BasePlayer> OnPlayerLeave;
 
         protected void OnPlayerJoinedInternal(BasePlayer player)
         {
-            if (onPlayerJoined != null)
+            if (OnPlayerJoined != null)
             {
-                onPlayerJoined(player);
+                OnPlayerJoined(player);
             }
 
             if (LocalPlayer.IsMasterClient)
@@ -389,9 +285,9 @@ namespace DalriVex.FlatArmy2
             {
                 senderPlayer.OnLeaveRoom();
 
-                if (onPlayerLeave != null)
+                if (OnPlayerLeave != null)
                 {
-                    onPlayerLeave(senderPlayer);
+                    OnPlayerLeave(senderPlayer);
                 }
             }
         }
@@ -430,9 +326,9 @@ namespace DalriVex.FlatArmy2
 
                 CurrentRoom.StorePlayer(player);
 
-                if (onPlayerJoined != null)
+                if (OnPlayerJoined != null)
                 {
-                    onPlayerJoined(player);
+                    OnPlayerJoined(player);
                 }
             }
 
@@ -462,9 +358,9 @@ namespace DalriVex.FlatArmy2
                     CurrentRoom.RemovePlayer(player);
                     player.OnLeaveRoom();
 
-                    if (onPlayerLeave != null)
+                    if (OnPlayerLeave != null)
                     {
-                        onPlayerLeave(player);
+                        OnPlayerLeave(player);
                     }
                 }
             }
