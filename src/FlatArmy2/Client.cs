@@ -306,8 +306,8 @@ namespace DalriVex.FlatArmy2
                 string className = (string)data[(byte)3];
                 Hashtable props = (Hashtable)data[(byte)4];
 
-                var exitsingPlayer = CurrentRoom.GetPlayer(id);
-                if (exitsingPlayer != null)
+                var existingPlayer = CurrentRoom.GetPlayer(id);
+                if (existingPlayer != null)
                 {
                     Debug.LogWarningFormat("Try to add NPC with existing ID:{0}, name: {1}, class: {2}", id, nickname, className);
                     return;
