@@ -488,7 +488,7 @@ namespace DalriVex.FlatArmy2
 			try
 			{
 				// Targeting runs only during a started match with clips loaded.
-				if (IsInActiveRoom && !(Animator == null) && !(base.transform == null) && Animator.GetClipCount() != 0)
+				if (IsInActiveRoom && Animator != null && base.transform != null && Animator.GetClipCount() != 0)
 				{
 					CheckTargeting(t);
 				}
@@ -629,7 +629,7 @@ namespace DalriVex.FlatArmy2
 
 		public void SwapGun(WeaponSlotEnum slot)
 		{
-			if (!(Animator == null) && Player != null && Player.Weapons != null)
+			if (Animator != null && Player != null && Player.Weapons != null)
 			{
 				if (slot != WeaponSlotEnum.Melee)
 				{
@@ -806,7 +806,7 @@ namespace DalriVex.FlatArmy2
 
 		private void HideGunFlares(WeaponPrefabInfo info)
 		{
-			if (!(info == null) && info is GunPrefabInfo && (info as GunPrefabInfo).gameObject != null)
+			if (info != null && info is GunPrefabInfo && (info as GunPrefabInfo).gameObject != null)
 			{
 				foreach (Renderer renderer in (info as GunPrefabInfo).flares)
 				{
