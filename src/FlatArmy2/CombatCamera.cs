@@ -11,7 +11,7 @@ namespace DalriVex.FlatArmy2
 
         private Vector3 bodyPosition;
         private Vector2 shakeVector;
-        private Vector3 offsetMovieOrShoot;
+        private Vector3 offsetMoveOrShoot;
 
         private int totalShakesToDo;
         private int shakesToDo;
@@ -158,24 +158,24 @@ namespace DalriVex.FlatArmy2
                     Vector2 shoot_vector = Soul.Instance.InputShootingVector;
                     if (shoot_vector.magnitude != 0)
                     {
-                        offsetMovieOrShoot = Vector2.Lerp(offsetMovieOrShoot, offset, Time.deltaTime * 4f);
+                        offsetMoveOrShoot = Vector2.Lerp(offsetMoveOrShoot, offset, Time.deltaTime * 4f);
                     }
                     else
                     {
                         if (Soul.Instance.InputMovingVector.magnitude != 0)
                         {
                             Vector3 target_offset = Soul.Instance.InputMovingVector * shootingMax;
-                            offsetMovieOrShoot = Vector2.Lerp(offsetMovieOrShoot, target_offset, Time.deltaTime * 4f);
+                            offsetMoveOrShoot = Vector2.Lerp(offsetMoveOrShoot, target_offset, Time.deltaTime * 4f);
                         }
                         else
                         {
-                            offsetMovieOrShoot = Vector2.Lerp(offsetMovieOrShoot, Vector2.zero, Time.deltaTime * 5f);
+                            offsetMoveOrShoot = Vector2.Lerp(offsetMoveOrShoot, Vector2.zero, Time.deltaTime * 5f);
                         }
                     }
                     Vector3 pos = Soul.Instance.transform.position;
                     pos.z = -100;
                     bodyPosition = Vector3.Lerp(bodyPosition, pos, Time.deltaTime * 3f);
-                    currentPosition = bodyPosition + offsetMovieOrShoot;
+                    currentPosition = bodyPosition + offsetMoveOrShoot;
 
                     // A zero-size limit means the camera is not clamped.
                     if(Level.Instance != null && Level.Instance.CameraLimit.size != Vector2.zero)
