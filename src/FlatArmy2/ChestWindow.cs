@@ -97,7 +97,7 @@ namespace DalriVex.FlatArmy2
             {
                 videoPanel.gameObject.SetActive(true);
                 Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), true);
-                Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != 3);
+                Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != (int)TutorStatesEnum.Skills);
             }
         }
 
@@ -150,8 +150,8 @@ namespace DalriVex.FlatArmy2
                     }
 
                     Model.Set(ButtonControl.GetEnabledKey("exit_button_state"), true);
-                    // Next stays disabled while the tutorial stage is 3.
-                    Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != 3);
+                    // Next stays disabled while the tutorial stage is Skills.
+                    Model.Set(ButtonControl.GetEnabledKey("next_button_state"), CharacterData.Instance.TutorialStage != (int)TutorStatesEnum.Skills);
                 }
             }
         }
@@ -166,10 +166,9 @@ namespace DalriVex.FlatArmy2
         }
         void OpenChest(ChestButton chest)
         {
-            var d = CharacterData.Instance;
             // Incremented before GetChestItem, which compares this count with the tutorial reward
             // table size.
-            d.OpenChestCount++;
+            CharacterData.Instance.OpenChestCount++;
 
             // Counts chests already opened, this one included, since Open has not run yet. With
             // place 2 the third chest gets the premium roll: 3 == 5 - 2.
@@ -191,9 +190,9 @@ namespace DalriVex.FlatArmy2
             }
             else if(item is CurrencyItem)
             {
-                var c = item as CurrencyItem;
-                CharacterData.Instance.ChangeCurrency(c.CurrencyType, c.Amount);
-                AddRewardToDictionary(c.CurrencyType.ToString(), c.Amount);
+                var currency = item as CurrencyItem;
+                CharacterData.Instance.ChangeCurrency(currency.CurrencyType, currency.Amount);
+                AddRewardToDictionary(currency.CurrencyType.ToString(), currency.Amount);
             }
 
         }

@@ -71,75 +71,23 @@ namespace DalriVex.FlatArmy2
             }
         }
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action onDisconnect;
-        public event Action OnDisconnect
-        {
-            add
-            {
-                var originalValue = onDisconnect;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onDisconnect, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onDisconnect;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onDisconnect, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action OnDisconnect;
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action onJoinRoom;
-        public event Action OnJoinRoom
-        {
-            add
-            {
-                var originalValue = onJoinRoom;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onJoinRoom, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onJoinRoom;
-                Action tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onJoinRoom, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action OnJoinRoom;
 
         protected void CallOnJoinRoom()
         {
-            if (onJoinRoom != null)
+            if (OnJoinRoom != null)
             {
-                onJoinRoom();
+                OnJoinRoom();
             }
         }
 
         protected void CallOnDisconnect()
         {
-            if (onDisconnect != null)
+            if (OnDisconnect != null)
             {
-                onDisconnect();
+                OnDisconnect();
             }
         }
 
@@ -201,7 +149,7 @@ namespace DalriVex.FlatArmy2
         {
             switch (operationResponse.OperationCode)
             {
-               case (byte)OperationCode.GetRegions:
+               case OperationCode.GetRegions:
                     {
                         IsServersRecived = true;
                         break;
@@ -218,9 +166,9 @@ namespace DalriVex.FlatArmy2
                 case ClientState.Disconnected:
                     
                     Debug.LogFormat("Photon has disconnected in state {0}", Main.Instance.StateMachine.StateName);
-                    if (onDisconnect != null)
+                    if (OnDisconnect != null)
                     {
-                        onDisconnect();
+                        OnDisconnect();
                     }
                     
                     break;
@@ -237,9 +185,9 @@ namespace DalriVex.FlatArmy2
                     break;
 
                 case ClientState.Joined: // on room enter
-                    if (onJoinRoom != null)
+                    if (OnJoinRoom != null)
                     {
-                        onJoinRoom();
+                        OnJoinRoom();
                     }
 
                     break;
@@ -253,67 +201,15 @@ namespace DalriVex.FlatArmy2
             base.OnEnterGameroom();
         }
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action<BasePlayer> onPlayerJoined;
-        public event Action<BasePlayer> OnPlayerJoined
-        {
-            add
-            {
-                var originalValue = onPlayerJoined;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerJoined, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onPlayerJoined;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerJoined, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action<BasePlayer> OnPlayerJoined;
 
-        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private Action<BasePlayer> onPlayerLeave;
-        public event Action<BasePlayer> OnPlayerLeave
-        {
-            add
-            {
-                var originalValue = onPlayerLeave;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Combine(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerLeave, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-            remove
-            {
-                var originalValue = onPlayerLeave;
-                Action<BasePlayer> tmpValue;
-                do
-                {
-                    tmpValue = originalValue;
-                    var newValue = (Action<BasePlayer>)System.Delegate.Remove(tmpValue, value);
-                    originalValue = System.Threading.Interlocked.CompareExchange(ref onPlayerLeave, newValue, tmpValue);
-                } while (originalValue != tmpValue);
-            }
-        }
+        public event Action<BasePlayer> OnPlayerLeave;
 
         protected void OnPlayerJoinedInternal(BasePlayer player)
         {
-            if (onPlayerJoined != null)
+            if (OnPlayerJoined != null)
             {
-                onPlayerJoined(player);
+                OnPlayerJoined(player);
             }
 
             if (LocalPlayer.IsMasterClient)
@@ -328,13 +224,13 @@ namespace DalriVex.FlatArmy2
         public override void OnEvent(EventData photonEvent)
         {
             int ownerId = 0;
-            if (photonEvent.Parameters.ContainsKey((byte)EventCodes.LoopedPacketFlag))
-                ownerId = (int)photonEvent[(byte)EventCodes.LoopedPacketFlag];
+            if (photonEvent.Parameters.ContainsKey(EventCodes.LoopedPacketFlag))
+                ownerId = (int)photonEvent[EventCodes.LoopedPacketFlag];
 
             int subjectId = int.MinValue;
-            if (photonEvent.Parameters.ContainsKey((byte)ParameterCode.Data) &&
-                (photonEvent.Parameters[(byte)ParameterCode.Data] as Hashtable).ContainsKey((byte)EventCodes.SubjectId))
-                subjectId = (short)(photonEvent.Parameters[(byte)ParameterCode.Data] as Hashtable)[(byte)EventCodes.SubjectId];
+            if (photonEvent.Parameters.ContainsKey(ParameterCode.Data) &&
+                (photonEvent.Parameters[ParameterCode.Data] as Hashtable).ContainsKey(EventCodes.SubjectId))
+                subjectId = (short)(photonEvent.Parameters[ParameterCode.Data] as Hashtable)[EventCodes.SubjectId];
 
             BasePlayer senderPlayer = null;
             BasePlayer subjectPlayer = null;
@@ -363,13 +259,13 @@ namespace DalriVex.FlatArmy2
             }
 
             var evData = new Hashtable();
-            if (photonEvent.Parameters.ContainsKey((byte)ParameterCode.Data))
-                evData = photonEvent.Parameters[(byte)ParameterCode.Data] as Hashtable;
+            if (photonEvent.Parameters.ContainsKey(ParameterCode.Data))
+                evData = photonEvent.Parameters[ParameterCode.Data] as Hashtable;
 
             OnEventCustom(photonEvent.Code, senderPlayer, evData);
 
             // Обработка конкретно для нас
-            if (senderPlayer.IsLocal && evData.ContainsKey((byte)EventCodes.LoopedPacketFlag) && ((byte)evData[(byte)EventCodes.LoopedPacketFlag] == 1))
+            if (senderPlayer.IsLocal && evData.ContainsKey(EventCodes.LoopedPacketFlag) && ((byte)evData[EventCodes.LoopedPacketFlag] == 1))
             {
                 return;
             }
@@ -389,9 +285,9 @@ namespace DalriVex.FlatArmy2
             {
                 senderPlayer.OnLeaveRoom();
 
-                if (onPlayerLeave != null)
+                if (OnPlayerLeave != null)
                 {
-                    onPlayerLeave(senderPlayer);
+                    OnPlayerLeave(senderPlayer);
                 }
             }
         }
@@ -410,8 +306,8 @@ namespace DalriVex.FlatArmy2
                 string className = (string)data[(byte)3];
                 Hashtable props = (Hashtable)data[(byte)4];
 
-                var exitsingPlayer = CurrentRoom.GetPlayer(id);
-                if (exitsingPlayer != null)
+                var existingPlayer = CurrentRoom.GetPlayer(id);
+                if (existingPlayer != null)
                 {
                     Debug.LogWarningFormat("Try to add NPC with existing ID:{0}, name: {1}, class: {2}", id, nickname, className);
                     return;
@@ -430,9 +326,9 @@ namespace DalriVex.FlatArmy2
 
                 CurrentRoom.StorePlayer(player);
 
-                if (onPlayerJoined != null)
+                if (OnPlayerJoined != null)
                 {
-                    onPlayerJoined(player);
+                    OnPlayerJoined(player);
                 }
             }
 
@@ -459,12 +355,12 @@ namespace DalriVex.FlatArmy2
                 var player = CurrentRoom.GetPlayer(id) as NpcPlayer;
                 if (player != null)
                 {
-                    CurrentRoom.RemovePlayer((Player)player);
+                    CurrentRoom.RemovePlayer(player);
                     player.OnLeaveRoom();
 
-                    if (onPlayerLeave != null)
+                    if (OnPlayerLeave != null)
                     {
-                        onPlayerLeave(player);
+                        OnPlayerLeave(player);
                     }
                 }
             }
@@ -592,8 +488,8 @@ namespace DalriVex.FlatArmy2
                 SequenceChannel = sequenceChannel,
             };
 
-            if (subject != null) evData[(byte)EventCodes.SubjectId] = (short)subject.ID;
-            if (IsLocalLoopOn) evData[(byte)EventCodes.LoopedPacketFlag] = (byte)1;
+            if (subject != null) evData[EventCodes.SubjectId] = (short)subject.ID;
+            if (IsLocalLoopOn) evData[EventCodes.LoopedPacketFlag] = (byte)1;
 
             if (Main.Instance.IsOfflineMode)
                 OnEventCustomLocal(eventCode, subject == null ? LocalPlayer : (BasePlayer)subject, evData);
@@ -678,7 +574,7 @@ namespace DalriVex.FlatArmy2
                 shootToSend = null;
             }
 
-            SendRaiseEvent((byte)(EventCodes.Move), evData, false, ReceiverGroup.All, 1, EventCaching.DoNotCache, subject);
+            SendRaiseEvent(EventCodes.Move, evData, false, ReceiverGroup.All, 1, EventCaching.DoNotCache, subject);
         }
 
         public void SendShoot(ShootInfo info)
@@ -692,7 +588,7 @@ namespace DalriVex.FlatArmy2
             evData[(byte)5] = info.Angle;
             evData[(byte)6] = (int)(byte)info.DamageType;
 
-            SendRaiseEvent((byte)(EventCodes.Shoot), evData, true, ReceiverGroup.All, 0, EventCaching.DoNotCache, info.Subject);
+            SendRaiseEvent(EventCodes.Shoot, evData, true, ReceiverGroup.All, 0, EventCaching.DoNotCache, info.Subject);
         }
 
         public void SendDie(DeathInfo info, NpcPlayer subject = null)
