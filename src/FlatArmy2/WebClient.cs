@@ -35,7 +35,7 @@ namespace DalriVex.FlatArmy2
 
             // The server is picked on each request, so switching the test option takes effect
             // without re-running Init.
-            // GAME_BACKEND_URL points the game at another server (the backend stand-in); the coded hosts stay the default.
+            // GAME_BACKEND_URL points the game at another server; the coded hosts stay the default.
             SGBackend.GetServer = () => Environment.GetEnvironmentVariable("GAME_BACKEND_URL") ?? (Options.IsServerTest ? stageServerUrl : serverUrl);
         }
 
